@@ -1,0 +1,14 @@
+namespace AlreVan.BoardGames.BoardGameCommon
+{
+	/// <summary>
+	/// Also look in HiveCommon's BoardSpace
+	/// </summary>
+	public enum HexDirection
+	{
+		/// <summary>
+		/// The order of the members fixes their integer values, so reordering changes any stored or
+		/// sent direction.
+		/// </summary>
+		AboveCenter, AboveRight, BelowRight, BelowCenter, BelowLeft, AboveLeft
+	}
+}

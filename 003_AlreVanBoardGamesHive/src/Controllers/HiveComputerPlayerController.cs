@@ -1,0 +1,67 @@
+using System;
+using AlreVan.BoardGames.BoardGameCommon.AI;
+using AlreVan.BoardGames.Hive.AI;
+using AlreVan.GameCommon;
+using AlreVan.BoardGames.Hive.Plies;
+using AlreVan.BoardGames.Hive.GamePieces;
+using System.Threading;
+
+namespace AlreVan.BoardGames.Hive.Controllers
+{
+    public class HiveComputerPlayerController : HivePlayerController
+    {
+        /// <summary>
+        /// One second of pretended thinking, set again on each turn start.
+        /// </summary>
+        private const double DELAY_TO_THINK_IN_MILLIS = 1000; //When AI is stuck, this is how long it approximately waits before letting just any move go through.
+        
+        public override bool IsHuman { get { return false; } }
+        private Random _randGen = new Random();
+
+        private double _millisecondsToWait;
+
+        private HiveAiAgent _aiAgent;
+        private bool isWaitingForAgentThread = false;
+        private Thread PlyCalculatorThread;
+
+
+        public HiveComputerPlayerController(IPlayer<HivePlayerData> player, HiveController gameController)
+            : base(player, gameController)
+        {
+            //Clear logical gamer index because AI controlled player won't turn you just yet
+            player.Data.LogicalGamerIndex = null;
+            gameController.GameAborted += new EventHandler<GameAbortedArgs>(OnGameAborted);
+        }
+        public void SetAgent(HiveAiAgent hiveAgent)
+        {
+            this._aiAgent = hiveAgent;
+        }
+
+        public void OnGameAborted(object sender, GameAbortedArgs gameAbortedArgs)
+        {
+            // The agent is only told to stop while it is working in the background.
+            if (isWaitingForAgentThread)
+                _aiAgent.KillAsynchronousProcessing();
+        }
+
+        
+        public override void OnTurnStart()
+        {
+            // The agent must be set with SetAgent before the first turn, or this assertion fails.
+            FakeNunit.Assert.NotNull(_aiAgent, "HiveComputerPlayerController MUST set an AI agent with the SetAgent() method prior to starting the game!");
+            _millisecondsToWait = DELAY_TO_THINK_IN_MILLIS;
+            OnScreenDebugger.SetTag("Ai State", "Waiting (pretending to think...)");
+
+            // The base call may pass the turn at once when there are no moves, after the wait has
+            // been set.
+            base.OnTurnStart();
+        }
+        
+        public override void OnTurnEnd()
+        {
+            OnScreenDebugger.ClearTag("Ai State");
+            base.OnTurnEnd();
+        }
+
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using AlreVan.GameCommon;
+using AlreVan.GameCommon.Lobbies;
+
+namespace AlreVan.BoardGames.Hive
+{
+    public class HiveLocalMultiplayerLobbyScreen : LobbyScreen<HiveGameData, HiveGameSettings, HivePlayerData>
+    {
+        private static string BG_IMAGE = "Textures/hive_lobby_bg";
+        private static string BG_MUSIC = HiveSound.MAIN_MENU_MUSIC.ToString();
+        /// <summary>
+        /// Play can start only once both local slots are occupied.
+        /// </summary>
+        private static int MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY = 2;
+
+        public HiveLocalMultiplayerLobbyScreen(Game<HiveGameData, HiveGameSettings, HivePlayerData> game)
+            : base(game, BG_IMAGE, BG_MUSIC, MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY)
+        { }
+
+        /// <summary>
+        /// Updates the LobbyScreen.
+        /// </summary>
+        /// <param name="gameTime">Holds game time.</param>
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);      
+        }
+
+		protected override void OnVisibleChanged (object sender, EventArgs args)
+		{
+			base.OnVisibleChanged (sender, args);
+			// Slots are rebuilt each time the screen becomes visible, so returning to the lobby
+			// never duplicates them.
+			if (this.Visible) {
+                this.ClearSlots();
+                LobbyPlayerSlot_LocalPlayer slot = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.Zero);
+                // The first local player's slot is occupied from the start. The second slot starts
+                // empty, and filling it is needed to reach the two-slot minimum.
+                slot.IsOccupied = true;
+                this.AddSlot(slot);
+                LobbyPlayerSlot_LocalPlayer slot2 = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.One);
+                this.AddSlot(slot2);
+			}
+		}
+
+        /// <summary>
+        /// The game is reset before players are added, so players from an earlier game are not
+        /// carried over.
+        /// </summary>
+        public override void OnFinished()
+        {
+            ((HiveController)this.Game.Controller).NewGame();
+
+            HiveLocalPlayer player1 = new HiveLocalPlayer(HivePlayerArmyType.White);
+            // White goes to logical gamer zero and Black to gamer one, matching the slot order set
+            // up when the screen is shown.
+            HivePlayerArmyType.White.ClaimArmyType(HivePlayerArmyType.White);
+            player1.Data.LogicalGamerIndex = LogicalGamerIndex.Zero;
+            player1.Controller = new HiveLocalPlayerController(player1, (HiveController)this.Game.Controller);
+            this.Game.Data.AddPlayer(player1);
+
+            HiveLocalPlayer player2 = new HiveLocalPlayer(HivePlayerArmyType.Black);
+            HivePlayerArmyType.Black.ClaimArmyType(HivePlayerArmyType.Black);
+            player2.Data.LogicalGamerIndex = LogicalGamerIndex.One;
+            player2.Controller = new HiveLocalPlayerController(player2, (HiveController)this.Game.Controller);
+            this.Game.Data.AddPlayer(player2);
+
+            // The base finish runs after both players are added, and only then are the game type
+            // and next screen set.
+            base.OnFinished();
+            ((HiveController)this.Game.Controller).SetGameType("Local Multiplayer");
+
+            this.Game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen;
+        }
+    }
+}
