@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AlreVan.GameCommon;
 
 namespace AlreVan.BoardGames.BoardGameCommon

@@ -53,6 +53,21 @@ namespace AlreVan.GameCommon
 		Loss = 11,
 		Menu_Click = 12,
 		Insect_Move = 13,
+		Concept_Music = 14,
+		BG_Inventor = 15,
+		HiveSong4 = 16,
+		MAIN_MENU_MUSIC = 17,
+		MusicTitle = 18,
+		PutTheUnreachablesToSea = 19,
+		hive_musicMenuLoop = 20,
+		MenuMusic = 21,
+		MusicTransitionScreen = 22,
+		Split = 23,
+		Denied = 24,
+		CannotCycle = 25,
+		HivePiecePlacement = 26,
+		EffectSlidePiece = 27,
+		ChoosePiece = 28,
 	}
 }
 

@@ -9,6 +9,8 @@ namespace AlreVan.GameCommon {
         FEATURE_SPECIFIC,
         WARNING,
         ERROR,
-        FATAL
+        FATAL,
+        Verbose = DEBUG, Full = DEBUG, Info = INFO, Information = INFO,
+        DebugWarning = WARNING, Error = ERROR, Fatal = FATAL
     }
 }

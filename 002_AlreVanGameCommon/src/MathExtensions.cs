@@ -166,7 +166,7 @@ namespace AlreVan.GameCommon
         /// Result lies in [0, modulus) for positive modulus, for example Mod(-1, 5) = 4, where %
         /// alone would give -1.
         /// </summary>
-        public static int Mod(int num, int modulus)
+        public static int Mod(this int num, int modulus)
         {
             int mod = num % modulus;
             // If the modulus operator returns a negative number...

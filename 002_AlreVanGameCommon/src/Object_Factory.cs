@@ -4,18 +4,6 @@ using Microsoft.Xna.Framework;
 
 namespace AlreVan.GameCommon
 {
-    public interface IFactoryCreatable<T>
-    {
-        void CopyTo(T Destination);
-
-        void Initialize();
-        void Initialize(bool Setting);
-        void Initialize(int Capacity);
-        void Initialize(Object A);
-        void Initialize(Object A, Object B);
-        
-    }
-
     /// <summary>
     /// Per-type static pool. The stack holds free objects and _checkedOutCount tracks objects
     /// handed out.

@@ -5,19 +5,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.Assets.Loaders;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
-using AlreVan.GameCommon.Assets;
 using AlreVan.BoardGames.Hive.GamePieces;
-using AlreVan.BoardGames.Hive.Players;
 using AlreVan.BoardGames.BoardGameCommon;
-using AlreVan.GameCommon.Cameras;
 using System.IO;
 using System.Xml;
 using AlreVan.GameCommon.Animations;
 using AlreVan.BoardGames.Hive.AI;
-using AlreVan.BoardGames.BoardGameCommon.Players;
 using AlreVan.BoardGames.Hive.Controllers;
 using AlreVan.BoardGames.Hive.Screens;
 using AlreVan.BoardGames.Hive.Screens.Lobbies;
@@ -26,11 +21,8 @@ using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.GameCommon.SplashScreens;
 using AlreVan.GameCommon.Screens;
 using AlreVan.GameCommon.Dialogs;
-using AlreVan.GameCommon.Particles;
-using AlreVan.GameCommon.Input;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using KonamiCodeXna;
-using AlreVan.GameCommon.Lobby;
 
 namespace AlreVan.BoardGames.Hive
 {
@@ -786,11 +778,11 @@ namespace AlreVan.BoardGames.Hive
                     ZeroSumScore.ZeroSumOutcome compiledOutcome;
                     switch (((ZeroSumGameOutcome)GameData.GameOutcome).ResultsByArmy[(PlayerArmyType)hivePlayer.Data.PlayerArmyType])
                     {
-                        case ZeroSumGameOutcome.Result.Won:
+                        case ZeroSumGameOutcome.Result.Win:
                             compiledOutcome = ZeroSumScore.ZeroSumOutcome.Won;
                             AskForRatingUtil.PlayerWon(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
                             break;
-                        case ZeroSumGameOutcome.Result.Lost:
+                        case ZeroSumGameOutcome.Result.Loss:
                             compiledOutcome = ZeroSumScore.ZeroSumOutcome.Lost;
                             break;
                         default:
@@ -877,14 +869,14 @@ namespace AlreVan.BoardGames.Hive
                     if (queenWhiteWon && queenBlackWon != false)
                     {
                         outcome = new ZeroSumGameOutcome();
-                        outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tied);
-                        outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tied);
+                        outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
+                        outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tie);
                     }
                     else
                     {
                         outcome = new ZeroSumGameOutcome();
-                        outcome.RecordResult(HivePlayerArmyType.White, (queenWhiteWon ? ZeroSumGameOutcome.Result.Lost : ZeroSumGameOutcome.Result.Won));
-                        outcome.RecordResult(HivePlayerArmyType.Black, (queenBlackWon ? ZeroSumGameOutcome.Result.Lost : ZeroSumGameOutcome.Result.Won));
+                        outcome.RecordResult(HivePlayerArmyType.White, (queenWhiteWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
+                        outcome.RecordResult(HivePlayerArmyType.Black, (queenBlackWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
                     }
                 }
             }
@@ -906,8 +898,8 @@ namespace AlreVan.BoardGames.Hive
                 if (allPlayersHavePassed)
                 {
                     outcome = new ZeroSumGameOutcome();
-                    outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tied);
-                    outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tied);
+                    outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
+                    outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tie);
                 }
             }
 
@@ -916,8 +908,8 @@ namespace AlreVan.BoardGames.Hive
             if (outcome == null && numRepeatedPositions >= NUM_REPEATED_POSITIONS_TO_FORCE_DRAW)
             {
                 outcome = new ZeroSumGameOutcome();
-                outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tied);
-                outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tied);
+                outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
+                outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tie);
             }
             return (GameOutcome)outcome;
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using AlreVan.GameCommon;
 using AlreVan.BoardGames.BoardGameCommon;
-using AlreVan.GameCommon.CIO;
 using AlreVan.BoardGames.Hive.Views;
 using AlreVan.BoardGames.Hive.GamePieces;
 

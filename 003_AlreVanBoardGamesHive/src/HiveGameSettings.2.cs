@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.Session;
 using AlreVan.BoardGames.Hive.GamePieces;
 
 namespace AlreVan.BoardGames.Hive
@@ -44,6 +43,12 @@ namespace AlreVan.BoardGames.Hive
 		P1,
 		P2,
 		Random
+	}
+
+	public enum HiveSetting_PlayerNumber
+	{
+		Player_One,
+		Player_Two
 	}
 
 	public enum HiveSetting_AiDifficulty

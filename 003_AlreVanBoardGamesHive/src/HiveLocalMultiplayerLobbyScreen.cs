@@ -36,12 +36,12 @@ namespace AlreVan.BoardGames.Hive
 			// never duplicates them.
 			if (this.Visible) {
                 this.ClearSlots();
-                LobbyPlayerSlot_LocalPlayer slot = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.Zero);
+                LobbyPlayerSlot_LocalPlayer slot = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.One);
                 // The first local player's slot is occupied from the start. The second slot starts
                 // empty, and filling it is needed to reach the two-slot minimum.
                 slot.IsOccupied = true;
                 this.AddSlot(slot);
-                LobbyPlayerSlot_LocalPlayer slot2 = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.One);
+                LobbyPlayerSlot_LocalPlayer slot2 = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.Two);
                 this.AddSlot(slot2);
 			}
 		}
@@ -54,17 +54,17 @@ namespace AlreVan.BoardGames.Hive
         {
             ((HiveController)this.Game.Controller).NewGame();
 
-            HiveLocalPlayer player1 = new HiveLocalPlayer(HivePlayerArmyType.White);
-            // White goes to logical gamer zero and Black to gamer one, matching the slot order set
+            LocalPlayer<HivePlayerData, HivePlayerArmyType> player1 = new LocalPlayer<HivePlayerData, HivePlayerArmyType>(HivePlayerArmyType.White);
+            // White goes to the first logical gamer and Black to the second, matching the slot order set
             // up when the screen is shown.
             HivePlayerArmyType.White.ClaimArmyType(HivePlayerArmyType.White);
-            player1.Data.LogicalGamerIndex = LogicalGamerIndex.Zero;
+            player1.Data.LogicalGamerIndex = LogicalGamerIndex.One;
             player1.Controller = new HiveLocalPlayerController(player1, (HiveController)this.Game.Controller);
             this.Game.Data.AddPlayer(player1);
 
-            HiveLocalPlayer player2 = new HiveLocalPlayer(HivePlayerArmyType.Black);
+            LocalPlayer<HivePlayerData, HivePlayerArmyType> player2 = new LocalPlayer<HivePlayerData, HivePlayerArmyType>(HivePlayerArmyType.Black);
             HivePlayerArmyType.Black.ClaimArmyType(HivePlayerArmyType.Black);
-            player2.Data.LogicalGamerIndex = LogicalGamerIndex.One;
+            player2.Data.LogicalGamerIndex = LogicalGamerIndex.Two;
             player2.Controller = new HiveLocalPlayerController(player2, (HiveController)this.Game.Controller);
             this.Game.Data.AddPlayer(player2);
 

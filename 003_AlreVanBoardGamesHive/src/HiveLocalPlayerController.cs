@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.Hive.GamePieces;
 using AlreVan.GameCommon;
+using FakeNunit = AlreVan.GameCommon.FakeNunit;
 
 namespace AlreVan.BoardGames.Hive
 {

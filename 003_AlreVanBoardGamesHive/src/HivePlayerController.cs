@@ -10,6 +10,7 @@ using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.BoardGameCommon.AI;
 using AlreVan.BoardGames.Hive.AI;
+using FakeNunit = AlreVan.GameCommon.FakeNunit;
 
 namespace AlreVan.BoardGames.Hive
 {
@@ -314,7 +315,7 @@ namespace AlreVan.BoardGames.Hive
                     if (tileStackEntry.Value.Count > 0)
                     {
                         //Can we actually place this tile?
-                        if (!playerData.NextPlacementMustBeQueen() || (tileStackEntry.Key == (int)HivePiecesType.Queen))
+                        if (!playerData.NextPlacementMustBeQueen() || (tileStackEntry.Key == (int)HiveGamePieceType.Queen))
                         {
                             IHiveGamePiece hiveGamePiece = tileStackEntry.Value[0]; //NOTE: Sans bugs, all the pieces in this stack will be valid places to place the piece, and the place they would be placed is the logically identical
 
@@ -380,11 +381,11 @@ namespace AlreVan.BoardGames.Hive
             if (outcome != null)
             {
                 var thisPlayerResult = outcome.ResultsByArmy[this.Player.Data.PlayerArmyType];
-                if (thisPlayerResult == ZeroSumGameOutcome.Result.PLAYER_WON)
+                if (thisPlayerResult == ZeroSumGameOutcome.Result.Win)
                     result = double.MaxValue;
-                else if (thisPlayerResult == ZeroSumGameOutcome.Result.PLAYER_LOST)
+                else if (thisPlayerResult == ZeroSumGameOutcome.Result.Loss)
                     result = double.MinValue;
-                else if (thisPlayerResult == ZeroSumGameOutcome.Result.DRAW)
+                else if (thisPlayerResult == ZeroSumGameOutcome.Result.Tie)
                     result = 0;
                 else
                     FakeNunit.Assert.Fail("ZeroSumGameOutcome not understood while scoring a GameTreeNode for AI. Result was: " + thisPlayerResult);

@@ -7,13 +7,7 @@ using Microsoft.Xna.Framework.Input;
 #region AlreVan.LiveSuite.GameCommon
 
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.PostOffice;
 using AlreVan.GameCommon.Lobbies;
-using AlreVan.GameCommon.GameModes;
-using AlreVan.GameCommon.Exceptions;
-using AlreVan.GameCommon.UI.Controls;
-using AlreVan.GameCommon.UI.Controls.Menus;
-using AlreVan.GameCommon.UI.ScreenManagement;
 
 #endregion
 
@@ -21,23 +15,14 @@ using AlreVan.GameCommon.UI.ScreenManagement;
 
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.BoardGameCommon.AI;
-using AlreVan.BoardGames.BoardGameCommon.Plies;
-using AlreVan.BoardGames.BoardGameCommon.Pieces;
-using AlreVan.BoardGames.BoardGameCommon.Players;
-using AlreVan.BoardGames.BoardGameCommon.Exceptions;
-using AlreVan.BoardGames.BoardGameCommon.GameSettingScreens;
 
 #endregion
 
 #region AlreVan.BoardGames.Hive
 
 using AlreVan.BoardGames.Hive.AI;
-using AlreVan.BoardGames.Hive.Pieces;
 using AlreVan.BoardGames.Hive.Plies;
-using AlreVan.BoardGames.Hive.Players;
 using AlreVan.BoardGames.Hive.Controllers;
-using AlreVan.BoardGames.Hive.Exceptions;
-using AlreVan.BoardGames.Hive.GameSettingScreens;
 
 #endregion
 
@@ -97,7 +82,7 @@ namespace AlreVan.BoardGames.Hive
                 ClearSlots();
 
                 // Add a player slot for the single human player
-                LobbyPlayerSlot_LocalPlayer localPlayerSlot = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.ZERO);
+                LobbyPlayerSlot_LocalPlayer localPlayerSlot = new LobbyPlayerSlot_LocalPlayer(LogicalGamerIndex.One);
                 // Only the human slot is marked occupied here, and the computer slot relies on its
                 // own default.
                 localPlayerSlot.IsOccupied = true;
@@ -121,7 +106,7 @@ namespace AlreVan.BoardGames.Hive
 
             // This matches the gamer index of the lobby's local slot, so input from that gamer
             // drives White.
-            localPlayer.Data.LogicalGamerIndex = LogicalGamerIndex.ZERO;
+            localPlayer.Data.LogicalGamerIndex = LogicalGamerIndex.One;
 
             localPlayer.Controller = new HiveLocalPlayerController(localPlayer, (HiveController)_game.Controller);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AlreVan.GameCommon;
 using AlreVan.BoardGames.BoardGameCommon;
 

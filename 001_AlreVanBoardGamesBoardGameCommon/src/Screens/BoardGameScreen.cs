@@ -6,7 +6,6 @@ namespace AlreVan.BoardGames.BoardGameCommon.Screens
     using Microsoft.Xna.Framework;
     using AlreVan.GameCommon;
     using AlreVan.GameCommon.Dialogs;
-    using AlreVan.BoardGames.BoardGameCommon.Controllers;
 
     // -------------------------------------------------------------------------
     public class BoardGameScreen<TGameData, TGameSettings, TPlayerData> : GameScreen<TGameData, TGameSettings, TPlayerData>

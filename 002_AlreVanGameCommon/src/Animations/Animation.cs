@@ -4,19 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace AlreVan.GameCommon.Animations
 {
-    public enum AnimationHandoffBehavior
-    {
-        Append,
-        SnapshotAndReplace
-    }
-
-    public enum FillBehavior
-    {
-        Stop,
-        Apply,
-        Loop
-    }
-
     /// <summary>
     /// Base for animations of a value of type T; TAnim is the concrete subclass, so instances can
     /// be pooled through Factory&lt;TAnim&gt;.

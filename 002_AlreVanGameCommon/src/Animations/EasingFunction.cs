@@ -7,7 +7,7 @@ namespace AlreVan.GameCommon.Animations
     /// <summary>
     /// Easing function base implementation
     /// </summary>
-    public abstract class EasingFunction : IEasingFunction
+    public abstract partial class EasingFunction
     {
         #region IEasingFunction Members
 
@@ -22,7 +22,8 @@ namespace AlreVan.GameCommon.Animations
         /// <summary>
         /// Gets/sets the easing function mode
         /// </summary>
-        public EaseMode Mode
+        private EasingMode _mode;
+        public EasingMode Mode
         {
             get
             {

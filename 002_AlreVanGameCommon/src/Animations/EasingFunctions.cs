@@ -6,10 +6,8 @@ namespace AlreVan.GameCommon.Animations
     /// Base easing curve. Subclasses define only EaseIn; EaseOut and EaseInOut are built from it by
     /// reflection.
     /// </summary>
-    public abstract class EasingFunction
+    public abstract partial class EasingFunction
     {
-        public EasingMode Mode { get; set; }
-
         public float Ease(float Time)
         {
             switch (Mode)
@@ -34,8 +32,6 @@ namespace AlreVan.GameCommon.Animations
                     throw new InvalidOperationException();
             }
         }
-
-        protected abstract float EaseIn(float Time);
     }
 
     public class BounceEase : EasingFunction

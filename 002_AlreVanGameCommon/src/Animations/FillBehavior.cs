@@ -5,6 +5,7 @@ namespace AlreVan.GameCommon.Animations {
         /// </summary>
         Hold,
         Apply,
-        Stop
+        Stop,
+        Loop
     }
 }

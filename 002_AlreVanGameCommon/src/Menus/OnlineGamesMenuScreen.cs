@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics;
 
 using AlreVan.GameCommon.Screens;
-using AlreVan.GameCommon.Utility;
 
 namespace AlreVan.GameCommon.Menus
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.AI;
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.BoardGameCommon.AI;
 using AlreVan.BoardGames.BoardGameCommon;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.BoardGameCommon.AI;
-using AlreVan.GameCommon.AI;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.Hive.GamePieces;
 using AlreVan.BoardGames.Hive.Controllers;

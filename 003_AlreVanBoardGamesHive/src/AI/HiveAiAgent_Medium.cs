@@ -3,7 +3,6 @@ using System.Collections.Generic;
 #region AlreVan.LiveSuite.GameCommon
 
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.Exceptions;
 
 #endregion
 
@@ -11,19 +10,13 @@ using AlreVan.GameCommon.Exceptions;
 
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.BoardGameCommon.AI;
-using AlreVan.BoardGames.BoardGameCommon.Plies;
-using AlreVan.BoardGames.BoardGameCommon.Pieces;
-using AlreVan.BoardGames.BoardGameCommon.Players;
-using AlreVan.BoardGames.BoardGameCommon.Exceptions;
 
 #endregion
 
 #region AlreVan.BoardGames.Hive
 
-using AlreVan.BoardGames.Hive.Pieces;
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.Hive.Controllers;
-using AlreVan.BoardGames.Hive.Exceptions;
 
 #endregion
 

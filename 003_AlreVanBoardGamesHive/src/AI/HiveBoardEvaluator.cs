@@ -146,7 +146,7 @@ namespace AlreVan.BoardGames.Hive.AI
 
             HivePlayerData playerData = this.Player.Data;
             HivePlayerData enemyPlayerData;
-            AlreVan.GameCommon.IReadOnlyList<HivePlayerData> playerDatas = node.PlayerDatas;
+            IReadOnlyList<HivePlayerData> playerDatas = node.PlayerDatas;
             // This assumes exactly two players. Whichever entry is not this player's army is
             // treated as the enemy.
             if (playerDatas[0].PlayerArmyType == playerData.PlayerArmyType)
@@ -303,7 +303,7 @@ namespace AlreVan.BoardGames.Hive.AI
             int numMoveableBots = node.Board.NumPieces;
 
             HivePlayerData zonePlayerData = Player.Data;
-            AlreVan.GameCommon.IReadOnlyList<HivePlayerData> playerDatas = node.PlayerDatas;
+            IReadOnlyList<HivePlayerData> playerDatas = node.PlayerDatas;
             HivePlayerData enemyPlayerData;
             if (playerDatas[0].PlayerArmyType == zonePlayerData.PlayerArmyType)
                 enemyPlayerData = playerDatas[1];

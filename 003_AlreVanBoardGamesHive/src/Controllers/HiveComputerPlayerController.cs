@@ -5,6 +5,7 @@ using AlreVan.GameCommon;
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.Hive.GamePieces;
 using System.Threading;
+using FakeNunit = AlreVan.GameCommon.FakeNunit;
 
 namespace AlreVan.BoardGames.Hive.Controllers
 {

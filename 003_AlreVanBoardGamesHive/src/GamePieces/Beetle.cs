@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.GameCommon;
 

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using AlreVan.GameCommon;
 using AlreVan.BoardGames.BoardGameCommon;
 using System;

@@ -27,7 +27,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
 		/// Restriction is an out parameter, so every implementation must assign it even when no
 		/// moves are returned.
 		/// </summary>
-		AlreVan.GameCommon.IReadOnlyList<BoardCoord2D> GetValidMoves(HiveBoard board, HiveSpace mySpace, HivePlayerArmyType playerWhoseTurnItIs, out MovementRestriction Restriction);
+		IReadOnlyList<BoardCoord2D> GetValidMoves(HiveBoard board, HiveSpace mySpace, HivePlayerArmyType playerWhoseTurnItIs, out MovementRestriction Restriction);
 		/// <summary>
 		/// Results are written into the caller's list rather than returned.
 		/// </summary>

@@ -50,7 +50,7 @@ namespace AlreVan.BoardGames.Hive.Screens
                 // Only the first signed-in player hosts, so the list holds exactly one gamer even
                 // though up to two local gamers are allowed.
                 List<SignedInGamer> gamers = new List<SignedInGamer>(1);
-                gamers.Add(LogicalGamer.GetSignedInGamer(LogicalGamerIndex.PLAYER_ONE));
+                gamers.Add(LogicalGamer.GetSignedInGamer(LogicalGamerIndex.One));
 
                 Game.Controller.NetworkSession = NetworkSession.Create(NetworkSessionType,
                     gamers, maxLocalGamers, privateGamerSlots, networkSessionProperties);

@@ -80,7 +80,7 @@ namespace AlreVan.BoardGames.Hive.Screens {
 			// players exist.
 			base.OnFinished();
 
-			Game.Controller.SetGameType(GameController.GAME_TYPE_LOCAL);
+			Game.Controller.SetGameType(HiveController.GAMETYPE_PASSNPLAY);
 
 			Game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen;
 		}

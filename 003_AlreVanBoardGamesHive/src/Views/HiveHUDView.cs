@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AlreVan.BoardGames.BoardGameCommon;
-using AlreVan.BoardGames.Hive.Representation;
-using AlreVan.BoardGames.Hive.Representation.Widgets;
 using AlreVan.GameCommon;
 
 namespace AlreVan.BoardGames.Hive.Views {

@@ -8,9 +8,6 @@ using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.Hive.GamePieces;
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.GameCommon;
-using AlreVan.GameCommon.Alerts;
-using AlreVan.GameCommon.Session;
-using AlreVan.GameCommon.SpriteComputation;
 
 namespace AlreVan.BoardGames.Hive.Views
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AlreVan.GameCommon;
 using AlreVan.GameCommon.Animations;
 using AlreVan.GameCommon.Screens;
-using AlreVan.BoardGames.Common;
 using AlreVan.BoardGames.Hive.GamePieces;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -174,7 +173,7 @@ namespace AlreVan.BoardGames.Hive.Views
 
             if (PlayerPosition == PlayerPosition.Left)
             {
-                _buttonLegend.CornerIsAt = Direction.Right;
+                _buttonLegend.CornerIsAt = Direction.TopLeft;
                 Rectangle titleSafeArea = MotiveUtil.GetTitleSafeArea_WithWindowsScaling();
                 // The left legend is top-aligned with the frame but never placed above the
                 // title-safe area.
@@ -184,7 +183,7 @@ namespace AlreVan.BoardGames.Hive.Views
             }
             else
             {
-                _buttonLegend.CornerIsAt = Direction.Left;
+                _buttonLegend.CornerIsAt = Direction.BottomRight;
                 Rectangle titleSafeArea = MotiveUtil.GetTitleSafeArea_WithWindowsScaling();
                 // The right legend hangs from the frame bottom, clamped to the bottom of the
                 // title-safe area.

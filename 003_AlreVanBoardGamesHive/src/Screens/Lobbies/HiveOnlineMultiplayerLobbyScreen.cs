@@ -184,7 +184,7 @@ namespace AlreVan.BoardGames.Hive.Screens.Lobbies
 			localPlayer.Data.LogicalGamerIndex = LogicalGamerIndex.One;
 			localPlayer.Controller = new HiveLocalPlayerController(localPlayer, (HiveController)Game.Controller);
 
-			var remotePlayer = new Player.RemotePlayer<HivePlayerData, HivePlayerArmyType>(HivePlayerArmyType.Black, remoteSlot.GetNetworkGamer());
+			var remotePlayer = new AlreVan.GameCommon.Player.RemotePlayer<HivePlayerData, HivePlayerArmyType>(HivePlayerArmyType.Black, remoteSlot.GetNetworkGamer());
 			remotePlayer.Controller = new HiveRemotePlayerController(remotePlayer, (HiveController)Game.Controller);
 
 			// Players are added in slot order, so the order of the slots decides turn order.
