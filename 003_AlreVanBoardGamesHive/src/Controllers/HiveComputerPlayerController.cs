@@ -64,5 +64,43 @@ namespace AlreVan.BoardGames.Hive.Controllers
             base.OnTurnEnd();
         }
 
+        /// <summary>
+        /// On the computer's turn: waits DELAY_TO_THINK_IN_MILLIS, runs the agent on its own thread,
+        /// then enacts the ply it found. Nothing advances while paused or after the game is over.
+        /// </summary>
+        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        {
+            base.Update(gameTime);
+            if (GameController.GameData.IsPaused || GameController.GameData.IsGameOver || !Player.Data.IsMyTurn)
+                return;
+
+            if (!isWaitingForAgentThread)
+            {
+                _millisecondsToWait -= gameTime.ElapsedGameTime.TotalMilliseconds;
+                if (_millisecondsToWait <= 0)
+                {
+                    isWaitingForAgentThread = true;
+                    PlyCalculatorThread = new Thread(_aiAgent.CalculateNextPlyAsynchronously);
+                    PlyCalculatorThread.IsBackground = true;
+                    PlyCalculatorThread.Start();
+                }
+            }
+            else if (!PlyCalculatorThread.IsAlive)
+            {
+                isWaitingForAgentThread = false;
+                IHivePly ply;
+                lock (_aiAgent.NextPlyLocker)
+                {
+                    ply = (IHivePly)_aiAgent.NextPly;
+                    _aiAgent.NextPly = null;
+                }
+                if (ply != null && !_aiAgent.WasForceKilled)
+                {
+                    EnactPly(ply);
+                    ply.Dispose();
+                }
+            }
+        }
+
     }
 }
