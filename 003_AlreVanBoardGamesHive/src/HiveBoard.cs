@@ -35,8 +35,7 @@ namespace AlreVan.BoardGames.Hive
         
         /// <summary>
         /// Rebuilds Dest's spaces and piece index from copies of each space, so pieces in a stack
-        /// keep their order. The queen map holds references to the same Queen objects as this
-        /// board, not copies.
+        /// keep their order. The queen map points at the copied Queens.
         /// </summary>
         public override void CopyTo(HiveBoard Dest) {
             Dest.spaces.Clear();
@@ -70,8 +69,11 @@ namespace AlreVan.BoardGames.Hive
             // keys.
             foreach (var kvp in QueenPieceIfPlaced_ByArmy)
             {
-                Dest.QueenPieceIfPlaced_ByArmy[kvp.Key] = kvp.Value;
+                Dest.QueenPieceIfPlaced_ByArmy[kvp.Key] = kvp.Value == null ? null : (Queen)Dest.GetSpace(kvp.Value.Space.Coord).Occupants[kvp.Value.Level];
             }
+            Dest.LastPieceMovedLocation = LastPieceMovedLocation;
+            Dest.StunnedPieceLocation = StunnedPieceLocation;
+            Dest.PillbugInPlay = PillbugInPlay;
         }
 
         public event EventHandler<HoverPieceEventArgs> HoverStack_Start;

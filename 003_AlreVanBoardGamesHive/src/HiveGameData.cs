@@ -53,6 +53,11 @@ namespace AlreVan.BoardGames.Hive
 
 		public List<string> PositionHistory;
 
+		/// <summary>
+		/// NumRepeatedPositions as it was before each ply in PlyHistory, so an undo can restore it.
+		/// </summary>
+		public Stack<int> NumRepeatedPositionsBeforePly = new Stack<int>();
+
 		public HiveGameData()
 		{ }
 
@@ -66,6 +71,7 @@ namespace AlreVan.BoardGames.Hive
 				PositionHistory = new List<string>();
 			else
 				PositionHistory.Clear();
+			NumRepeatedPositionsBeforePly.Clear();
 
             NumRepeatedPositions = 0;
 		}

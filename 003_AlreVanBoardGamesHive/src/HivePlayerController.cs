@@ -257,6 +257,31 @@ namespace AlreVan.BoardGames.Hive
         }
 
         /// <summary>
+        /// Remembers the repeat count of the position the ply starts from.
+        /// </summary>
+        private void AddToNonRepeatedPositionHistory()
+        {
+            GameController.GameData.NumRepeatedPositionsBeforePly.Push(GameController.GameData.NumRepeatedPositions);
+        }
+
+        /// <summary>
+        /// Drops the position HiveController.OnTurnEnd stored after the ply being undone and
+        /// restores the repeat count from before it.
+        /// </summary>
+        private void TakeBackUnrepeatedPositionHistory()
+        {
+            HiveGameData gameData = GameController.GameData;
+            if (gameData.PositionHistory.Count > 0)
+            {
+                gameData.PositionHistory.RemoveAt(gameData.PositionHistory.Count - 1);
+            }
+            if (gameData.NumRepeatedPositionsBeforePly.Count > 0)
+            {
+                gameData.NumRepeatedPositions = gameData.NumRepeatedPositionsBeforePly.Pop();
+            }
+        }
+
+        /// <summary>
         /// This method just calls the corresponding method in the HiveGameData
         /// </summary>
         private void OnPlyFinished()

@@ -11,7 +11,7 @@ namespace AlreVan.BoardGames.Hive
     /// <summary>
     /// Per-player state: the tray of unplaced tiles, the queen rule and the highlighted tray stack.
     /// </summary>
-    public class HivePlayerData : BoardGamePlayerData<HivePlayerData, HivePlayerArmyType>
+    public class HivePlayerData : BoardGamePlayerData<HivePlayerData, HivePlayerArmyType>, IRemotePlayerData
     {
         #region events
         public event EventHandler<SelectedStackEventArgs> SelectedStackChanged;
@@ -25,7 +25,7 @@ namespace AlreVan.BoardGames.Hive
         /// The key is the HiveGamePieceType cast to int; each value holds the unplaced tiles of
         /// that type.
         /// </summary>
-        public Dictionary<int, BSet<IHiveGamePiece>> TilesForPlacement { get; private set; }
+        public Dictionary<int, BSet<IHiveGamePiece>> TilesForPlacement { get; private set; } = new Dictionary<int, BSet<IHiveGamePiece>>();
         public bool OutOfTiles { get; private set; }
 		public bool QueenHasBeenPlaced { get; private set; }
 

@@ -33,5 +33,10 @@ namespace AlreVan.BoardGames.Hive
         {
             return occupants.IndexOf(GamePiece);
         }
+
+        public new IHiveGamePiece GetTopOccupant()
+        {
+            return (IHiveGamePiece)base.GetTopOccupant();
+        }
     }
 }

@@ -99,10 +99,11 @@ namespace AlreVan.BoardGames.Hive.AI
             else if(numPieces == 2 || numPieces == 3)
             {
                 // Weighted randomness on next
-                BSet<IHiveGamePiece> pieces = this.BoardGamePlayerController.Player.Data.TilesForPlacement[(int)HiveGamePieceType.Ladybug];
+                BSet<IHiveGamePiece> pieces;
+                this.BoardGamePlayerController.Player.Data.TilesForPlacement.TryGetValue((int)HiveGamePieceType.Ladybug, out pieces);
                 // If no ladybug is left to place, a weighted random type is drawn instead. That
                 // draw is not retried if the chosen type is also used up.
-                if (pieces.Count == 0)
+                if (pieces == null || pieces.Count == 0)
                 {
                     pieces = this.BoardGamePlayerController.Player.Data.TilesForPlacement[(int)this.GetRandomPieceByWeight()];
                 }

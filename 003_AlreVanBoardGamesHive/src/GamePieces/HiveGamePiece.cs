@@ -333,7 +333,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 
 		public virtual bool HasAtLeastOneMove(HiveBoard board, HiveSpace boardSpace, HivePlayerArmyType playerWhoseTurnItIs) {
 			MovementRestriction debug_movRestr_unused;
-			BList<BoardCoord2D> validMoves = GetValidMoves(board, boardSpace, playerWhoseTurnItIs, out debug_movRestr_unused);
+			IReadOnlyList<BoardCoord2D> validMoves = GetValidMoves(board, boardSpace, playerWhoseTurnItIs, out debug_movRestr_unused);
 			return validMoves.Count > 0;
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using AlreVan.GameCommon;
 using AlreVan.GameCommon.Menus;
+using AlreVan.BoardGames.Hive.GamePieces;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
