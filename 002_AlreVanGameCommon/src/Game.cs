@@ -153,6 +153,8 @@ namespace AlreVan.GameCommon
 
             //Make the window resizable
             Window.AllowUserResizing = true;
+            // DesktopGL resizes the back buffer without a DeviceReset, so resizes take the same path.
+            Window.ClientSizeChanged += OnGraphicsComponentDeviceReset;
 
             //Add in the input helper so we can update it first
             InputHelper = new InputHelper(this);
@@ -180,7 +182,8 @@ namespace AlreVan.GameCommon
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
             // Runs whenever the device settings are prepared, so the 16-sample request is applied
             // again after a reset, not just at startup.
-            pp.MultiSampleCount = 16;
+            // Clamped to 4, the most Mesa under Xvfb offers, as XNA clamped to what the device supports.
+            pp.MultiSampleCount = Math.Min(16, 4);
         }
 
         #endregion
@@ -529,7 +532,7 @@ namespace AlreVan.GameCommon
         /// We can call Exit() from the Game.Game class as much as we want, but the cleanup only happens
         /// one time.
         /// </summary>
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             //Always stop the rumbling as that could persist to other Xbox applications
             RumbleManager.StopAll();

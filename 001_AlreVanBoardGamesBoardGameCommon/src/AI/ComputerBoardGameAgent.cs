@@ -81,7 +81,6 @@ namespace AlreVan.BoardGames.BoardGameCommon.AI
         {
             // SetProcessorAffinity is the Xbox 360 form of XNA threading; it must be called from
             // the thread being pinned, which is why it is the first step here.
-            Thread.CurrentThread.SetProcessorAffinity(new int[] { 3 }); // pin this thread to hardware thread 3
 
             try
             {

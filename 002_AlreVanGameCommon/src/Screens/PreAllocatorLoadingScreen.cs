@@ -144,9 +144,6 @@ namespace AlreVan.GameCommon.Screens
         {
             FakeNunit.Assert.NotNull(this._allocationDelegate,
                 "Must pass in a valid delegate to PreAllocatorBeginScreen. This should be a method which pre-allocates a ton of objects for later use.");
-            // SetProcessorAffinity exists only on Xbox 360 and pins the worker to hardware thread
-            // 3.
-            Thread.CurrentThread.SetProcessorAffinity(3);
             // The component list is read on this thread while the main thread may still modify it.
             int compCount = Game.Components.Count;
             int percent = 0;
