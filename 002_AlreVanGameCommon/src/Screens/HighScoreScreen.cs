@@ -23,7 +23,7 @@ namespace AlreVan.GameCommon.Screens
         private static string BG_MUSIC = HiveSound.BG_Inventor.ToString();
 
         protected HighScoreScreenLayer<TGameData, TGameSettings, TPlayerData, TBackgroundLayer> scoreLayer;
-        private volatile bool scoresChanged = true;
+        private bool scoresChanged = true;
 
         public IReadOnlyList<string> Gametypes { get; private set; }
         public LogicalGamerIndex LogicalGamerIndexThatOpenedScreen { get; set; }
