@@ -1,0 +1,166 @@
+using System.Diagnostics;
+using AlreVan.BoardGames.BoardGameCommon;
+using AlreVan.BoardGames.BoardGameCommon.AI;
+using AlreVan.BoardGames.Hive.AI;
+using AlreVan.BoardGames.Hive.Controllers;
+using AlreVan.BoardGames.Hive.GamePieces;
+using AlreVan.BoardGames.Hive.Plies;
+using AlreVan.GameCommon;
+using Xunit;
+
+namespace AlreVan.BoardGames.Hive.Tests
+{
+    /// <summary>
+    /// The minimax agents on positions set up on a HiveController's own board, White to move.
+    /// </summary>
+    public class AiTests
+    {
+        static readonly BoardCoord2D O = BoardCoord2D.Get(0, 0);
+
+        static BoardCoord2D Go(BoardCoord2D from, params HexDirection[] directions)
+        {
+            foreach (HexDirection direction in directions)
+                from = HexSpace.CoordsInDirection(from, direction);
+            return from;
+        }
+
+        HiveController controller;
+        IPlayer<HivePlayerData> white, black;
+        HiveComputerPlayerController whiteController;
+
+        public AiTests()
+        {
+            controller = new HiveController();
+            // Game sets this in the program (GameData has an internal setter).
+            typeof(GameController<HiveGameData, HiveGameSettings, HivePlayerData>).GetProperty("GameData")
+                .SetValue(controller, new HiveGameData());
+            controller.NewGame();
+            white = AddPlayer(HivePlayerArmyType.White);
+            black = AddPlayer(HivePlayerArmyType.Black);
+            whiteController = (HiveComputerPlayerController)white.Controller;
+            white.Data.TurnMode = TurnMode.Active;
+            black.Data.TurnMode = TurnMode.Inactive;
+        }
+
+        IPlayer<HivePlayerData> AddPlayer(HivePlayerArmyType army)
+        {
+            var player = new LocalPlayer<HivePlayerData, HivePlayerArmyType>(army);
+            player.Controller = new HiveComputerPlayerController(player, controller);
+            player.Data.ConfigurePieces(controller.GameData.GameSettings);
+            controller.GameData.AddPlayer(player);
+            return player;
+        }
+
+        void Put(IPlayer<HivePlayerData> player, HiveGamePieceType type, BoardCoord2D at)
+        {
+            HiveController.PlacePieceForData(at, player.Data.TilesForPlacement[(int)type][0], controller.GameData.Board, player.Data);
+        }
+
+        /// <summary>
+        /// Black's Queen at O with five neighbours taken; White's Grasshopper can jump over White's
+        /// Queen into the sixth, O+NW.
+        /// </summary>
+        void SetUpWhiteWinsInOne()
+        {
+            Put(black, HiveGamePieceType.Queen, O);
+            Put(white, HiveGamePieceType.Queen, Go(O, HexDirection.North));
+            Put(black, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
+            Put(black, HiveGamePieceType.Spider, Go(O, HexDirection.SE));
+            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.South));
+            Put(white, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
+            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
+        }
+
+        /// <summary>
+        /// White's Queen at O with all neighbours but O+N taken. Black's Grasshopper sits two cells
+        /// NE of O+N: a White piece moved into the cell between lets it jump into O+N and win.
+        /// </summary>
+        void SetUpBlackThreat()
+        {
+            Put(white, HiveGamePieceType.Queen, O);
+            Put(black, HiveGamePieceType.Queen, Go(O, HexDirection.NE));
+            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SE));
+            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.South));
+            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SW));
+            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NW));
+            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.NE));
+            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.SE));
+            Put(black, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE, HexDirection.NE));
+        }
+
+        bool IsLegal(IPly ply)
+        {
+            var root = whiteController.GetRootNode();
+            BList<IPly> plies = Factory<BList<IPly>>.Create();
+            whiteController.GetAllPossiblePlies(root, plies);
+            bool legal = plies.Contains(ply);
+            root.Dispose();
+            return legal;
+        }
+
+        /// <summary>
+        /// Whether, after White's ply, Black has a ply that wins at once.
+        /// </summary>
+        bool LetsBlackWin(GameTreeNode<HiveGameTreeNode, HivePlayerArmyType, HiveBoard, HivePlayerData> root, IPly whitePly)
+        {
+            var afterWhite = whiteController.ModifyNode(root, whitePly);
+            BList<IPly> replies = Factory<BList<IPly>>.Create();
+            whiteController.GetAllPossiblePlies(afterWhite, replies);
+            bool blackWins = false;
+            foreach (IPly reply in replies)
+            {
+                var afterBlack = whiteController.ModifyNode(afterWhite, reply);
+                var outcome = (ZeroSumGameOutcome)whiteController.CheckIsGameOver(afterBlack);
+                blackWins |= outcome != null && outcome.ResultsByArmy[HivePlayerArmyType.Black] == ZeroSumGameOutcome.Result.Win;
+                afterBlack.Dispose();
+            }
+            afterWhite.Dispose();
+            return blackWins;
+        }
+
+        [Fact]
+        public void AgentReturnsALegalPly()
+        {
+            SetUpBlackThreat();
+            IHivePly ply = new HiveAiAgent_Easy(whiteController).CalculateNextPly();
+            Assert.True(IsLegal(ply), "not a legal ply: " + ply);
+        }
+
+        [Fact]
+        public void AgentTakesAnImmediateWin()
+        {
+            SetUpWhiteWinsInOne();
+            var ply = Assert.IsType<HivePly_Movement>(new HiveAiAgent_Easy(whiteController).CalculateNextPly());
+            Assert.Equal(Go(O, HexDirection.North, HexDirection.NE), ply.SourceLocation);
+            Assert.Equal(Go(O, HexDirection.NW), ply.DestinationLocation);
+        }
+
+        [Fact]
+        public void AgentAvoidsAPlyThatLetsTheOpponentWin()
+        {
+            SetUpBlackThreat();
+            var root = whiteController.GetRootNode();
+            BList<IPly> plies = Factory<BList<IPly>>.Create();
+            whiteController.GetAllPossiblePlies(root, plies);
+            Assert.Contains(plies, p => LetsBlackWin(root, p));
+
+            IHivePly chosen = new HiveAiAgent_Medium(whiteController).CalculateNextPly();
+            Assert.True(IsLegal(chosen));
+            Assert.False(LetsBlackWin(root, chosen), "lets Black win: " + chosen);
+            root.Dispose();
+        }
+
+        [Fact]
+        public void TimeLimitStopsADeepSearchWithAPly()
+        {
+            SetUpBlackThreat();
+            HiveAiAgent agent = new HiveAiAgent_Hard(whiteController);
+            agent.LookAhead = 12;
+            agent.AiTimeLimitMillis = 300;
+            Stopwatch watch = Stopwatch.StartNew();
+            IHivePly ply = agent.CalculateNextPly();
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 3000);
+            Assert.True(IsLegal(ply), "not a legal ply: " + ply);
+        }
+    }
+}
