@@ -42,14 +42,14 @@ namespace AlreVan.GameCommon
             // Each axis runs from +LineLength to -LineLength/2; with length 2, X spans 2 to -1.
             pointList = new VertexPositionColor[6];
 
-            pointList[0] = new VertexPositionColor(new Vector3(LineLength, 0, 0), Color.Red);
-            pointList[1] = new VertexPositionColor(new Vector3(-LineLength / 2, 0, 0), Color.Red);
+            pointList[0] = new VertexPositionColor(new Vector3(LineLength, 0, 0), Microsoft.Xna.Framework.Color.Red);
+            pointList[1] = new VertexPositionColor(new Vector3(-LineLength / 2, 0, 0), Microsoft.Xna.Framework.Color.Red);
 
-            pointList[2] = new VertexPositionColor(new Vector3(0, LineLength, 0), Color.Green);
-            pointList[3] = new VertexPositionColor(new Vector3(0, -LineLength / 2, 0), Color.Green);
+            pointList[2] = new VertexPositionColor(new Vector3(0, LineLength, 0), Microsoft.Xna.Framework.Color.Green);
+            pointList[3] = new VertexPositionColor(new Vector3(0, -LineLength / 2, 0), Microsoft.Xna.Framework.Color.Green);
 
-            pointList[4] = new VertexPositionColor(new Vector3(0, 0, LineLength), Color.Blue);
-            pointList[5] = new VertexPositionColor(new Vector3(0, 0, -LineLength / 2), Color.Blue);
+            pointList[4] = new VertexPositionColor(new Vector3(0, 0, LineLength), Microsoft.Xna.Framework.Color.Blue);
+            pointList[5] = new VertexPositionColor(new Vector3(0, 0, -LineLength / 2), Microsoft.Xna.Framework.Color.Blue);
 
             // Only discards the GPU buffer; Draw rebuilds it from pointList on next use.
             if (vertexBuffer != null)
