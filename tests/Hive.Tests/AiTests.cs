@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
@@ -167,12 +168,7 @@ namespace AlreVan.BoardGames.Hive.Tests
             Assert.True(IsLegal(ply), "not a legal ply: " + ply);
         }
 
-        static string Key(object a, object b)
-        {
-            return a + " " + b;
-        }
-
-        static List<string> LegalPlies(HivePlayerController mover)
+        internal static List<string> LegalPlies(HivePlayerController mover)
         {
             var root = mover.GetRootNode();
             BList<IPly> plies = Factory<BList<IPly>>.Create();
@@ -193,73 +189,71 @@ namespace AlreVan.BoardGames.Hive.Tests
             return keys;
         }
 
-        static void GoTo(Game<HiveGameData, HiveGameSettings, HivePlayerData> game, ScreenIdentifier screen)
+        internal static string Key(object a, object b)
         {
-            game.Data.NextScreenIdentifier = screen;
-            for (int i = 0; i < 3; i++)
-                game.RunOneFrame();
-            Assert.Equal(screen, game.CurrentScreenIdentifier);
+            return a + " " + b;
+        }
+    }
+
+    [Collection("Game")]
+    public class AiGameTests
+    {
+        readonly GameFixture game;
+
+        public AiGameTests(GameFixture fixture)
+        {
+            game = fixture;
         }
 
         /// <summary>
-        /// Two Easy agents play a whole game through the program's own Game and HiveController, set
-        /// up as the single-player lobby and the settings screen do. Needs a display (Xvfb).
+        /// Two Easy agents play a whole game in the running program, set up as the single-player
+        /// lobby and the settings screen do.
         /// </summary>
         [Fact]
         public void TwoEasyAgentsPlayAGameToItsEnd()
         {
-            HiveController hive = new HiveController();
-            using (var game = new Game<HiveGameData, HiveGameSettings, HivePlayerData>(hive))
+            game.Run(TwoEasyAgentsPlay(), 240);
+        }
+
+        IEnumerable TwoEasyAgentsPlay()
+        {
+            HiveController hive = game.Controller;
+            yield return game.On(ScreenIdentifier.MainMenu);
+            game.Game.Data.NextScreenIdentifier = HiveScreenIdentifier.SinglePlayerLobby;
+            yield return game.On(HiveScreenIdentifier.SinglePlayerLobby);
+            // What HiveSinglePlayerLobbyScreen.OnFinished does, with a computer on both sides.
+            hive.NewGame();
+            foreach (HivePlayerArmyType army in new[] { HivePlayerArmyType.White, HivePlayerArmyType.Black })
             {
-                Stopwatch boot = Stopwatch.StartNew();
-                while (game.CurrentScreenIdentifier != ScreenIdentifier.MainMenu && boot.Elapsed < TimeSpan.FromSeconds(60))
-                    game.RunOneFrame();
-                GoTo(game, HiveScreenIdentifier.SinglePlayerLobby);
-                // What HiveSinglePlayerLobbyScreen.OnFinished does, with a computer on both sides.
-                hive.NewGame();
-                foreach (HivePlayerArmyType army in new[] { HivePlayerArmyType.White, HivePlayerArmyType.Black })
-                {
-                    var player = new LocalPlayer<HivePlayerData, HivePlayerArmyType>(army);
-                    var computer = new HiveComputerPlayerController(player, hive);
-                    computer.SetAgent(new HiveAiAgent_Easy(computer));
-                    player.Controller = computer;
-                    game.Data.AddPlayer(player);
-                }
-                GoTo(game, HiveScreenIdentifier.GameSettingsScreen_WithAi);
-                // What the settings screen does when confirmed with Easy chosen.
-                game.Data.GameSettings.AiDifficulty = HiveSetting_AiDifficulty.Easy;
-                hive.ConfigureByGameSettings(game.Data.GameSettings);
-                GoTo(game, ScreenIdentifier.PlayingMainGame);
-
-                // Plies go back to their pool once enacted, so each is read off the board's events.
-                string enacted = null;
-                game.Data.Board.PieceAdded += (sender, e) => enacted = Key(e.PieceAdded.PieceType, e.PieceAdded.Space.Coord);
-                game.Data.Board.PieceMoved += (sender, e) => enacted = Key(e.OldCoords, e.NewCoords);
-
-                GameTime oneSecond = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1));
-                Stopwatch watch = Stopwatch.StartNew();
-                List<string> legal = null;
-                int plies = 0;
-                while (!game.Data.IsGameOver && watch.Elapsed < TimeSpan.FromSeconds(120))
-                {
-                    if (legal == null)
-                        legal = LegalPlies((HivePlayerController)hive.GetActivePlayer().Controller);
-                    int before = game.Data.PlyHistory.Count;
-                    enacted = null;
-                    hive.Update(oneSecond);
-                    int added = game.Data.PlyHistory.Count - before;
-                    if (added > 0)
-                    {
-                        // A ply that touched no piece is a pass; any further ply is the next
-                        // player's automatic pass.
-                        Assert.Contains(enacted ?? "pass", legal);
-                        plies += added;
-                        legal = null;
-                    }
-                    Thread.Sleep(1);
-                }
-                Assert.True(game.Data.IsGameOver, "no game over after " + plies + " plies");
+                var player = new LocalPlayer<HivePlayerData, HivePlayerArmyType>(army);
+                var computer = new HiveComputerPlayerController(player, hive);
+                computer.SetAgent(new HiveAiAgent_Easy(computer));
+                player.Controller = computer;
+                game.Game.Data.AddPlayer(player);
             }
+            // What the settings screen does when confirmed with Easy chosen.
+            game.Game.Data.GameSettings.AiDifficulty = HiveSetting_AiDifficulty.Easy;
+            hive.ConfigureByGameSettings(game.Game.Data.GameSettings);
+            game.Game.Data.NextScreenIdentifier = ScreenIdentifier.PlayingMainGame;
+            yield return game.On(ScreenIdentifier.PlayingMainGame);
+
+            // Plies go back to their pool once enacted, so each is read off the board's events.
+            string enacted = null;
+            game.Game.Data.Board.PieceAdded += (sender, e) => enacted = AiTests.Key(e.PieceAdded.PieceType, e.PieceAdded.Space.Coord);
+            game.Game.Data.Board.PieceMoved += (sender, e) => enacted = AiTests.Key(e.OldCoords, e.NewCoords);
+            int plies = game.Game.Data.PlyHistory.Count;
+            while (!game.Game.Data.IsGameOver)
+            {
+                List<string> legal = AiTests.LegalPlies((HivePlayerController)hive.GetActivePlayer().Controller);
+                enacted = null;
+                yield return (Func<bool>)(() => game.Game.Data.PlyHistory.Count > plies);
+                // A ply that touched no piece is a pass; a further ply is the next player's
+                // automatic pass.
+                Assert.Contains(enacted ?? "pass", legal);
+                plies = game.Game.Data.PlyHistory.Count;
+            }
+            game.Game.Data.NextScreenIdentifier = ScreenIdentifier.MainMenu;
+            yield return game.On(ScreenIdentifier.MainMenu);
         }
     }
 }

@@ -42,7 +42,8 @@ namespace AlreVan.BoardGames.Hive.Tests
 
         static HivePlayerData PlayerData(HivePlayerArmyType army)
         {
-            HivePlayerData data = Factory<HivePlayerData>.Create();
+            // A new one, as Player makes it: a pooled one keeps the flags of its last use.
+            HivePlayerData data = new HivePlayerData();
             data.PlayerArmyType = army;
             data.ConfigurePieces(null);
             return data;
