@@ -40,6 +40,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         internal static GamerServicesComponent component;
         private static readonly ConcurrentQueue<GuideResult> finished = new ConcurrentQueue<GuideResult>();
+        private static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         private static int openDialogs;
         private static KeyboardInput keyboard;
 
@@ -139,6 +140,19 @@ namespace Microsoft.Xna.Framework.GamerServices
             GuideResult result;
             while (finished.TryDequeue(out result))
                 result.Callback(result);
+            Action action;
+            while (posted.TryDequeue(out action))
+                action();
+        }
+
+        /// <summary>For the other stand-ins' callbacks: runs the action on the game thread with the Guide's
+        /// callbacks, or at once when there is no GamerServicesComponent.</summary>
+        internal static void RunOnGameThread(Action action)
+        {
+            if (component != null)
+                posted.Enqueue(action);
+            else
+                action();
         }
 
         private static object End(IAsyncResult result)

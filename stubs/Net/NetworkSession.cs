@@ -29,7 +29,7 @@ namespace Microsoft.Xna.Framework.Net
         private TcpListener _listener;
         private int _maxGamers, _privateGamerSlots;
         private byte _nextId;
-        private bool _allowJoinInProgress;
+        private bool _allowJoinInProgress, _updating;
         private NetworkSessionState _state;
 
         private NetworkSession(NetworkSessionProperties properties)
@@ -68,7 +68,7 @@ namespace Microsoft.Xna.Framework.Net
             return session;
         }
 
-        /// <summary>Searches the session ports on this machine; the callback runs on another thread once complete.</summary>
+        /// <summary>Searches the session ports on this machine; the callback runs on the game thread once complete.</summary>
         public static IAsyncResult BeginFind(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers,
             NetworkSessionProperties searchProperties, AsyncCallback callback, object asyncState)
         {
@@ -83,8 +83,9 @@ namespace Microsoft.Xna.Framework.Net
                 Thread.Sleep(100);
                 result.IsCompleted = true;
                 result.Done.Set();
+                // The callback fills the menu's list, so it runs on the game thread.
                 if (callback != null)
-                    callback(result);
+                    Guide.RunOnGameThread(() => callback(result));
             });
             returned.Set();
             return result;
@@ -236,29 +237,40 @@ namespace Microsoft.Xna.Framework.Net
         public event EventHandler<GameEndedEventArgs> GameEnded;
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
-        /// <summary>Raises the queued events; a handler may dispose the session.</summary>
+        /// <summary>Raises the queued events; a handler may dispose the session. A handler's own call
+        /// (after EndGame) returns at once and leaves the rest of the queue to the running one.</summary>
         public void Update()
         {
-            while (true)
+            if (_updating)
+                return;
+            _updating = true;
+            try
             {
-                Action raise;
-                lock (Lock)
+                while (true)
                 {
-                    if (IsDisposed || _events.Count == 0)
-                        return;
-                    raise = _events.Dequeue();
+                    Action raise;
+                    lock (Lock)
+                    {
+                        if (IsDisposed || _events.Count == 0)
+                            return;
+                        raise = _events.Dequeue();
+                    }
+                    raise();
                 }
-                raise();
+            }
+            finally
+            {
+                _updating = false;
             }
         }
 
-        /// <summary>Host: Lobby → Playing on every peer.</summary>
+        /// <summary>Host: Lobby → Playing on every peer, this one at its next Update.</summary>
         public void StartGame()
         {
             ChangeState(NetworkSessionState.Playing);
         }
 
-        /// <summary>Host: Playing → Lobby on every peer; ready flags are cleared.</summary>
+        /// <summary>Host: Playing → Lobby on every peer, this one at its next Update; ready flags are cleared.</summary>
         public void EndGame()
         {
             ChangeState(NetworkSessionState.Lobby);
@@ -311,13 +323,16 @@ namespace Microsoft.Xna.Framework.Net
         {
             lock (Lock)
             {
-                ApplyState(state);
                 Send(null, Message(State, w => w.Write((byte)state)));
+                // The host takes its own change in Update too, as the others do when it arrives.
+                _events.Enqueue(() => { lock (Lock) ApplyState(state); });
             }
         }
 
         private void ApplyState(NetworkSessionState state)
         {
+            if (_state == state)
+                return;
             _state = state;
             if (state == NetworkSessionState.Playing)
             {
