@@ -210,8 +210,9 @@ namespace AlreVan.BoardGames.Hive
             GameController.StopShowingCoveredPiecesInstantly();
             
             // Only the local gamer who made the ply sends it, reliable and in order, so remote
-            // players replay plies in the same sequence.
-            if ((GameController.NetworkSession != null) && (!GameController.NetworkSession.IsDisposed) && (this.Player.Data.NetworkGamer.IsLocal))
+            // players replay plies in the same sequence. A pass is not sent: every machine's
+            // PassIfNoValidMoves makes it, the remote player's included.
+            if ((GameController.NetworkSession != null) && (!GameController.NetworkSession.IsDisposed) && (this.Player.Data.NetworkGamer.IsLocal) && !(ply is HivePly_Pass))
             {
                 //Send the ply to the other players
                 ply.Write(_packetWriter);
