@@ -46,6 +46,8 @@ namespace AlreVan.BoardGames.Hive.Tests
         {
             string storage = Path.Combine(Path.GetTempPath(), "hive-tests-" + Environment.ProcessId);
             Environment.SetEnvironmentVariable("ALREVAN_STORAGE_DIR", storage);
+            // Online tests meet on ports of this run's own, below the ephemeral range.
+            Environment.SetEnvironmentVariable("HIVE_NET_PORT", (20000 + Environment.ProcessId % 1000 * 8).ToString());
             _thread = new Thread(RunGame) { IsBackground = true, Name = "Game" };
             _thread.Start();
             _started.Wait();
