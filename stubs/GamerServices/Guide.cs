@@ -4,6 +4,8 @@
 // through the AsyncCallback, run on the game thread from GamerServicesComponent.Update, and End*.
 // Trial: IsTrialMode answers true (unpaid); only a test may change it through SimulateTrialMode.
 // The marketplace never sells.
+// Test hook: with TestAnswersDialogs set, message boxes are not shown but stay open until TestAnswer
+// answers them; TestAnswer also enters text into an open keyboard input.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -42,6 +44,26 @@ namespace Microsoft.Xna.Framework.GamerServices
         private static readonly ConcurrentQueue<GuideResult> finished = new ConcurrentQueue<GuideResult>();
         private static int openDialogs;
         private static KeyboardInput keyboard;
+        private static GuideResult testBox;
+        private static string testBoxTitle;
+
+        /// <summary>Test hook: message boxes wait for TestAnswer instead of being shown.</summary>
+        public static bool TestAnswersDialogs { get; set; }
+
+        /// <summary>Test hook: answers the open message box (button index or null) or keyboard input (text or
+        /// null); returns the title of the message box answered, or null.</summary>
+        public static string TestAnswer(object answer)
+        {
+            if (keyboard != null)
+            {
+                keyboard.Close((string)answer);
+                return null;
+            }
+            GuideResult box = Interlocked.Exchange(ref testBox, null);
+            if (box != null)
+                Finish(box, (int?)answer);
+            return box == null ? null : testBoxTitle;
+        }
 
         /// <summary>True while a message box or keyboard input is open.</summary>
         public static bool IsVisible
@@ -62,6 +84,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             string[] labels = buttons.ToArray();
             GuideResult result = Open(callback, state);
+            if (TestAnswersDialogs)
+            {
+                testBoxTitle = title;
+                testBox = result;
+                return result;
+            }
             Thread thread = new Thread(() => Finish(result, SdlMessageBox.Show(title, text, labels, focusButton, icon)));
             thread.IsBackground = true;
             thread.Name = "Guide message box";
@@ -218,7 +246,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 }
             }
 
-            private void Close(string value)
+            public void Close(string value)
             {
                 window.TextInput -= OnTextInput;
                 window.Title = savedTitle;
