@@ -129,6 +129,37 @@ namespace AlreVan.GameCommon
             _waitingForPlyAnimationToFinish = false;
         }
 
+        /// <summary>
+        /// While the overlay shows, A on a player's pad ends the game (a network game goes where
+        /// GameHasEnded sends it, a local one to the main menu) and Y shows the statistics.
+        /// </summary>
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+
+            if (!IsVisible || _waitingForPlyAnimationToFinish)
+                return;
+
+            foreach (IPlayer player in Screen.Game.Data.Players)
+            {
+                if (player.Data.LogicalGamerIndex == null)
+                    continue;
+                GamePadHelper pad = InputHelper.GamePads[LogicalGamer.GetPlayerIndex(player.Data.LogicalGamerIndex.Value)];
+                if (pad.WasPressed(Buttons.A))
+                {
+                    // Set first; the GameEnded handler overrides it for a network game.
+                    Screen.Game.Data.NextScreenIdentifier = ScreenIdentifier.MainMenu;
+                    Screen.Game.Controller.GameHasEnded(true);
+                    break;
+                }
+                if (pad.WasPressed(Buttons.Y))
+                {
+                    Screen.Game.Data.NextScreenIdentifier = ScreenIdentifier.HighScoreScreen;
+                    break;
+                }
+            }
+        }
+
         public override void LoadContent_DuringLoadingScreen()
         {
             base.LoadContent_DuringLoadingScreen();

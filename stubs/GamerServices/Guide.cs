@@ -4,6 +4,8 @@
 // through the AsyncCallback, run on the game thread from GamerServicesComponent.Update, and End*.
 // Trial: IsTrialMode answers true (unpaid); only a test may change it through SimulateTrialMode.
 // The marketplace never sells.
+// Test hook: while a test sets TestAnswersMessageBoxes, a message box opens no SDL window and stays open until
+// the test calls AnswerMessageBox.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -42,6 +44,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         private static readonly ConcurrentQueue<GuideResult> finished = new ConcurrentQueue<GuideResult>();
         private static int openDialogs;
         private static KeyboardInput keyboard;
+        private static GuideResult boxForTest;
 
         /// <summary>True while a message box or keyboard input is open.</summary>
         public static bool IsVisible
@@ -57,11 +60,27 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return SimulateTrialMode; }
         }
 
+        /// <summary>Set by a test that answers message boxes through AnswerMessageBox.</summary>
+        public static bool TestAnswersMessageBoxes { get; set; }
+
+        /// <summary>Answers the message box open for a test (button index, or null for cancelled).</summary>
+        public static void AnswerMessageBox(int? button)
+        {
+            GuideResult result = Interlocked.Exchange(ref boxForTest, null);
+            if (result != null)
+                Finish(result, button);
+        }
+
         public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text, IEnumerable<string> buttons,
             int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
             string[] labels = buttons.ToArray();
             GuideResult result = Open(callback, state);
+            if (TestAnswersMessageBoxes)
+            {
+                boxForTest = result;
+                return result;
+            }
             Thread thread = new Thread(() => Finish(result, SdlMessageBox.Show(title, text, labels, focusButton, icon)));
             thread.IsBackground = true;
             thread.Name = "Guide message box";

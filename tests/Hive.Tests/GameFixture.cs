@@ -18,7 +18,7 @@ namespace AlreVan.BoardGames.Hive.Tests
 {
     /// <summary>
     /// The program's own Game, built as Program.Main builds it, running on a thread of its own for
-    /// the whole test run, with SDL's virtual game controller as the pad of PlayerIndex.One.
+    /// the whole test run, with SDL's virtual game controllers as the pads of PlayerIndex.One and Two.
     /// Tests hand it scripts that run inside the game's Update: each yielded step is null (wait one
     /// frame), a Func&lt;bool&gt; (wait until it holds) or a nested IEnumerable (run in place).
     /// Needs a display (Xvfb) and ALSOFT_DRIVERS=null where there is no sound card.
@@ -28,6 +28,8 @@ namespace AlreVan.BoardGames.Hive.Tests
         public HiveController Controller { get; private set; }
         public Game<HiveGameData, HiveGameSettings, HivePlayerData> Game { get; private set; }
         public VirtualPad Pad { get; private set; }
+        /// <summary>The pad of PlayerIndex.Two.</summary>
+        public VirtualPad Pad2 { get; private set; }
 
         readonly Thread _thread;
         readonly BlockingCollection<Job> _jobs = new BlockingCollection<Job>();
@@ -58,6 +60,7 @@ namespace AlreVan.BoardGames.Hive.Tests
                 Controller = new HiveController();
                 Game = new Game<HiveGameData, HiveGameSettings, HivePlayerData>(Controller);
                 Pad = new VirtualPad();
+                Pad2 = new VirtualPad();
                 Game.Components.Add(new ScriptRunner(Game, this));
                 _started.Set();
                 Game.Run();
@@ -98,16 +101,17 @@ namespace AlreVan.BoardGames.Hive.Tests
         }
 
         /// <summary>
-        /// Presses a button of the virtual pad and lets go of it.
+        /// Presses a button of the virtual pad (of PlayerIndex.One unless told) and lets go of it.
         /// </summary>
-        public IEnumerable Press(Buttons button)
+        public IEnumerable Press(Buttons button, PlayerIndex player = PlayerIndex.One)
         {
             // Updates can run several times between two reads of the pad, so each change waits
             // until the game has seen it.
-            GamePadHelper pad = InputHelper.GamePads[PlayerIndex.One];
-            Pad.Set(button, true);
+            GamePadHelper pad = InputHelper.GamePads[player];
+            VirtualPad device = player == PlayerIndex.One ? Pad : Pad2;
+            device.Set(button, true);
             yield return (Func<bool>)(() => pad.IsDown(button));
-            Pad.Set(button, false);
+            device.Set(button, false);
             yield return (Func<bool>)(() => !pad.IsDown(button));
         }
 

@@ -34,6 +34,10 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return game.On(ScreenIdentifier.HighScoreScreen);
             yield return game.Press(Buttons.B);
             yield return game.On(ScreenIdentifier.MainMenu);
+            // The menu keeps its selection: three more (of nine) bring it back to the top for the
+            // other tests.
+            for (int i = 0; i < 3; i++)
+                yield return game.Press(Buttons.DPadDown);
         }
     }
 }

@@ -1,0 +1,387 @@
+using System;
+using System.Collections;
+using System.Linq;
+using AlreVan.BoardGames.BoardGameCommon;
+using AlreVan.BoardGames.Hive.Controllers;
+using AlreVan.BoardGames.Hive.GamePieces;
+using AlreVan.GameCommon;
+using AlreVan.GameCommon.Screens;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace AlreVan.BoardGames.Hive.Tests
+{
+    /// <summary>
+    /// Local games from the main menu to game over, played with the virtual pads. The main menu
+    /// keeps its selection, so each test leaves it back at the top.
+    /// </summary>
+    [Collection("Game")]
+    public class LocalGameTests
+    {
+        // Main menu items, from the top.
+        const int PlayVsComputer = 0, TwoPlayerNormal = 1, PassNPlay = 2;
+
+        static readonly BoardCoord2D O = BoardCoord2D.Get(0, 0);
+
+        readonly GameFixture game;
+
+        public LocalGameTests(GameFixture fixture)
+        {
+            game = fixture;
+        }
+
+        HiveGameData Data { get { return game.Game.Data; } }
+
+        IPlayer<HivePlayerData> Active { get { return game.Controller.GetActivePlayer(); } }
+
+        IPlayer<HivePlayerData> Other(IPlayer<HivePlayerData> player)
+        {
+            return Data.Players.First(p => p != player);
+        }
+
+        static PlayerIndex PadOf(IPlayer<HivePlayerData> player)
+        {
+            return LogicalGamer.GetPlayerIndex(player.Data.LogicalGamerIndex.Value);
+        }
+
+        static BoardCoord2D Go(BoardCoord2D from, params HexDirection[] directions)
+        {
+            foreach (HexDirection direction in directions)
+                from = HexSpace.CoordsInDirection(from, direction);
+            return from;
+        }
+
+        IEnumerable ChooseFromMainMenu(int item)
+        {
+            yield return game.On(ScreenIdentifier.MainMenu);
+            for (int i = 0; i < item; i++)
+                yield return game.Press(Buttons.DPadDown);
+            yield return game.Press(Buttons.A);
+        }
+
+        IEnumerable BackAtTheMainMenu(int item)
+        {
+            yield return game.On(ScreenIdentifier.MainMenu);
+            for (int i = 0; i < item; i++)
+                yield return game.Press(Buttons.DPadUp);
+        }
+
+        /// <summary>
+        /// Lobby (A ready), then the settings (cursor on Color): First Move as given, Difficulty
+        /// Easy, A.
+        /// </summary>
+        IEnumerable StartVsComputer(HiveSetting_WhoGoesFirst firstMove)
+        {
+            yield return ChooseFromMainMenu(PlayVsComputer);
+            yield return game.On(HiveScreenIdentifier.SinglePlayerLobby);
+            yield return game.Press(Buttons.A);
+            yield return game.On(HiveScreenIdentifier.GameSettingsScreen_WithAi);
+            yield return game.Press(Buttons.DPadDown);
+            while (Data.GameSettings.WhoGoesFirst != firstMove)
+                yield return game.Press(Buttons.DPadRight);
+            yield return game.Press(Buttons.DPadDown);
+            while (Data.GameSettings.AiDifficulty != HiveSetting_AiDifficulty.Easy)
+                yield return game.Press(Buttons.DPadRight);
+            // Back to the top: when shown again the screen moves its cursor up only one option.
+            yield return game.Press(Buttons.DPadUp);
+            yield return game.Press(Buttons.DPadUp);
+            yield return game.Press(Buttons.A);
+            yield return game.On(ScreenIdentifier.PlayingMainGame);
+        }
+
+        /// <summary>
+        /// The second pad joins with Start, both get ready with A, settings A.
+        /// </summary>
+        IEnumerable StartOnTwoPads()
+        {
+            yield return ChooseFromMainMenu(TwoPlayerNormal);
+            yield return game.On(HiveScreenIdentifier.LocalMultiplayerLobby);
+            yield return game.Press(Buttons.Start, PlayerIndex.Two);
+            yield return game.Press(Buttons.A, PlayerIndex.Two);
+            yield return game.Press(Buttons.A);
+            yield return game.On(HiveScreenIdentifier.GameSettingsScreen);
+            yield return game.Press(Buttons.A);
+            yield return game.On(ScreenIdentifier.PlayingMainGame);
+        }
+
+        IEnumerable StartPassNPlay()
+        {
+            yield return ChooseFromMainMenu(PassNPlay);
+            yield return game.On(HiveScreenIdentifier.GameSettingsScreen);
+            yield return game.Press(Buttons.A);
+            yield return game.On(ScreenIdentifier.PlayingMainGame);
+        }
+
+        /// <summary>
+        /// Back while paused, answered with the given button of the quit prompt. The open prompt
+        /// hides the pads from the game, so Back is let go once it is open.
+        /// </summary>
+        IEnumerable AnswerQuitPrompt(int button)
+        {
+            Guide.TestAnswersMessageBoxes = true;
+            game.Pad.Set(Buttons.Back, true);
+            yield return (Func<bool>)(() => GuideUtil.IsVisible);
+            game.Pad.Set(Buttons.Back, false);
+            Guide.TestAnswersMessageBoxes = false;
+            Guide.AnswerMessageBox(button);
+            // A frame for the answer to be acted on, then until Back is seen let go.
+            yield return null;
+            yield return (Func<bool>)(() => !InputHelper.GamePads[PlayerIndex.One].IsDown(Buttons.Back));
+        }
+
+        IEnumerable QuitToTheMainMenu(int item)
+        {
+            yield return game.Press(Buttons.Start);
+            yield return AnswerQuitPrompt(1);
+            yield return BackAtTheMainMenu(item);
+        }
+
+        void Put(IPlayer<HivePlayerData> player, HiveGamePieceType type, BoardCoord2D at)
+        {
+            HiveController.PlacePieceForData(at, player.Data.TilesForPlacement[(int)type][0], Data.Board, player.Data);
+        }
+
+        /// <summary>
+        /// On the program's board: the loser's Queen at O with five neighbours taken; the winner's
+        /// Grasshopper at O+N+NE can jump over the winner's Queen into the sixth, O+NW.
+        /// </summary>
+        void SetUpWinInOne(IPlayer<HivePlayerData> winner, IPlayer<HivePlayerData> loser)
+        {
+            Put(loser, HiveGamePieceType.Queen, O);
+            Put(winner, HiveGamePieceType.Queen, Go(O, HexDirection.North));
+            Put(loser, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
+            Put(loser, HiveGamePieceType.Spider, Go(O, HexDirection.SE));
+            Put(winner, HiveGamePieceType.Ant, Go(O, HexDirection.South));
+            Put(winner, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
+            Put(winner, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
+        }
+
+        /// <summary>
+        /// Steers the wand with the player's left stick until it is over the space.
+        /// </summary>
+        IEnumerable MoveWandTo(BoardCoord2D space, PlayerIndex player)
+        {
+            VirtualPad pad = player == PlayerIndex.One ? game.Pad : game.Pad2;
+            BoardCoord2DF to = Data.Board.ConvertCoordToF(space);
+            while (!space.Equals(Data.Board.CursorCoords))
+            {
+                // Each axis pushed well past the pad's dead zone while far from the centre.
+                BoardCoord2DF at = Data.Board.CursorCoordsF;
+                Vector2 stick = new Vector2(Math.Abs(to.X - at.X) > 0.15f ? Math.Sign(to.X - at.X) : 0,
+                    Math.Abs(to.Y - at.Y) > 0.3f ? -Math.Sign(to.Y - at.Y) : 0) * 0.8f;
+                pad.SetStick(0, stick);
+                yield return null;
+            }
+            pad.SetStick(0, Vector2.Zero);
+            yield return (Func<bool>)(() => !InputHelper.GamePads[player].ThumbstickMovementIsSignificant(Thumbstick.Left));
+        }
+
+        /// <summary>
+        /// Set once the last ply's animation has finished after the game ended (the overlay shows
+        /// from then on).
+        /// </summary>
+        Func<bool> GameOverOverlayShows()
+        {
+            bool finished = false;
+            Data.PlyAnimationFinished += (sender, e) => finished |= Data.IsGameOver;
+            return () => finished;
+        }
+
+        [Fact]
+        public void PlayVsComputerStartsAGameAgainstTheChosenAgent()
+        {
+            game.Run(PlayVsComputerStartsAGameAgainstTheChosenAgentScript());
+        }
+
+        IEnumerable PlayVsComputerStartsAGameAgainstTheChosenAgentScript()
+        {
+            yield return StartVsComputer(HiveSetting_WhoGoesFirst.P1);
+            Assert.Equal(HiveController.GAMETYPE_AI_EASY, Data.GameType);
+            Assert.Equal(LogicalGamerIndex.One, Data.Players[0].Data.LogicalGamerIndex);
+            Assert.IsType<HiveComputerPlayerController>(Data.Players[1].Controller);
+            // The human goes first; the first tile goes to the middle, then the computer answers.
+            Assert.Same(Data.Players[0], Active);
+            yield return game.Press(Buttons.A);
+            yield return (Func<bool>)(() => Data.PlyHistory.Count == 2);
+            Assert.Same(Data.Players[0], Active);
+            yield return QuitToTheMainMenu(PlayVsComputer);
+        }
+
+        [Fact]
+        public void TwoPlayerNormalStartsAGameOnTwoPads()
+        {
+            game.Run(TwoPlayerNormalStartsAGameOnTwoPadsScript());
+        }
+
+        IEnumerable TwoPlayerNormalStartsAGameOnTwoPadsScript()
+        {
+            yield return StartOnTwoPads();
+            Assert.Equal(HiveController.GAMETYPE_LOCAL_MULTIPLAYER, Data.GameType);
+            Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two }, Data.Players.Select(PadOf));
+            yield return QuitToTheMainMenu(TwoPlayerNormal);
+        }
+
+        [Fact]
+        public void PassNPlayStartsAGameOnOnePad()
+        {
+            game.Run(PassNPlayStartsAGameOnOnePadScript());
+        }
+
+        IEnumerable PassNPlayStartsAGameOnOnePadScript()
+        {
+            yield return StartPassNPlay();
+            Assert.Equal(HiveController.GAMETYPE_PASSNPLAY, Data.GameType);
+            Assert.All(Data.Players, p => Assert.Equal(PlayerIndex.One, PadOf(p)));
+            // Both sides play from pad One.
+            IPlayer<HivePlayerData> first = Active;
+            yield return game.Press(Buttons.A);
+            Assert.Same(Other(first), Active);
+            yield return game.Press(Buttons.A);
+            yield return game.Press(Buttons.A);
+            Assert.Equal(2, Data.PlyHistory.Count);
+            Assert.Same(first, Active);
+            yield return QuitToTheMainMenu(PassNPlay);
+        }
+
+        [Fact]
+        public void TurnsPassBetweenThePads()
+        {
+            game.Run(TurnsPassBetweenThePadsScript());
+        }
+
+        IEnumerable TurnsPassBetweenThePadsScript()
+        {
+            yield return StartOnTwoPads();
+            IPlayer<HivePlayerData> first = Active;
+            // The waiting player's pad does nothing.
+            yield return game.Press(Buttons.A, PadOf(Other(first)));
+            Assert.Empty(Data.PlyHistory);
+            yield return game.Press(Buttons.A, PadOf(first));
+            Assert.Single(Data.PlyHistory);
+            Assert.Same(Other(first), Active);
+            // Choose the tile, then place it where the wand starts (the first highlighted space).
+            yield return game.Press(Buttons.A, PadOf(Active));
+            Assert.Equal(HiveTurnMode.PlacingPiece, Active.Data.TurnMode);
+            yield return game.Press(Buttons.A, PadOf(Active));
+            Assert.Equal(2, Data.PlyHistory.Count);
+            Assert.Same(first, Active);
+            yield return QuitToTheMainMenu(TwoPlayerNormal);
+        }
+
+        [Fact]
+        public void APlayerWithNoMovePassesAutomatically()
+        {
+            game.Run(APlayerWithNoMovePassesAutomaticallyScript());
+        }
+
+        IEnumerable APlayerWithNoMovePassesAutomaticallyScript()
+        {
+            yield return StartPassNPlay();
+            IPlayer<HivePlayerData> mover = Active, other = Other(mover);
+            // The other side's only piece is under the mover's Beetle: nothing to place next to,
+            // no Queen down to move with.
+            Put(mover, HiveGamePieceType.Queen, O);
+            Put(other, HiveGamePieceType.Ant, Go(O, HexDirection.North));
+            Put(mover, HiveGamePieceType.Beetle, Go(O, HexDirection.North));
+            // A tile still in the tray, then place it.
+            yield return game.Press(Buttons.DPadDown);
+            yield return game.Press(Buttons.A);
+            yield return game.Press(Buttons.A);
+            Assert.Equal(2, Data.PlyHistory.Count);
+            Assert.IsType<Plies.HivePly_Pass>(Data.PlyHistory.Peek());
+            Assert.True(other.Data.LastMoveWasAutomaticallyPassed);
+            Assert.Same(mover, Active);
+            Assert.False(Data.IsGameOver);
+            yield return QuitToTheMainMenu(PassNPlay);
+        }
+
+        [Fact]
+        public void StartPausesAndBackAsksToResumeOrQuit()
+        {
+            game.Run(StartPausesAndBackAsksToResumeOrQuitScript());
+        }
+
+        IEnumerable StartPausesAndBackAsksToResumeOrQuitScript()
+        {
+            yield return StartPassNPlay();
+            yield return game.Press(Buttons.Start);
+            Assert.True(Data.IsPaused);
+            // Paused, A does not play.
+            yield return game.Press(Buttons.A);
+            Assert.Empty(Data.PlyHistory);
+            yield return game.Press(Buttons.Start);
+            Assert.False(Data.IsPaused);
+            yield return game.Press(Buttons.Start);
+            yield return AnswerQuitPrompt(0);
+            Assert.Equal(ScreenIdentifier.PlayingMainGame, game.Game.CurrentScreenIdentifier);
+            Assert.True(Data.IsPaused);
+            yield return AnswerQuitPrompt(1);
+            yield return BackAtTheMainMenu(PassNPlay);
+            Assert.False(Data.IsPaused);
+        }
+
+        [Fact]
+        public void TheComputerWinsAndAReturnsToTheMainMenu()
+        {
+            game.Run(TheComputerWinsAndAReturnsToTheMainMenuScript());
+        }
+
+        IEnumerable TheComputerWinsAndAReturnsToTheMainMenuScript()
+        {
+            yield return StartVsComputer(HiveSetting_WhoGoesFirst.P2);
+            IPlayer<HivePlayerData> computer = Active;
+            Assert.False(computer.IsHuman);
+            SetUpWinInOne(computer, Other(computer));
+            Func<bool> overlayShows = GameOverOverlayShows();
+            yield return overlayShows;
+            Assert.Equal(ZeroSumGameOutcome.Result.Win,
+                ((ZeroSumGameOutcome)Data.GameOutcome).ResultsByArmy[computer.Data.PlayerArmyType]);
+            yield return game.Press(Buttons.A);
+            yield return BackAtTheMainMenu(PlayVsComputer);
+        }
+
+        [Fact]
+        public void GameOverRecordsEachPlayersScoreAndYShowsTheStatistics()
+        {
+            game.Run(GameOverRecordsEachPlayersScoreAndYShowsTheStatisticsScript());
+        }
+
+        static ZeroSumScore Record(string gametype, string gamertag)
+        {
+            Highscores2.Highscore score = Highscores2.Storage.Instance.QueryHighscores(null, gametype, null, null, int.MaxValue)
+                .FirstOrDefault(h => h.Gamertag == gamertag);
+            return score == null ? new ZeroSumScore() : new ZeroSumScore(score);
+        }
+
+        IEnumerable GameOverRecordsEachPlayersScoreAndYShowsTheStatisticsScript()
+        {
+            yield return StartOnTwoPads();
+            IPlayer<HivePlayerData> winner = Active, loser = Other(winner);
+            PlayerIndex pad = PadOf(winner);
+            ZeroSumScore winnerBefore = Record(Data.GameType, winner.Data.GamerTag);
+            ZeroSumScore loserBefore = Record(Data.GameType, loser.Data.GamerTag);
+            SetUpWinInOne(winner, loser);
+            Func<bool> overlayShows = GameOverOverlayShows();
+            // B to move, the wand onto the Grasshopper, A, the wand onto the last free space
+            // round the Queen, A.
+            yield return game.Press(Buttons.B, pad);
+            yield return MoveWandTo(Go(O, HexDirection.North, HexDirection.NE), pad);
+            yield return game.Press(Buttons.A, pad);
+            Assert.Equal(HiveTurnMode.MovingPiece, winner.Data.TurnMode);
+            yield return MoveWandTo(Go(O, HexDirection.NW), pad);
+            yield return game.Press(Buttons.A, pad);
+            yield return overlayShows;
+
+            ZeroSumScore winnerAfter = Record(Data.GameType, winner.Data.GamerTag);
+            ZeroSumScore loserAfter = Record(Data.GameType, loser.Data.GamerTag);
+            Assert.Equal(winnerBefore.Wins + 1, winnerAfter.Wins);
+            Assert.Equal(loserBefore.Losses + 1, loserAfter.Losses);
+            yield return game.Press(Buttons.Y, pad);
+            yield return game.On(ScreenIdentifier.HighScoreScreen);
+            yield return game.Press(Buttons.B);
+            yield return BackAtTheMainMenu(TwoPlayerNormal);
+        }
+    }
+}
