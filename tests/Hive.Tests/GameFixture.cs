@@ -32,6 +32,7 @@ namespace AlreVan.BoardGames.Hive.Tests
         public VirtualPad Pad2 { get; private set; }
 
         readonly Thread _thread;
+        readonly string _storage = Path.Combine(Path.GetTempPath(), "hive-tests-" + Environment.ProcessId);
         readonly BlockingCollection<Job> _jobs = new BlockingCollection<Job>();
         readonly ManualResetEventSlim _started = new ManualResetEventSlim();
         Exception _crash;
@@ -46,8 +47,7 @@ namespace AlreVan.BoardGames.Hive.Tests
 
         public GameFixture()
         {
-            string storage = Path.Combine(Path.GetTempPath(), "hive-tests-" + Environment.ProcessId);
-            Environment.SetEnvironmentVariable("ALREVAN_STORAGE_DIR", storage);
+            Environment.SetEnvironmentVariable("ALREVAN_STORAGE_DIR", _storage);
             // Online tests meet on ports of this run's own, below the ephemeral range.
             Environment.SetEnvironmentVariable("HIVE_NET_PORT", (20000 + Environment.ProcessId % 1000 * 8).ToString());
             _thread = new Thread(RunGame) { IsBackground = true, Name = "Game" };
@@ -130,6 +130,8 @@ namespace AlreVan.BoardGames.Hive.Tests
         {
             Run(Exit());
             _thread.Join(TimeSpan.FromSeconds(10));
+            if (Directory.Exists(_storage))
+                Directory.Delete(_storage, true);
         }
 
         IEnumerable Exit()
