@@ -201,6 +201,8 @@ namespace AlreVan.BoardGames.Hive.Tests
             Assert.Equal(HiveController.GAMETYPE_AI_EASY, Data.GameType);
             Assert.Equal(LogicalGamerIndex.One, Data.Players[0].Data.LogicalGamerIndex);
             Assert.IsType<HiveComputerPlayerController>(Data.Players[1].Controller);
+            // From the lobby's computer slot; the HUD draws the computer's progress bar under it.
+            Assert.NotNull(Data.Players[1].Data.GamerPicture);
             // The human goes first; the first tile goes to the middle, then the computer answers.
             Assert.Same(Data.Players[0], Active);
             yield return game.Press(Buttons.A);

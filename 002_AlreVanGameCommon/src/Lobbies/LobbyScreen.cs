@@ -178,8 +178,10 @@ namespace AlreVan.GameCommon.Lobbies
         }
 
         /// <summary>
-        /// Overrides add the players in slot order first, then call this. Each player whose slot
-        /// holds a network gamer gets that gamer (the local online player gets its own here).
+        /// Overrides add the players in slot order first, then call this. Each player takes its
+        /// slot's gamertag, name and picture (the game's HUD and high scores read them), and a
+        /// player whose slot holds a network gamer gets that gamer (the local online player gets
+        /// its own here).
         /// </summary>
         public virtual void OnFinished()
         {
@@ -188,10 +190,13 @@ namespace AlreVan.GameCommon.Lobbies
             var players = _game.Data.Players;
             for (int i = 0; i < _slots.Count && i < players.Count; i++)
             {
+                TPlayerData data = players[i].Data;
+                data.GamerTag = _slots[i].GetGamerTag();
+                data.DisplayName = _slots[i].GetPlayerName();
+                data.GamerPicture = _slots[i].GetGamerPicture();
                 NetworkGamer gamer = _slots[i].GetNetworkGamer();
                 if (gamer != null)
                 {
-                    TPlayerData data = players[i].Data;
                     data.NetworkGamer = gamer;
                 }
             }
