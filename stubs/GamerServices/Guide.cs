@@ -41,7 +41,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     public static class Guide
     {
         internal static GamerServicesComponent component;
-        private static readonly ConcurrentQueue<GuideResult> finished = new ConcurrentQueue<GuideResult>();
         private static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         private static int openDialogs;
         private static KeyboardInput keyboard;
@@ -155,26 +154,19 @@ namespace Microsoft.Xna.Framework.GamerServices
             result.Value = value;
             Interlocked.Decrement(ref openDialogs);
             result.Complete();
-            if (result.Callback == null)
-                return;
-            if (component != null)
-                finished.Enqueue(result);
-            else
-                result.Callback(result);
+            if (result.Callback != null)
+                RunOnGameThread(() => result.Callback(result));
         }
 
         internal static void RunFinishedCallbacks()
         {
-            GuideResult result;
-            while (finished.TryDequeue(out result))
-                result.Callback(result);
             Action action;
             while (posted.TryDequeue(out action))
                 action();
         }
 
-        /// <summary>For the other stand-ins' callbacks: runs the action on the game thread with the Guide's
-        /// callbacks, or at once when there is no GamerServicesComponent.</summary>
+        /// <summary>For the Guide's and the other stand-ins' callbacks: runs the action on the game thread, or
+        /// at once when there is no GamerServicesComponent.</summary>
         internal static void RunOnGameThread(Action action)
         {
             if (component != null)
