@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Xml.Serialization;
 using AlreVan.BoardGames.BoardGameCommon;
 using AlreVan.BoardGames.Hive.Controllers;
 using AlreVan.BoardGames.Hive.GamePieces;
@@ -18,7 +19,7 @@ namespace AlreVan.BoardGames.Hive.Tests
     /// keeps its selection, so each test leaves it back at the top.
     /// </summary>
     [Collection("Game")]
-    public class LocalGameTests
+    public class LocalGameTests : IDisposable
     {
         // Main menu items, from the top.
         const int PlayVsComputer = 0, TwoPlayerNormal = 1, PassNPlay = 2;
@@ -30,6 +31,12 @@ namespace AlreVan.BoardGames.Hive.Tests
         public LocalGameTests(GameFixture fixture)
         {
             game = fixture;
+            Guide.TestAnswersDialogs = true;
+        }
+
+        public void Dispose()
+        {
+            Guide.TestAnswersDialogs = false;
         }
 
         HiveGameData Data { get { return game.Game.Data; } }
@@ -120,11 +127,9 @@ namespace AlreVan.BoardGames.Hive.Tests
         /// </summary>
         IEnumerable AnswerQuitPrompt(int button)
         {
-            Guide.TestAnswersDialogs = true;
             game.Pad.Set(Buttons.Back, true);
             yield return (Func<bool>)(() => GuideUtil.IsVisible);
             game.Pad.Set(Buttons.Back, false);
-            Guide.TestAnswersDialogs = false;
             Guide.TestAnswer(button);
             // A frame for the answer to be acted on, then until Back is seen let go.
             yield return null;
@@ -156,6 +161,23 @@ namespace AlreVan.BoardGames.Hive.Tests
             Put(winner, HiveGamePieceType.Ant, Go(O, HexDirection.South));
             Put(winner, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
             Put(winner, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
+        }
+
+        /// <summary>
+        /// The winner's move set up by SetUpWinInOne: B to move, the wand onto the Grasshopper, A,
+        /// the wand onto the last free space round the Queen, A. Ends when the game-over overlay shows.
+        /// </summary>
+        IEnumerable PlayTheWinningMove(IPlayer<HivePlayerData> winner)
+        {
+            PlayerIndex pad = PadOf(winner);
+            Func<bool> overlayShows = GameOverOverlayShows();
+            yield return game.Press(Buttons.B, pad);
+            yield return MoveWandTo(Go(O, HexDirection.North, HexDirection.NE), pad);
+            yield return game.Press(Buttons.A, pad);
+            Assert.Equal(HiveTurnMode.MovingPiece, winner.Data.TurnMode);
+            yield return MoveWandTo(Go(O, HexDirection.NW), pad);
+            yield return game.Press(Buttons.A, pad);
+            yield return overlayShows;
         }
 
         /// <summary>
@@ -365,16 +387,9 @@ namespace AlreVan.BoardGames.Hive.Tests
             ZeroSumScore winnerBefore = Record(Data.GameType, winner.Data.GamerTag);
             ZeroSumScore loserBefore = Record(Data.GameType, loser.Data.GamerTag);
             SetUpWinInOne(winner, loser);
-            Func<bool> overlayShows = GameOverOverlayShows();
-            // B to move, the wand onto the Grasshopper, A, the wand onto the last free space
-            // round the Queen, A.
-            yield return game.Press(Buttons.B, pad);
-            yield return MoveWandTo(Go(O, HexDirection.North, HexDirection.NE), pad);
-            yield return game.Press(Buttons.A, pad);
-            Assert.Equal(HiveTurnMode.MovingPiece, winner.Data.TurnMode);
-            yield return MoveWandTo(Go(O, HexDirection.NW), pad);
-            yield return game.Press(Buttons.A, pad);
-            yield return overlayShows;
+            // Player one has used up the rating prompts, so none opens at the main menu.
+            RatingPromptsShown = 2;
+            yield return PlayTheWinningMove(winner);
 
             ZeroSumScore winnerAfter = Record(Data.GameType, winner.Data.GamerTag);
             ZeroSumScore loserAfter = Record(Data.GameType, loser.Data.GamerTag);
@@ -384,6 +399,77 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return game.On(ScreenIdentifier.HighScoreScreen);
             yield return game.Press(Buttons.B);
             yield return BackAtTheMainMenu(TwoPlayerNormal);
+        }
+
+        /// <summary>
+        /// The count of rating prompts kept for player one in the high-score storage container.
+        /// </summary>
+        static int RatingPromptsShown
+        {
+            get
+            {
+                using (var file = GameBase.HighscoresStorage.GetStorageContainer().OpenFile(RatingFile, System.IO.FileMode.Open))
+                    return (int)new XmlSerializer(typeof(int)).Deserialize(file);
+            }
+            set
+            {
+                using (var file = GameBase.HighscoresStorage.GetStorageContainer().CreateFile(RatingFile))
+                    new XmlSerializer(typeof(int)).Serialize(file, value);
+            }
+        }
+
+        static string RatingFile
+        {
+            get
+            {
+                return GameBase.Settings.GAME_NAME + "_" + GameBase.Settings.VERSION.Replace('.', '_') + "_promptedE_"
+                    + Gamer.SignedInGamers[PlayerIndex.One].Gamertag + ".xml";
+            }
+        }
+
+        /// <summary>
+        /// Pass-n-play won in one move, then A at game over back to the main menu.
+        /// </summary>
+        IEnumerable WinThenAToTheMainMenu()
+        {
+            yield return StartPassNPlay();
+            IPlayer<HivePlayerData> winner = Active;
+            SetUpWinInOne(winner, Other(winner));
+            yield return PlayTheWinningMove(winner);
+            yield return game.Press(Buttons.A);
+            yield return game.On(ScreenIdentifier.MainMenu);
+        }
+
+        [Fact]
+        public void AWinAsksForARatingAtTheMainMenu()
+        {
+            game.Run(AWinAsksForARatingAtTheMainMenuScript());
+        }
+
+        IEnumerable AWinAsksForARatingAtTheMainMenuScript()
+        {
+            RatingPromptsShown = 0;
+            yield return WinThenAToTheMainMenu();
+            yield return (Func<bool>)(() => GuideUtil.IsVisible);
+            Assert.Equal("Please rate this game! :)", Guide.TestAnswer(0));
+            Assert.Equal(1, RatingPromptsShown);
+            yield return BackAtTheMainMenu(PassNPlay);
+        }
+
+        [Fact]
+        public void NoRatingPromptAfterTwo()
+        {
+            game.Run(NoRatingPromptAfterTwoScript());
+        }
+
+        IEnumerable NoRatingPromptAfterTwoScript()
+        {
+            RatingPromptsShown = 2;
+            yield return WinThenAToTheMainMenu();
+            yield return game.Frames(5);
+            Assert.False(GuideUtil.IsVisible);
+            Assert.Equal(2, RatingPromptsShown);
+            yield return BackAtTheMainMenu(PassNPlay);
         }
     }
 }

@@ -62,6 +62,9 @@ namespace AlreVan.GameCommon.Menus
         {
             base.Update(gameTime);
 
+            // A player queued by a win is asked for a rating here, between games.
+            AskForRatingUtil.OkayToPromptIfNeeded();
+
             PlayerIndex playerIndex = LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One);
 
             // Down takes priority over up, and either one blocks A in the same frame.
