@@ -20,9 +20,9 @@ namespace AlreVan.BoardGames.Hive.Tests
     /// </summary>
     public class AiTests
     {
-        static readonly BoardCoord2D O = BoardCoord2D.Get(0, 0);
+        internal static readonly BoardCoord2D O = BoardCoord2D.Get(0, 0);
 
-        static BoardCoord2D Go(BoardCoord2D from, params HexDirection[] directions)
+        internal static BoardCoord2D Go(BoardCoord2D from, params HexDirection[] directions)
         {
             foreach (HexDirection direction in directions)
                 from = HexSpace.CoordsInDirection(from, direction);
@@ -56,24 +56,26 @@ namespace AlreVan.BoardGames.Hive.Tests
             return player;
         }
 
-        void Put(IPlayer<HivePlayerData> player, HiveGamePieceType type, BoardCoord2D at)
+        HiveBoard Board { get { return controller.GameData.Board; } }
+
+        internal static void Put(HiveBoard board, IPlayer<HivePlayerData> player, HiveGamePieceType type, BoardCoord2D at)
         {
-            HiveController.PlacePieceForData(at, player.Data.TilesForPlacement[(int)type][0], controller.GameData.Board, player.Data);
+            HiveController.PlacePieceForData(at, player.Data.TilesForPlacement[(int)type][0], board, player.Data);
         }
 
         /// <summary>
-        /// Black's Queen at O with five neighbours taken; White's Grasshopper can jump over White's
-        /// Queen into the sixth, O+NW.
+        /// The loser's Queen at O with five neighbours taken; the winner's Grasshopper at O+N+NE
+        /// can jump over the winner's Queen into the sixth, O+NW.
         /// </summary>
-        void SetUpWhiteWinsInOne()
+        internal static void SetUpWinInOne(HiveBoard board, IPlayer<HivePlayerData> winner, IPlayer<HivePlayerData> loser)
         {
-            Put(black, HiveGamePieceType.Queen, O);
-            Put(white, HiveGamePieceType.Queen, Go(O, HexDirection.North));
-            Put(black, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
-            Put(black, HiveGamePieceType.Spider, Go(O, HexDirection.SE));
-            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.South));
-            Put(white, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
-            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
+            Put(board, loser, HiveGamePieceType.Queen, O);
+            Put(board, winner, HiveGamePieceType.Queen, Go(O, HexDirection.North));
+            Put(board, loser, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
+            Put(board, loser, HiveGamePieceType.Spider, Go(O, HexDirection.SE));
+            Put(board, winner, HiveGamePieceType.Ant, Go(O, HexDirection.South));
+            Put(board, winner, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
+            Put(board, winner, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
         }
 
         /// <summary>
@@ -82,15 +84,15 @@ namespace AlreVan.BoardGames.Hive.Tests
         /// </summary>
         void SetUpBlackThreat()
         {
-            Put(white, HiveGamePieceType.Queen, O);
-            Put(black, HiveGamePieceType.Queen, Go(O, HexDirection.NE));
-            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SE));
-            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.South));
-            Put(white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SW));
-            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NW));
-            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.NE));
-            Put(white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.SE));
-            Put(black, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE, HexDirection.NE));
+            Put(Board, white, HiveGamePieceType.Queen, O);
+            Put(Board, black, HiveGamePieceType.Queen, Go(O, HexDirection.NE));
+            Put(Board, white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SE));
+            Put(Board, white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.South));
+            Put(Board, white, HiveGamePieceType.Grasshopper, Go(O, HexDirection.SW));
+            Put(Board, white, HiveGamePieceType.Ant, Go(O, HexDirection.NW));
+            Put(Board, white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.NE));
+            Put(Board, white, HiveGamePieceType.Ant, Go(O, HexDirection.NE, HexDirection.SE));
+            Put(Board, black, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE, HexDirection.NE));
         }
 
         bool IsLegal(IPly ply)
@@ -134,7 +136,7 @@ namespace AlreVan.BoardGames.Hive.Tests
         [Fact]
         public void AgentTakesAnImmediateWin()
         {
-            SetUpWhiteWinsInOne();
+            SetUpWinInOne(Board, white, black);
             var ply = Assert.IsType<HivePly_Movement>(new HiveAiAgent_Easy(whiteController).CalculateNextPly());
             Assert.Equal(Go(O, HexDirection.North, HexDirection.NE), ply.SourceLocation);
             Assert.Equal(Go(O, HexDirection.NW), ply.DestinationLocation);

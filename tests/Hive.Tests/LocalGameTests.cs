@@ -11,6 +11,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static AlreVan.BoardGames.Hive.Tests.AiTests;
 
 namespace AlreVan.BoardGames.Hive.Tests
 {
@@ -23,8 +24,6 @@ namespace AlreVan.BoardGames.Hive.Tests
     {
         // Main menu items, from the top.
         const int PlayVsComputer = 0, TwoPlayerNormal = 1, PassNPlay = 2;
-
-        static readonly BoardCoord2D O = BoardCoord2D.Get(0, 0);
 
         readonly GameFixture game;
 
@@ -51,13 +50,6 @@ namespace AlreVan.BoardGames.Hive.Tests
         static PlayerIndex PadOf(IPlayer<HivePlayerData> player)
         {
             return LogicalGamer.GetPlayerIndex(player.Data.LogicalGamerIndex.Value);
-        }
-
-        static BoardCoord2D Go(BoardCoord2D from, params HexDirection[] directions)
-        {
-            foreach (HexDirection direction in directions)
-                from = HexSpace.CoordsInDirection(from, direction);
-            return from;
         }
 
         IEnumerable ChooseFromMainMenu(int item)
@@ -141,26 +133,6 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return game.Press(Buttons.Start);
             yield return AnswerQuitPrompt(1);
             yield return BackAtTheMainMenu(item);
-        }
-
-        void Put(IPlayer<HivePlayerData> player, HiveGamePieceType type, BoardCoord2D at)
-        {
-            HiveController.PlacePieceForData(at, player.Data.TilesForPlacement[(int)type][0], Data.Board, player.Data);
-        }
-
-        /// <summary>
-        /// On the program's board: the loser's Queen at O with five neighbours taken; the winner's
-        /// Grasshopper at O+N+NE can jump over the winner's Queen into the sixth, O+NW.
-        /// </summary>
-        void SetUpWinInOne(IPlayer<HivePlayerData> winner, IPlayer<HivePlayerData> loser)
-        {
-            Put(loser, HiveGamePieceType.Queen, O);
-            Put(winner, HiveGamePieceType.Queen, Go(O, HexDirection.North));
-            Put(loser, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
-            Put(loser, HiveGamePieceType.Spider, Go(O, HexDirection.SE));
-            Put(winner, HiveGamePieceType.Ant, Go(O, HexDirection.South));
-            Put(winner, HiveGamePieceType.Spider, Go(O, HexDirection.SW));
-            Put(winner, HiveGamePieceType.Grasshopper, Go(O, HexDirection.North, HexDirection.NE));
         }
 
         /// <summary>
@@ -306,9 +278,9 @@ namespace AlreVan.BoardGames.Hive.Tests
             IPlayer<HivePlayerData> mover = Active, other = Other(mover);
             // The other side's only piece is under the mover's Beetle: nothing to place next to,
             // no Queen down to move with.
-            Put(mover, HiveGamePieceType.Queen, O);
-            Put(other, HiveGamePieceType.Ant, Go(O, HexDirection.North));
-            Put(mover, HiveGamePieceType.Beetle, Go(O, HexDirection.North));
+            Put(Data.Board, mover, HiveGamePieceType.Queen, O);
+            Put(Data.Board, other, HiveGamePieceType.Ant, Go(O, HexDirection.North));
+            Put(Data.Board, mover, HiveGamePieceType.Beetle, Go(O, HexDirection.North));
             // A tile still in the tray, then place it.
             yield return game.Press(Buttons.DPadDown);
             yield return game.Press(Buttons.A);
@@ -357,7 +329,7 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return StartVsComputer(HiveSetting_WhoGoesFirst.P2);
             IPlayer<HivePlayerData> computer = Active;
             Assert.False(computer.IsHuman);
-            SetUpWinInOne(computer, Other(computer));
+            SetUpWinInOne(Data.Board, computer, Other(computer));
             Func<bool> overlayShows = GameOverOverlayShows();
             yield return overlayShows;
             Assert.Equal(ZeroSumGameOutcome.Result.Win,
@@ -386,7 +358,7 @@ namespace AlreVan.BoardGames.Hive.Tests
             PlayerIndex pad = PadOf(winner);
             ZeroSumScore winnerBefore = Record(Data.GameType, winner.Data.GamerTag);
             ZeroSumScore loserBefore = Record(Data.GameType, loser.Data.GamerTag);
-            SetUpWinInOne(winner, loser);
+            SetUpWinInOne(Data.Board, winner, loser);
             // Player one has used up the rating prompts, so none opens at the main menu.
             RatingPromptsShown = 2;
             yield return PlayTheWinningMove(winner);
@@ -434,7 +406,7 @@ namespace AlreVan.BoardGames.Hive.Tests
         {
             yield return StartPassNPlay();
             IPlayer<HivePlayerData> winner = Active;
-            SetUpWinInOne(winner, Other(winner));
+            SetUpWinInOne(Data.Board, winner, Other(winner));
             yield return PlayTheWinningMove(winner);
             yield return game.Press(Buttons.A);
             yield return game.On(ScreenIdentifier.MainMenu);
