@@ -266,11 +266,13 @@ namespace AlreVan.BoardGames.BoardGameCommon
                     using (StorageContainer container = MotiveUtil.OpenContainer(GameBase.StorageDevice, GameBase.Settings.CONTAINER_NAME)) {
                         XmlWriterSettings settings = new XmlWriterSettings();
                         settings.Indent = true;
-                        XmlWriter writer = XmlWriter.Create(new FileStream(saveFile, FileMode.Create), settings);
-                        writer.WriteStartDocument();
-                        WriteState(writer);
-                        writer.WriteEndDocument();
-                        writer.Close();
+                        settings.CloseOutput = true;
+                        using (XmlWriter writer = XmlWriter.Create(container.CreateFile(saveFile), settings)) {
+                            writer.WriteStartDocument();
+                            WriteState(writer);
+                            writer.WriteEndDocument();
+                            writer.Close();
+                        }
                     }
                 }
                 catch (InvalidOperationException ioe) {
@@ -287,6 +289,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
             if (stream.CanRead) {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreWhitespace = true;
+                settings.CloseInput = true;
                 // IgnoreWhitespace lets LoadState read elements without stepping over the
                 // indentation that Save writes.
                 using (XmlReader reader = XmlReader.Create(stream, settings)) {
@@ -305,6 +308,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
             if (stream.CanRead) {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreWhitespace = true;
+                settings.CloseInput = true;
                 using (XmlReader reader = XmlReader.Create(stream, settings)) {
                     LoadState(reader);
                     reader.Close();
@@ -346,7 +350,8 @@ namespace AlreVan.BoardGames.BoardGameCommon
                         if (container.FileExists(gameDataToLoad)) {
                             XmlReaderSettings settings = new XmlReaderSettings();
                             settings.IgnoreWhitespace = true;
-                            using (XmlReader reader = XmlReader.Create(gameDataToLoad, settings)) {
+                            settings.CloseInput = true;
+                            using (XmlReader reader = XmlReader.Create(container.OpenFile(gameDataToLoad, FileMode.Open), settings)) {
                                 LoadState(reader);
                                 reader.Close();
                             }

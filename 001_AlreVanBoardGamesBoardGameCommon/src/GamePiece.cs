@@ -135,7 +135,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
 			{
 				writer.WriteStartElement( "owner" );
 				{
-					writer.WriteValue( this.Owner );
+					writer.WriteValue( Convert.ToString( this.Owner ) );
 				}
 				writer.WriteEndElement(); // end node owner
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using AlreVan.BoardGames.BoardGameCommon;
@@ -316,6 +317,41 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return AnswerQuitPrompt(1);
             yield return BackAtTheMainMenu(PassNPlay);
             Assert.False(Data.IsPaused);
+        }
+
+        [Fact]
+        public void ASavedGameLoadsBackFromTheStorageContainer()
+        {
+            game.Run(ASavedGameLoadsBackFromTheStorageContainerScript());
+        }
+
+        string BoardText()
+        {
+            return string.Join(" ", Data.Board.SpacesDict.Where(s => s.Value.Occupants.Count > 0).OrderBy(s => s.Key)
+                .Select(s => s.Key + ":" + string.Join(",", s.Value.Occupants.Select(p => ((IHiveGamePiece)p).PieceType + "/" + p.Owner))));
+        }
+
+        /// <summary>
+        /// A game in progress, with a stack, saved into the storage container and loaded back
+        /// onto an emptied board.
+        /// </summary>
+        IEnumerable ASavedGameLoadsBackFromTheStorageContainerScript()
+        {
+            const string file = "LocalGameTests.xml";
+            yield return StartPassNPlay();
+            IPlayer<HivePlayerData> first = Active, other = Other(first);
+            Put(Data.Board, first, HiveGamePieceType.Queen, O);
+            Put(Data.Board, other, HiveGamePieceType.Ant, Go(O, HexDirection.North));
+            Put(Data.Board, first, HiveGamePieceType.Beetle, Go(O, HexDirection.North));
+            string saved = BoardText();
+            game.Controller.Save(file);
+            // Saved into the container and let go of: FileShare.None fails while another handle is open.
+            new FileStream(Path.Combine(Environment.GetEnvironmentVariable("ALREVAN_STORAGE_DIR"), GameBase.Settings.CONTAINER_NAME, file),
+                FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+            Data.Board.Reset();
+            game.Controller.LoadGame(file);
+            Assert.Equal(saved, BoardText());
+            yield return QuitToTheMainMenu(PassNPlay);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 		public override void writeXml(XmlWriter writer) {
 			writer.WriteStartElement(PieceType.ToString());
 			writer.WriteStartElement("Owner");
-			writer.WriteValue(Owner);
+			writer.WriteValue(Convert.ToString(Owner));
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 		}
