@@ -161,12 +161,13 @@ namespace AlreVan.GameCommon
         /// </returns>
         public Boolean Contains(T obj)
         {
-            if (myset.Count == 0)
+            // The set holds no null items, so a null probe is never in it.
+            if (myset.Count == 0 || obj == null)
                 return false;
 
             // Binary search is used only when the first item and the probe share a runtime type
             // and are IComparable, which relies on the list being sorted; otherwise a linear
-            // search. A null probe throws here once the set is non-empty.
+            // search.
             if (this.Homogenous && this.myset[0].GetType() == obj.GetType() && obj is IComparable)
                 return (this.myset.BinarySearch(0, myset.Count, obj, null) >= 0);
 
@@ -246,9 +247,9 @@ namespace AlreVan.GameCommon
                 return false;
             if (this.Count != b.Count)
                 return false;
-            // After the count check, equality rests on the sum of element hash codes, so two
-            // different sets of the same size can compare equal when their sums match.
-            return this.GetHashCode().Equals(b.GetHashCode());
+            // After the count check, sets of the same size are equal when one holds every item
+            // of the other.
+            return this <= b;
         }
         /// <inheritdoc />
         public T this[Int32 i]
@@ -378,10 +379,9 @@ namespace AlreVan.GameCommon
             for (Int32 i = 0; i < Values.Count; i++)
             {
                 T v = Values[i];
-                // The null check comes after Contains, so a null value reaching Contains on a
-                // non-empty set throws before it is skipped.
-                if (!this.Contains(v) && v != null)
-                    myset.Add(v);
+                // Add skips nulls and repeats and keeps the list sorted, which the binary search
+                // in Contains needs for the next value.
+                Add(v);
             }
             HomogenityTest();
         }
