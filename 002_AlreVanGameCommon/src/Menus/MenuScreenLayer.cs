@@ -41,9 +41,9 @@ namespace AlreVan.GameCommon.Menus
                 // Wrapping descrease
                 else if (value < selectedMenuIndex)
                 {
-                    // Adds Count before the modulo so it stays non-negative. From -1 it moves to
-                    // Count-2, not the last option.
-                    int newSelectedMenuIndex = (selectedMenuIndex + menuOptions.Count - 1) % menuOptions.Count;
+                    // Adds Count before the modulo so it stays non-negative. From -1 (nothing
+                    // hovered) it moves to the last option.
+                    int newSelectedMenuIndex = (selectedMenuIndex < 0) ? menuOptions.Count - 1 : (selectedMenuIndex + menuOptions.Count - 1) % menuOptions.Count;
                     ChangeSelectedOption(newSelectedMenuIndex, -1);
                 }
             }
@@ -175,21 +175,19 @@ namespace AlreVan.GameCommon.Menus
         public bool ChooseOption(int OptionIndex)
         {
             bool retVal = false;
-            // Checks only the upper bound of OptionIndex, then selects the option at
-            // selectedMenuIndex, not at OptionIndex.
-            if(this.menuOptions.Count > OptionIndex)
+            if(OptionIndex >= 0 && this.menuOptions.Count > OptionIndex)
             {
                 if (this.PlaySoundOnSelection)
                 {
                     Sound.PlayDirect(HiveSound.Menu_Click);
                 }
-                MenuOption option = this.menuOptions[selectedMenuIndex];
+                MenuOption option = this.menuOptions[OptionIndex];
                 option.SetSelected();   // Set the proper flags in this MenuOption object.
                 retVal = true;
             }
             else
             {
-                String warning = "Tried to select a menu-option at index " + this.selectedMenuIndex.ToString() +
+                String warning = "Tried to select a menu-option at index " + OptionIndex.ToString() +
                     " but there are only " + this.menuOptions.Count.ToString() + " menu options.";
                 Logger.log(LogLevel.ERROR, warning);
             }
@@ -294,7 +292,8 @@ namespace AlreVan.GameCommon.Menus
 
         public void UnhoverCurrentOption()
         {
-            if (selectedMenuIndex >= 0)
+            // An index left past the end by Clear has no option to unhover.
+            if (selectedMenuIndex >= 0 && selectedMenuIndex < this.menuOptions.Count)
             {
                 this.menuOptions[selectedMenuIndex].SetNotHovered();
             }
