@@ -281,25 +281,25 @@ namespace AlreVan.GameCommon.Menus
             // Please select a game from the list!
             if (gamesListLayer.SelectedOptionIndex >= 0)
             {
-                // The selected index is used directly as an index into _availableSessions. This
-                // works because the list holds only sessions with open slots and is filled in
-                // collection order.
-                if (_availableSessions[gamesListLayer.SelectedOptionIndex].OpenPublicGamerSlots > 0)
+                // The list holds only sessions with open slots, in collection order, so the
+                // selected index counts among those sessions, not among all of them.
+                AvailableNetworkSession selectedSession = _availableSessions.Where(s => s.OpenPublicGamerSlots > 0).ElementAt(gamesListLayer.SelectedOptionIndex);
+                if (selectedSession.OpenPublicGamerSlots > 0)
                 {
                     try
                     {
-                        Game.Controller.NetworkSession = NetworkSession.Join(_availableSessions[gamesListLayer.SelectedOptionIndex]);
+                        Game.Controller.NetworkSession = NetworkSession.Join(selectedSession);
                         Game.Controller.HookNetworkSessionEvents();
 
                         Game.Data.NextScreenIdentifier = _nextScreenIdentifier;
                     }
-                    catch (NetworkException x)
+                    catch (Exception x) when (x is NetworkException || x is InvalidOperationException)
                     {
                         Logger.log(LogLevel.WARNING, "Caught exception in " +
                             MethodBase.GetCurrentMethod().Name + ": " + x);
 
-                        // Only NetworkException is caught here, so other failures from Join reach
-                        // the caller.
+                        // As in QuickMatch, a session that ended before the join fails with a
+                        // network or invalid-operation error; other failures reach the caller.
                         MessageBoxUtil.Notify("Error while trying to join the game.\n\n" +
                             "It appears something is wrong with your internet connection.");
 
@@ -506,6 +506,9 @@ namespace AlreVan.GameCommon.Menus
                     {
                         // EndFind may throw InvalidOperationException; the handler below then
                         // starts a fresh search.
+                        // The sessions of the previous search are released before being replaced.
+                        if (_availableSessions != null && !_availableSessions.IsDisposed)
+                            _availableSessions.Dispose();
                         _availableSessions = NetworkSession.EndFind(result);
 
                         // Check to see if we got any sessions.
