@@ -444,12 +444,15 @@ namespace AlreVan.GameCommon {
 		/// <param name="sender">Who sent the event.</param>
 		/// <param name="gamerLeftEventArgs">Event arguments.</param>
 		public virtual void NetworkSession_GamerLeft(object sender, GamerLeftEventArgs gamerLeftEventArgs) {
+			// Read before the host's EndGame below, which can take the session out of Playing.
+			bool wasPlaying = NetworkSession.SessionState == NetworkSessionState.Playing;
+
 			// End the game for everyone if this machine is the host
-			if (NetworkSession.IsHost && NetworkSession.SessionState == NetworkSessionState.Playing) {
+			if (NetworkSession.IsHost && wasPlaying) {
 				// Tell clients that the game has ended.
 				NetworkSession.EndGame();
-				// The host also ends the game when a local gamer leaves; only the client-side end
-				// below is skipped.
+				// The host also ends the game when a local gamer leaves; only the end below is
+				// skipped.
 				NetworkSession.Update();
 			}
 
@@ -459,9 +462,8 @@ namespace AlreVan.GameCommon {
 			}
 
 			// End the game for remaining local players if someone else left
-			if (NetworkSession.SessionState == NetworkSessionState.Playing) {
-				// The host has ended the session game above, so the state is only still Playing
-				// here on a client.
+			if (wasPlaying) {
+				// The host as well as a client: the session's GameEnded handler skips the host.
 				GameHasEnded(false);
 			}
 		}
