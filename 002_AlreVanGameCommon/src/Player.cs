@@ -38,7 +38,7 @@ namespace AlreVan.GameCommon
         }
 
         
-        private TPlayerData data;
+        protected TPlayerData data;
         public TPlayerData Data
         {
             get { return data; }

@@ -20,9 +20,7 @@ namespace AlreVan.GameCommon.Player
         public RemotePlayer(TPlayerArmyType ArmyType, NetworkGamer networkGamer)
             : base(ArmyType)
         {
-            // Data is copied into a local first. If TPlayerData is a struct, assigning
-            // NetworkGamer to the copy would not update the player's data.
-            TPlayerData data = Data;
+            // Set on the field itself, so a struct TPlayerData is changed in place, not in a copy.
             data.NetworkGamer = networkGamer;
         }
 
