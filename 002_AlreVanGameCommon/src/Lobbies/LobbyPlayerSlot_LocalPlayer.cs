@@ -47,10 +47,12 @@ namespace AlreVan.GameCommon.Lobbies
 
       public override void RefreshSlot(NetworkSession currentNetworkSession)
       {
-         this.IsOccupied = false;
-         // Cycling false then true fires OnPlayerLeftSlot, then reloads sign-in data, name and
-         // picture for the slot's gamer.
-         this.IsOccupied = true;
+         // Setting true again reloads sign-in data, name and picture for the slot's gamer; an
+         // empty slot stays empty, and nobody has left.
+         if (this.IsOccupied)
+         {
+            this.IsOccupied = true;
+         }
       }
 
 
@@ -89,8 +91,10 @@ namespace AlreVan.GameCommon.Lobbies
                      try
                      {
                         GamerProfile profile = signedInGamer.GetProfile();
-                        System.IO.Stream img = profile.GetGamerPicture();
-                        this._gamerPicture = Texture2D.FromStream(GameBase.GraphicsDevice, img);
+                        using (System.IO.Stream img = profile.GetGamerPicture())
+                        {
+                           this._gamerPicture = Texture2D.FromStream(GameBase.GraphicsDevice, img);
+                        }
                      }
                      catch (InvalidOperationException e)
                      {

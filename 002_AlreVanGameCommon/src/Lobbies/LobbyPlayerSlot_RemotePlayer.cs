@@ -131,8 +131,10 @@ namespace AlreVan.GameCommon.Lobbies
 					GamerProfile profile = networkGamer.GetProfile();
 
 					// Get their Gamer Picture
-					System.IO.Stream gamerPictureStream = profile.GetGamerPicture();
-					_gamerPicture = Texture2D.FromStream(GameBase.GraphicsDevice, gamerPictureStream);
+					using (System.IO.Stream gamerPictureStream = profile.GetGamerPicture())
+					{
+						_gamerPicture = Texture2D.FromStream(GameBase.GraphicsDevice, gamerPictureStream);
+					}
 				}
 				catch (InvalidOperationException ex)
 				{
