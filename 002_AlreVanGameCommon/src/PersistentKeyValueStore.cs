@@ -113,7 +113,7 @@ namespace AlreVan.GameCommon
 
         public void Load()
         {
-            // If reading fails, the store stays null, and later calls will throw.
+            // If reading fails, the store starts empty, as with no file.
             _keyValueStore = null;
             if (_isoFile.FileExists(FileName))
             {
@@ -130,6 +130,7 @@ namespace AlreVan.GameCommon
                 catch (Exception _e)
                 {
                     Logger.log(LogLevel.ERROR, "There was a problem while loading the PersistentKeyValueStore." + _e.Message);
+                    _keyValueStore = new Dictionary<String, String>();
                 }
             }
             else
@@ -210,6 +211,7 @@ namespace AlreVan.GameCommon
         /// </summary>
         public void Set(String keyName, String strValue)
         {
+            EnsureDataIsLoaded();
             _keyValueStore[keyName] = strValue;
             Save();
         }
