@@ -146,7 +146,16 @@ namespace AlreVan.GameCommon
                         {
                             // Use an XmlSerializer to deserialize the data from the stream
                             XmlSerializer xmlSerializer = new XmlSerializer(typeof(int));
-                            numberOfPromptsAlready = (int)xmlSerializer.Deserialize(fs);
+                            try
+                            {
+                                numberOfPromptsAlready = (int)xmlSerializer.Deserialize(fs);
+                            }
+                            catch (System.InvalidOperationException)
+                            {
+                                // A corrupt or empty file counts as zero prompts; it is not a
+                                // container failure to retry below.
+                                numberOfPromptsAlready = 0;
+                            }
                         }
                     }
                     catch (FileNotFoundException fnfe)
