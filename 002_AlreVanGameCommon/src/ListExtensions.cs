@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace AlreVan.GameCommon
 {
@@ -31,12 +32,13 @@ namespace AlreVan.GameCommon
 
             // Sort them, breaking ties using the original index.
             object genericComparer;
-            // A delegate is used as the dictionary key, so comparers are cached per comparison
-            // delegate. The dictionary has no lock, so it is shared state across callers.
+            // A delegate is used as the table key, so comparers are cached per comparison
+            // delegate. The table holds its keys weakly, so a cached comparer goes with its
+            // delegate.
             if (!stabilizingComparerLookup.TryGetValue(comparison, out genericComparer))
             {
                 genericComparer = new StabilizingComparer<T>(comparison);
-                stabilizingComparerLookup[comparison] = genericComparer;
+                stabilizingComparerLookup.AddOrUpdate(comparison, genericComparer);
             }
             itemsWithOriginalIndex.Sort((StabilizingComparer<T>)genericComparer);
 
@@ -57,7 +59,7 @@ namespace AlreVan.GameCommon
         // comparers to each stabilize different types of lists, we place one
         // instance of StabilizingComparer per comparison delegate, and need a
         // lookup structure to figure out when we can reuse existing ones.
-        static Dictionary<object, object> stabilizingComparerLookup = new Dictionary<object, object>();
+        static ConditionalWeakTable<object, object> stabilizingComparerLookup = new ConditionalWeakTable<object, object>();
 
 
         // This comparer applies the target comparison delegate, but if that returns

@@ -110,9 +110,12 @@ namespace AlreVan.GameCommon
         {
             if (isOpen)
             {
-                // In console mode textOut may never have been assigned, so this call relies on
-                // textOut being non-null.
-                textOut.Close();
+                // In console mode textOut may never have been assigned, and there is no file to
+                // close.
+                if (!consoleMode)
+                {
+                    textOut.Close();
+                }
                 isOpen = false;
             }
         }

@@ -21,22 +21,28 @@ namespace AlreVan.GameCommon
         /// </summary>
         public static void SetMinimumSize(int NewMinSize)
         {
-            int Required = NewMinSize - (_memoryPool.Count + _checkedOutCount);
-            if (Required > 0)
-                for (int ind = 0; ind < Required; ind++)
-                    _memoryPool.Push(new T());
+            lock (factoryLock)
+            {
+                int Required = NewMinSize - (_memoryPool.Count + _checkedOutCount);
+                if (Required > 0)
+                    for (int ind = 0; ind < Required; ind++)
+                        _memoryPool.Push(new T());
+            }
         }
 
         public static void SetMinimumSize(int NewMinSize, int MinCapacityOfUnallocatedObjects)
         {
-            int Required = NewMinSize - (_memoryPool.Count + _checkedOutCount);
-            if (Required > 0)
-                for (int ind = 0; ind < Required; ind++)
-                {
-                    T NewObject = new T();
-                    NewObject.Initialize(MinCapacityOfUnallocatedObjects);
-                    _memoryPool.Push(NewObject);
-                }
+            lock (factoryLock)
+            {
+                int Required = NewMinSize - (_memoryPool.Count + _checkedOutCount);
+                if (Required > 0)
+                    for (int ind = 0; ind < Required; ind++)
+                    {
+                        T NewObject = new T();
+                        NewObject.Initialize(MinCapacityOfUnallocatedObjects);
+                        _memoryPool.Push(NewObject);
+                    }
+            }
         }
 
 

@@ -149,7 +149,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     public enum GamerPresenceMode
     {
         AtMenu, SettingUpMatch, StartingGame, PlayingEasyAI, PlayingMediumAI, PlayingHardAI,
-        AtGameCompetitive2, AppInMarketplace
+        AtGameCompetitive2, AppInMarketplace, ConfiguringSettings
     }
 
     public class GamerPrivilegeException : Exception

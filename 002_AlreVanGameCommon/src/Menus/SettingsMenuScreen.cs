@@ -166,7 +166,7 @@ namespace AlreVan.GameCommon.Menus
                     menuLayer.SelectedOptionIndex = 0;
                 }
 
-                GamerPresenceMode presenceMode = GamerPresenceMode.AppInMarketplace;
+                GamerPresenceMode presenceMode = GamerPresenceMode.ConfiguringSettings;
 
                 // Every player, not only the one in control, gets the same presence mode while the
                 // menu is open.
