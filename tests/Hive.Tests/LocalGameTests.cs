@@ -443,5 +443,22 @@ namespace AlreVan.BoardGames.Hive.Tests
             Assert.Equal(2, RatingPromptsShown);
             yield return BackAtTheMainMenu(PassNPlay);
         }
+
+        [Fact]
+        public void AnEmptyRatingCountFileCountsAsNoPrompts()
+        {
+            game.Run(AnEmptyRatingCountFileScript());
+        }
+
+        IEnumerable AnEmptyRatingCountFileScript()
+        {
+            yield return game.On(ScreenIdentifier.MainMenu);
+            // As a save cut short leaves it; then what a win does for player one.
+            GameBase.HighscoresStorage.GetStorageContainer().CreateFile(RatingFile).Dispose();
+            AskForRatingUtil.PlayerWon(PlayerIndex.One);
+            yield return (Func<bool>)(() => GuideUtil.IsVisible);
+            Assert.Equal("Please rate this game! :)", Guide.TestAnswer(0));
+            Assert.Equal(1, RatingPromptsShown);
+        }
     }
 }

@@ -204,6 +204,41 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return BackToMainMenu();
         }
 
+        [Fact]
+        public void TheListedGameIsJoinedWhenAFullSessionWasFoundBeforeIt()
+        {
+            Paid(JoinPastAFullSession());
+        }
+
+        IEnumerable JoinPastAFullSession()
+        {
+            // A full session on the first port, then an open one: only the open one is listed.
+            NetworkSessionProperties properties = new NetworkSessionProperties();
+            properties[0] = 2;
+            NetworkSession full = NetworkSession.Create(NetworkSessionType.PlayerMatch, PlayerOne, 1, 0, properties);
+            NetworkSession open = NetworkSession.Create(NetworkSessionType.PlayerMatch, PlayerOne, 2, 0, properties);
+            try
+            {
+                yield return OnlineMenuItem(1);
+                var onlineMenu = game.Game.GetScreenByIdentifier(ScreenIdentifier.OnlineMultiplayerMainMenu);
+                FieldInfo search = typeof(OnlineGamesMenuScreen<HiveGameData, HiveGameSettings, HivePlayerData>)
+                    .GetField("_gameSearch", BindingFlags.NonPublic | BindingFlags.Instance);
+                yield return (Func<bool>)(() => search.GetValue(onlineMenu) == null);
+                yield return game.Press(Buttons.A);
+                yield return game.On(ScreenIdentifier.OnlineMultiplayerLobby);
+                Assert.Equal(2, open.AllGamers.Count);
+                Assert.Single(full.AllGamers);
+            }
+            finally
+            {
+                full.Dispose();
+                open.Dispose();
+            }
+            // The host has gone, so the lobby gives way to the online menu.
+            yield return game.On(ScreenIdentifier.OnlineMultiplayerMainMenu);
+            yield return BackToMainMenu();
+        }
+
         HiveController NewController()
         {
             HiveController hive = new HiveController();
