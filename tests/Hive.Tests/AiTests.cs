@@ -170,6 +170,45 @@ namespace AlreVan.BoardGames.Hive.Tests
             Assert.True(IsLegal(ply), "not a legal ply: " + ply);
         }
 
+        [Fact]
+        public void EvaluatorCountsTheQueenSurroundOnceUnderABeetle()
+        {
+            // White's Queen at O under White's Beetle, with four Black pieces round it.
+            Put(Board, white, HiveGamePieceType.Queen, O);
+            Put(Board, white, HiveGamePieceType.Beetle, O);
+            Put(Board, black, HiveGamePieceType.Ant, Go(O, HexDirection.North));
+            Put(Board, black, HiveGamePieceType.Ant, Go(O, HexDirection.NE));
+            Put(Board, black, HiveGamePieceType.Ant, Go(O, HexDirection.SE));
+            Put(Board, black, HiveGamePieceType.Spider, Go(O, HexDirection.South));
+            var root = (HiveGameTreeNode)whiteController.GetRootNode();
+            double score = new HiveBoardEvaluator(white).Heuristic_Dumbot(root, controller.GameData.GameSettings);
+            root.Dispose();
+
+            // Only the Beetle moves (0.3 a move); four occupied neighbours cost the Queen -30.
+            IHiveGamePiece beetle = (IHiveGamePiece)Board.GetSpace(O).GetTopOccupant();
+            MovementRestriction restriction;
+            int beetleMoves = beetle.GetValidMoves(Board, beetle.Space, HivePlayerArmyType.White, out restriction).Count;
+            Assert.Equal(beetleMoves * 0.3 - 30, score, 6);
+        }
+
+        [Fact]
+        public void SiblingNodesKeepTheirOwnPositionHistory()
+        {
+            SetUpBlackThreat();
+            var root = whiteController.GetRootNode();
+            BList<IPly> plies = Factory<BList<IPly>>.Create();
+            whiteController.GetAllPossiblePlies(root, plies);
+            // The same ply tried in one sibling branch after another is never a repeat.
+            for (int i = 0; i < HiveController.NUM_REPEATED_POSITIONS_TO_FORCE_DRAW + 1; i++)
+            {
+                var child = (HiveGameTreeNode)whiteController.ModifyNode(root, plies[0]);
+                Assert.Equal(0, child.NumRepeatedPositions);
+                Assert.Null(whiteController.CheckIsGameOver(child));
+                child.Dispose();
+            }
+            root.Dispose();
+        }
+
         internal static List<string> LegalPlies(HivePlayerController mover)
         {
             var root = mover.GetRootNode();

@@ -386,7 +386,7 @@ namespace AlreVan.BoardGames.Hive.AI
                         }
                     }
 
-                    if (spaceCoord == myQueenCoord)
+                    if (spaceCoord == myQueenCoord && gamePiece == myQueen)
                     {
                         // Lists come from a pool and are handed back with Dispose right after use.
                         BList<HiveSpace> adjacentToJeweledQueen = Factory<BList<HiveSpace>>.Create(6);

@@ -28,13 +28,15 @@ namespace AlreVan.BoardGames.Hive.AI
 		}
 
 		/// <summary>
-		/// PositionHistory is shared by reference, not copied, so every node derived from this one
-		/// writes into the same history.
+		/// PositionHistory is copied into Dest's own dictionary, so each node derived from this one
+		/// keeps the history of its own line of play.
 		/// </summary>
 		public override void CopyTo(HiveGameTreeNode Dest)
 		{
 			base.CopyTo(Dest);
-			Dest.PositionHistory = this.PositionHistory;
+			Dest.PositionHistory.Clear();
+			foreach (KeyValuePair<int, int> position in this.PositionHistory)
+				Dest.PositionHistory[position.Key] = position.Value;
 			Dest.NumRepeatedPositions = this.NumRepeatedPositions;
 		}
 
