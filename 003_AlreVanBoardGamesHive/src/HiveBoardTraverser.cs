@@ -30,7 +30,7 @@ namespace AlreVan.BoardGames.Hive
 
                         if (hiveBoard.SpaceExists(coord) && !hiveBoard.GetSpace(coord).IsEmpty())
                         {
-                            if ((coordsToIgnore == null) || (coordsToIgnore != coord))
+                            if (((coordsToIgnore == null) || (coordsToIgnore != coord)) && !coordsInHiveResult.Contains(coord))
                             {
                                 coordsInHiveResult.Add(coord);
 

@@ -142,6 +142,8 @@ namespace AlreVan.BoardGames.Hive.Tests
             Queen queen = Put<Queen>(board, 0, 0, White);
             Put<Queen>(board, 0, 2, Black);
             Assert.Equal(new[] { C(-1, 1), C(0, 1) }, Moves(board, queen, White).OrderBy(c => c));
+            // Listing the moves first (as the move list does) leaves the Queen a move.
+            Assert.True(queen.HasAtLeastOneMove(board, queen.Space, White));
         }
 
         [Fact]
@@ -269,6 +271,20 @@ namespace AlreVan.BoardGames.Hive.Tests
         static ZeroSumGameOutcome.Result ResultOf(GameOutcome outcome, HivePlayerArmyType army)
         {
             return ((ZeroSumGameOutcome)outcome).ResultsByArmy[army];
+        }
+
+        [Fact]
+        public void HiveTraversalListsEachSpaceOnce()
+        {
+            // Two of (0,0)'s neighbours are also joined round the empty (0,1), so the traversal
+            // from the first reaches the second before (0,0) turns to it.
+            HiveBoard board = Factory<HiveBoard>.Create();
+            Put<Queen>(board, 0, 0, White);
+            Surround(board, C(0, 1));
+            BList<BoardCoord2D> connected = Factory<BList<BoardCoord2D>>.Create();
+            HiveBoardTraverser.GetAllCoordsConnected(board, C(0, 0), null, connected);
+            Assert.Equal(board.SpacesCount, connected.Count);
+            Assert.Equal(board.SpacesCount, connected.Distinct().Count());
         }
 
         [Fact]

@@ -136,9 +136,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
 						for (int i = 0; i < mySpace.AdjacentCoords.Count; i++)
 						{
 							BoardCoord2D destination = mySpace.AdjacentCoords[i];
-							// This reads validMoves left over from the last GetValidMoves call; an
-							// empty list means nothing is skipped.
-							if (IsFreeToMoveTo(board, mySpace, destination) && !validMoves.Contains(destination))
+							if (IsFreeToMoveTo(board, mySpace, destination))
 							{
 								bool hadToInstantiate = false;
 								HiveSpace destinationSpace = board.GetSpace(destination);
