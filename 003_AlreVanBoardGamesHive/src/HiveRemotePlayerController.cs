@@ -48,8 +48,8 @@ namespace AlreVan.BoardGames.Hive
                         NetworkGamer remoteGamer;
                         localGamer.ReceiveData(_packetReader, out remoteGamer);
                         // Data sent by local gamers is skipped, so a machine does not replay its
-                        // own moves.
-                        if (!remoteGamer.IsLocal)
+                        // own moves, and so is data whose sender has left the session (null).
+                        if (remoteGamer != null && !remoteGamer.IsLocal)
                         {
                             ply = HivePly<HivePly_Pass>.Read(this._packetReader);
                         }

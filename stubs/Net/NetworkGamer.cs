@@ -48,7 +48,8 @@ namespace Microsoft.Xna.Framework.Net
         {
             KeyValuePair<NetworkGamer, byte[]> packet;
             lock (Session.Lock) packet = Inbox.Dequeue();
-            sender = packet.Key;
+            // As in XNA, the sender is null once it has left the session.
+            sender = Session.AllGamers.Contains(packet.Key) ? packet.Key : null;
             data.SetData(packet.Value);
             return packet.Value.Length;
         }

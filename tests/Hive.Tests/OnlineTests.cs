@@ -204,6 +204,40 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return BackToMainMenu();
         }
 
+        [Fact]
+        public void APlyWhoseSenderHasLeftIsSkipped()
+        {
+            Paid(PlyWhoseSenderHasLeft());
+        }
+
+        IEnumerable PlyWhoseSenderHasLeft()
+        {
+            HiveGameSettings settings = new HiveGameSettings();
+            NetworkSession host = NetworkSession.Create(NetworkSessionType.PlayerMatch, PlayerOne, 2, 0, settings.ToNetworkSessionProperties());
+            NetworkSession joiner = JoinFirstFound();
+            yield return (Func<bool>)(() => { host.Update(); return host.AllGamers.Count == 2; });
+
+            // The host's side, with the joiner as the remote player whose turn it is.
+            HiveController hive = NewController();
+            hive.NetworkSession = host;
+            hive.NewGame();
+            var remote = new RemotePlayer<HivePlayerData, HivePlayerArmyType>(HivePlayerArmyType.Black, host.AllGamers[1]);
+            remote.Controller = new HiveRemotePlayerController(remote, hive);
+            hive.GameData.AddPlayer(remote);
+            remote.Data.TurnMode = TurnMode.Active;
+
+            // The joiner sends its first tile and leaves before the host reads it.
+            PacketWriter writer = new PacketWriter();
+            Factory<HivePly_Placement>.Create(HiveController.DEFAULT_STARTING_COORDS).Write(writer);
+            joiner.LocalGamers[0].SendData(writer, SendDataOptions.Reliable | SendDataOptions.InOrder);
+            joiner.Dispose();
+            yield return (Func<bool>)(() => { host.Update(); return host.AllGamers.Count == 1; });
+            Assert.True(host.LocalGamers[0].IsDataAvailable);
+            remote.Controller.Update(new GameTime());
+            Assert.Empty(hive.GameData.PlyHistory);
+            host.Dispose();
+        }
+
         HiveController NewController()
         {
             HiveController hive = new HiveController();
