@@ -117,13 +117,12 @@ namespace AlreVan.BoardGames.Hive
                         if (tileStack.Count > 0)
                         {
                             IHiveGamePiece pieceDummy = tileStack[0];
-                            // When a placement is found the loop breaks before Dispose, so that
-                            // list is never returned to the factory.
                             BList<BoardCoord2D> validPlacementLocations = Factory<BList<BoardCoord2D>>.Create(50); //50 is the optimum capacity -- i think
                             pieceDummy.GetValidPlacements(board, gameSettings, validPlacementLocations);
                             if (validPlacementLocations.Count > 0)
                             {
                                 result = true;
+                                validPlacementLocations.Dispose();
                                 break; //no need to keep looking at tilestacks
                             }
                             validPlacementLocations.Dispose();

@@ -43,7 +43,7 @@ namespace AlreVan.BoardGames.Hive
                 // raised.
                 if (_currentlyHoveredStack != value)
                 {
-                    Sound.PlayDirect(HiveSound.Denied);
+                    Sound.PlayDirect(HiveSound.Navigate);
                     // The event args record the old stack, so they must be built before the field
                     // is overwritten.
                     SelectedStackEventArgs args = null;

@@ -347,13 +347,13 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 		private static Dictionary<HivePlayerArmyType, Dictionary<int, string>> toStrings;
 
 		static HiveGamePiece() {
-			// Strings are built once per army and piece type so ToString does no allocation. Only
-			// these six types and two armies are filled in; any other combination has no entry.
+			// Strings are built once per army and piece type so ToString does no allocation. Every
+			// piece type of both armies is filled in.
 			toStrings = new Dictionary<HivePlayerArmyType, Dictionary<int, string>>(2);
 
 			foreach (HivePlayerArmyType armyType in new HivePlayerArmyType[] { HivePlayerArmyType.White, HivePlayerArmyType.Black }) {
 				toStrings[armyType] = new Dictionary<int, string>(5);
-				foreach (HiveGamePieceType pieceType in new HiveGamePieceType[] { HiveGamePieceType.Ant, HiveGamePieceType.Beetle, HiveGamePieceType.Grasshopper, HiveGamePieceType.Queen, HiveGamePieceType.Spider, HiveGamePieceType.Pillbug }) {
+				foreach (HiveGamePieceType pieceType in Enum.GetValues(typeof(HiveGamePieceType))) {
 					toStrings[armyType][(int)pieceType] = "HiveGamePiece{owner=" + armyType + ", type=" + pieceType + "}";
 				}
 			}

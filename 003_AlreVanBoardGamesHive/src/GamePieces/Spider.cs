@@ -174,8 +174,10 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                             // Drops the start coord, so the returned path holds only the three
                             // spaces stepped onto.
                             path.Remove(path[0]);
-                            // After the break, the matched path and any later ones are not
-                            // disposed inside the loop.
+                            // The matched path and all later ones go back to the factory before
+                            // the break.
+                            for (int i = allSpiderPathsOfLength.IndexOf(aPath); i < allSpiderPathsOfLength.Count; i++)
+                                allSpiderPathsOfLength[i].Dispose();
                             break;
                         }
                     }

@@ -35,7 +35,6 @@ namespace AlreVan.BoardGames.Hive.Views
             cursorVisual = new ModelVisual();
             cursorVisual.Enabled = GameData.Board.CursorEnabled;
             cursorVisual.Model = MotiveUtil.LoadContent<Model>("Models\\Wand\\Kunai");
-            cursorVisual.Position = BoardCoordFToPosition(GameData.Board.CursorCoordsF);
             cursorVisual.Opacity = CURSOR_VISUAL_OPACITY;
             AddVisual(cursorVisual);
             //---
@@ -75,6 +74,8 @@ namespace AlreVan.BoardGames.Hive.Views
             // For a regular hexagon the distance across flat sides is sqrt(3) times the edge; with
             // an edge of 1.0 this gives about 1.732.
             tileHeight = (float)Math.Sqrt(3.0f) * tileEdgeLength;
+            // The cursor is placed once the spacing it is placed by is known.
+            cursorVisual.Position = BoardCoordFToPosition(GameData.Board.CursorCoordsF);
             //---
             CreateSpaceVisuals();
             //---
@@ -508,6 +509,7 @@ namespace AlreVan.BoardGames.Hive.Views
                                     if (_pieceMap.TryGetValue(piece, out piecePart))
                                     {
                                         piecePart.Insect.Opacity = 0.0f;
+                                        piecePart.Insect.Enabled = false;
                                     }
                                 }
                             }
@@ -1018,7 +1020,7 @@ namespace AlreVan.BoardGames.Hive.Views
             Vector3 horizontal = Vector3.Cross(Axis, Vector3.UnitY);
             horizontal.Normalize();
             //Get a vertical rotation around said perpendicular axis.
-            return new Quaternion(horizontal, MathHelper.ToRadians(Degrees));
+            return Quaternion.CreateFromAxisAngle(horizontal, MathHelper.ToRadians(Degrees));
         }
 
         /// <summary>

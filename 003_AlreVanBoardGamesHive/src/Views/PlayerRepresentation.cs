@@ -679,6 +679,7 @@ namespace AlreVan.BoardGames.Hive.Views
             this.PlayerData.TurnModeChanged -= PlayerData_TurnModeChanged;
             this.PlayerData.IsDeterminingMoveChanged -= PlayerData_IsDeterminingMoveChanged;
             this.PlayerData.ArmyChanged -= PlayerData_OnArmyChanged;
+            this.PlayerData.PercentChanged -= PlayerData_PercentChanged;
 
             // All sprites owned by this panel are reported as removed, so the owner can drop them
             // from drawing.
