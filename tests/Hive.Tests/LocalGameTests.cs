@@ -160,17 +160,22 @@ namespace AlreVan.BoardGames.Hive.Tests
         {
             VirtualPad pad = player == PlayerIndex.One ? game.Pad : game.Pad2;
             BoardCoord2DF to = Data.Board.ConvertCoordToF(space);
-            while (!space.Equals(Data.Board.CursorCoords))
+            // A slow machine may run a few updates on the pushed stick after it is let go, so
+            // the wand is steered back until it rests on the space.
+            do
             {
-                // Each axis pushed well past the pad's dead zone while far from the centre.
-                BoardCoord2DF at = Data.Board.CursorCoordsF;
-                Vector2 stick = new Vector2(Math.Abs(to.X - at.X) > 0.15f ? Math.Sign(to.X - at.X) : 0,
-                    Math.Abs(to.Y - at.Y) > 0.3f ? -Math.Sign(to.Y - at.Y) : 0) * 0.8f;
-                pad.SetStick(0, stick);
-                yield return null;
-            }
-            pad.SetStick(0, Vector2.Zero);
-            yield return (Func<bool>)(() => !InputHelper.GamePads[player].ThumbstickMovementIsSignificant(Thumbstick.Left));
+                while (!space.Equals(Data.Board.CursorCoords))
+                {
+                    // Each axis pushed well past the pad's dead zone while far from the centre.
+                    BoardCoord2DF at = Data.Board.CursorCoordsF;
+                    Vector2 stick = new Vector2(Math.Abs(to.X - at.X) > 0.15f ? Math.Sign(to.X - at.X) : 0,
+                        Math.Abs(to.Y - at.Y) > 0.3f ? -Math.Sign(to.Y - at.Y) : 0) * 0.8f;
+                    pad.SetStick(0, stick);
+                    yield return null;
+                }
+                pad.SetStick(0, Vector2.Zero);
+                yield return (Func<bool>)(() => !InputHelper.GamePads[player].ThumbstickMovementIsSignificant(Thumbstick.Left));
+            } while (!space.Equals(Data.Board.CursorCoords));
         }
 
         /// <summary>
