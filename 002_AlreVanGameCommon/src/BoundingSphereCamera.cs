@@ -40,6 +40,8 @@ namespace AlreVan.GameCommon
                     _boundingSphereTarget.BoundingSphereChanged += _hasBoundingSphere_BoundingSphereChanged;
                 }
                 Invalidate();
+                // The new target is framed at once, not only when its sphere next changes.
+                _hasBoundingSphere_BoundingSphereChanged(this, EventArgs.Empty);
             }
         }
 
@@ -114,6 +116,11 @@ namespace AlreVan.GameCommon
             Invalidate();
         }
 
+        private void _pitch_ValueChanged(object sender, EventArgs e)
+        {
+            Invalidate();
+        }
+
         /// <summary>
         /// Recomputes the framing for the new sphere and animates distance and focal point over
         /// half a second rather than setting them directly.
@@ -152,7 +159,8 @@ namespace AlreVan.GameCommon
             // Yaw is applied before pitch, so pitch tilts about the camera's already-turned X
             // axis.
             Rotation = Quaternion.CreateFromAxisAngle(-Vector3.UnitY, _yaw.Value);
-            Rotation *= Quaternion.CreateFromAxisAngle(Vector3.UnitX, _pitch.Value);
+            // Clamped as the Pitch setter clamps, since an animation sets the value directly.
+            Rotation *= Quaternion.CreateFromAxisAngle(Vector3.UnitX, MathHelper.Clamp(_pitch.Value, -MAX_ANGLE, MIN_ANGLE));
 
             float distance = Distance;
             // Half the visible extent at the focal distance. For example, a distance of 10 with a
@@ -203,6 +211,8 @@ namespace AlreVan.GameCommon
         public override void Reset()
         {
             _pitch = new AnimatableProperty<Single>(0);
+            // A Pitch animation changes the value directly, so the camera is invalidated here.
+            _pitch.ValueChanged += _pitch_ValueChanged;
             _yaw = new AnimatableProperty<Single>(0);
           
             base.Reset();

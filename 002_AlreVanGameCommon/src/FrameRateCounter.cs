@@ -19,7 +19,6 @@ namespace AlreVan.GameCommon
         TimeSpan elapsedTime = TimeSpan.Zero;
 
         StringBuilder framerate_builder;
-        string framerate_string;
 
         bool isLoaded;
 
@@ -33,15 +32,6 @@ namespace AlreVan.GameCommon
             // Capacity and maximum capacity are both 64, so the text must never outgrow that
             // buffer.
             framerate_builder = new StringBuilder(64, 64);
-
-            // StringBuilder won't let us grab its contents directly, but the internal
-            // string object doesn't change.  So exploit this by grabbing that object
-            // directly with reflection to determine the string.
-            var _strField = typeof(StringBuilder).GetField("m_StringValue", 
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            // Keeps a reference to the builder's internal string, which Draw passes to the string
-            // overload of DrawString.
-            framerate_string = (string)_strField.GetValue(framerate_builder);
         }
 
         public void LoadContent_DuringLoadingScreen()
@@ -77,7 +67,8 @@ namespace AlreVan.GameCommon
             frameCounter++;
             if (frameRate < 60)
             {
-                DrawString(framerate_string, 32, 32);
+                // SpriteBatch draws the builder itself, so no string is made per frame.
+                DrawString(framerate_builder, 32, 32);
             }
         }
 

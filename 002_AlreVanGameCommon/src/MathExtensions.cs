@@ -66,8 +66,8 @@ namespace AlreVan.GameCommon
             // positive float.
             if (!angle.IsEqual(0.0f, float.Epsilon))
             {
-                // For opposite vectors the cross product is zero; without a fallback axis the
-                // rotation axis becomes NaN or zero.
+                // For opposite vectors the cross product is zero; the fallback axis, or else one
+                // square to source, is turned about instead.
                 Vector3 axis = source.AxisBetween(target, fallbackAxis);
                 quat = Quaternion.CreateFromAxisAngle(axis, angle);
             }
@@ -120,7 +120,7 @@ namespace AlreVan.GameCommon
                 float.IsNaN(axis.Z))
             {
                 axis = (fallbackAxis.HasValue) ?
-                    fallbackAxis.Value : Vector3.Zero;
+                    fallbackAxis.Value : Vector3.Cross(A, (A.Y != 0.0f || A.Z != 0.0f) ? Vector3.UnitX : Vector3.UnitY);
                 axis.Normalize();
             }
 

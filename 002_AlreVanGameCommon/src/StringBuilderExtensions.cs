@@ -136,6 +136,10 @@ namespace AlreVan.GameCommon
             }
             else
             {
+                // Rounded to decimal_places first, so a carry reaches the integer part: 0.9996 at
+                // 3 places gives 1.000.
+                float_val = (float)(Math.Round(float_val * Math.Pow(10, decimal_places), MidpointRounding.AwayFromZero) / Math.Pow(10, decimal_places));
+
                 // Concat the portion before the decmial point
                 int int_value = (int)float_val;
 
@@ -162,8 +166,6 @@ namespace AlreVan.GameCommon
                     --decimal_places;
                 } while (decimal_places > 0);
 
-                // When rounding carries, as with 0.9996 at 3 places giving 1000, the fraction
-                // prints one digit too many and the integer part is not incremented.
                 float_val += 0.5f;
                 StringBuilderExtensions.Concat(string_builder, (uint)float_val, fraction_digits, '0', 10);
             }

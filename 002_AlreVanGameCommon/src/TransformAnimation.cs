@@ -100,14 +100,13 @@ namespace AlreVan.GameCommon
         public bool Update(GameTime gameTime)
         {
             elapsed += gameTime.ElapsedGameTime;
-            // When the animation finishes, the values reset to identity rather than the end
-            // values, and AnimationComplete is raised. It is raised again on each later Update
-            // call.
+            // When the animation finishes, the values settle on the end values, and
+            // AnimationComplete is raised. It is raised again on each later Update call.
             if (elapsed >= duration)
             {
-                this.Position = Vector3.Zero;
-                this.Rotation = Quaternion.Identity;
-                this.Scale = Vector3.One;
+                this.Position = EndPosition;
+                this.Rotation = EndRotation;
+                this.Scale = EndScale;
                 if (AnimationComplete != null)
                 {
                     AnimationComplete(this, EventArgs.Empty);

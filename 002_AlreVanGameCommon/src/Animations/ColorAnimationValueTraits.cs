@@ -21,7 +21,7 @@ namespace AlreVan.GameCommon.Animations
         }
         public Color Add(Color A, float Units)
         {
-            return new Color(A.R + Units , A.G +  Units, A.B + Units, A.A + Units);
+            return new Color((int)(A.R + Units), (int)(A.G + Units), (int)(A.B + Units), (int)(A.A + Units));
         }
         /// <summary>
         /// Negative channel differences clamp to 0, so this cannot represent a negative offset.
@@ -42,12 +42,12 @@ namespace AlreVan.GameCommon.Animations
             return (float)Math.Sqrt((A.R - B.R) * (A.R - B.R) + (A.G - B.G) * (A.G - B.G) + (A.B - B.B)*(A.B - B.B) + (A.A - B.A)*(A.A - B.A));
         }
         /// <summary>
-        /// Each channel is blended and rounded to the nearest byte. FromNonPremultiplied multiplies
-        /// RGB by alpha.
+        /// Each channel is blended and rounded to the nearest byte. The colours are already
+        /// premultiplied, so RGB is not multiplied by alpha again.
         /// </summary>
         public Color Interpolate(Color A, Color B, float Percent)
         {
-            return Color.FromNonPremultiplied((int)Math.Round(A.R + (B.R - A.R) * Percent), (int)Math.Round(A.G + (B.G - A.G) * Percent), (int)Math.Round(A.B + (B.B - A.B) * Percent), (int)Math.Round(A.A + (B.A - A.A) * Percent));
+            return new Color((int)Math.Round(A.R + (B.R - A.R) * Percent), (int)Math.Round(A.G + (B.G - A.G) * Percent), (int)Math.Round(A.B + (B.B - A.B) * Percent), (int)Math.Round(A.A + (B.A - A.A) * Percent));
         }
 
         public void Set(Color Value, IAnimatableProperty<Color> Property)

@@ -113,8 +113,8 @@ namespace AlreVan.GameCommon.Animations
             TimeSpan detDuration;
             GetDurationDetails(ref DefaultSource, ref DefaultTarget, out detDuration);
             // The start delay counts toward the total, so GetAnimationTime keeps returning time
-            // during the delay.
-            return detDuration + StartDelay;
+            // during the delay. An unbounded duration stays unbounded.
+            return detDuration == TimeSpan.MaxValue ? detDuration : detDuration + StartDelay;
         }
 
         #endregion

@@ -49,8 +49,8 @@ namespace AlreVan.GameCommon.Animations
             TimeSpan result = TimeSpan.MaxValue;
             if (IterationLimit != null)
             {
-                // One frame per 1/60 s, e.g. 30 files give 0.5 s.
-                result = TimeSpan.FromSeconds(1 / 60.0 * files.Count);
+                // One frame per 1/60 s for each pass, e.g. 30 files over 2 passes give 1 s.
+                result = TimeSpan.FromSeconds(1 / 60.0 * files.Count * IterationLimit.Value);
             }
             return result;
         }
