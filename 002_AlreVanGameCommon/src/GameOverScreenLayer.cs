@@ -54,10 +54,16 @@ namespace AlreVan.GameCommon
 
             
 
-            // Both handlers stay subscribed to the game data for as long as that data lives;
-            // nothing shown removes them.
+            // Both handlers stay subscribed to the game data until Shutdown.
             Screen.Game.Data.GameOverStateChangedCallback += Data_GameOverStateChanged;
             Screen.Game.Data.PlyAnimationFinished += Data_PlyAnimationFinished;
+        }
+
+        public override void Shutdown()
+        {
+            base.Shutdown();
+            Screen.Game.Data.GameOverStateChangedCallback -= Data_GameOverStateChanged;
+            Screen.Game.Data.PlyAnimationFinished -= Data_PlyAnimationFinished;
         }
 
         void UpdateLegend()

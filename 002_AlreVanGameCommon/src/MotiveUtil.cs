@@ -152,8 +152,8 @@ namespace AlreVan.GameCommon
 		private static bool storageDeviceHasBeenSelected = false;
 		private static AsyncCallback motiveUtilAsyncCallback = null;
 		/// <summary>
-		/// The callback is always invoked with null when a connected device already exists, so it
-		/// must accept a null result.
+		/// The callback is invoked with null when a connected device already exists, or when the
+		/// Guide is up so no selector can open; it must accept a null result.
 		/// </summary>
 		public static void BeginShowStorageDeviceSelectorWithPossibleAlert(AsyncCallback callback)
 		{
@@ -173,10 +173,13 @@ namespace AlreVan.GameCommon
 				motiveUtilAsyncCallback = callback;
 				string message = "The Storage Device you were using appears to be gone. If you have removed a Memory Unit and wish to save to that unit, please put it back in before pressing \"OK\".";
 				
-				// If the Guide is already up, only a notification is queued and the stored
-				// callback is never called from here.
+				// If the Guide is already up, only a notification is queued and the caller hears
+				// of no device.
 				if ( GuideUtil.IsVisible )
+				{
 					MessageBoxUtil.Notify(message);
+					callback(null);
+				}
 				else
 				{
 					GuideUtil.BeginShowMessageBox(
@@ -190,9 +193,14 @@ namespace AlreVan.GameCommon
 			}
 			else if (!GuideUtil.IsVisible)// just bring up the storage device selector
 			{
-				// If the Guide is visible on a first request, no selector opens and the callback
-				// is never called, yet the flag below is still set.
 				StorageDevice.BeginShowSelector(new AsyncCallback(callback), null);
+			}
+			else
+			{
+				// No selector can open while the Guide is up: the caller hears of no device, and
+				// the flag below stays unset because none was selected.
+				callback(null);
+				return;
 			}
 
 			// From here on, a later missing device shows the warning before the selector.
@@ -217,12 +225,14 @@ namespace AlreVan.GameCommon
 				// waits first.
 				GuideUtil.WaitUntilGuideIsNotVisible();
 
-				// If the Guide is still visible after the wait, the request is dropped and the
-				// stored callback is cleared anyway.
+				// If the Guide is still visible after the wait, no selector opens and the stored
+				// callback hears of no device.
 				if (!GuideUtil.IsVisible)
 					StorageDevice.BeginShowSelector(
 						new AsyncCallback(motiveUtilAsyncCallback),
 						null);
+				else
+					motiveUtilAsyncCallback(null);
 
 				// clean up variables
 				motiveUtilAsyncCallback = null;
@@ -519,6 +529,8 @@ namespace AlreVan.GameCommon
 
 		#region Drawing utils
 
+		private static Texture2D pixel = null;
+
 		/// <summary>
 		/// This draws a bordered box, with the given rectangle size.<br></br>
 		/// Borders will be drawn within the rectangle's boundaries.
@@ -529,10 +541,12 @@ namespace AlreVan.GameCommon
 		/// <param name="borderColor"></param>
 		public static void DrawBorder(RelativeSpriteBatch spriteBatch, Rectangle rectangleToDraw, int thicknessOfBorder, Color borderColor)
 		{
-			// A new texture is created on every call and never disposed, so this allocates each
-			// frame it is drawn.
-			Texture2D pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-			pixel.SetData(new[] { Color.White });
+			// The white pixel is made once and shared with DrawRectangle.
+			if (pixel == null || pixel.IsDisposed)
+			{
+				pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
+				pixel.SetData(new[] { Color.White });
+			}
 
 			spriteBatch.Draw(pixel, new Rectangle(rectangleToDraw.X, rectangleToDraw.Y, rectangleToDraw.Width, thicknessOfBorder), borderColor);
 			spriteBatch.Draw(pixel, new Rectangle(rectangleToDraw.X, rectangleToDraw.Y, thicknessOfBorder, rectangleToDraw.Height), borderColor);
@@ -551,8 +565,11 @@ namespace AlreVan.GameCommon
 		/// <param name="rectangleColor"></param>
 		public static void DrawRectangle(RelativeSpriteBatch batch, Rectangle rectangleToDraw, Color rectangleColor)
 		{
-			Texture2D pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-			pixel.SetData(new[] { Color.White });
+			if (pixel == null || pixel.IsDisposed)
+			{
+				pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
+				pixel.SetData(new[] { Color.White });
+			}
 
 			batch.Draw(pixel, rectangleToDraw, rectangleColor);
 		}

@@ -42,8 +42,8 @@ namespace AlreVan.GameCommon
         public override void Draw(GameTime gameTime, RelativeSpriteBatch spriteBatch)
         {
             base.Draw(gameTime, spriteBatch);
-            // OnDraw must be set, or every draw throws.
-            OnDraw(spriteBatch);
+            // A layer with no draw callback, as AddTextureByName makes, shows only its image.
+            if (OnDraw != null) OnDraw(spriteBatch);
         }
     }
 }

@@ -89,7 +89,8 @@ namespace AlreVan.GameCommon
         public void SetTextureSequenceByFileName(List<string> textureNames)
         {
             // Clears only the sequence list; layers already passed to AddLayer remain on the
-            // screen, hidden.
+            // screen, hidden (the picture shown until now is hidden first).
+            foreach (IScreenLayer layer in LayerSequence) layer.IsVisible = false;
             LayerSequence.Clear();
             foreach (string textureName in textureNames)
             {

@@ -10,6 +10,7 @@ using AlreVan.GameCommon.Screens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
 using Xunit;
 using static AlreVan.BoardGames.Hive.Tests.AiTests;
 
@@ -329,13 +330,40 @@ namespace AlreVan.BoardGames.Hive.Tests
             yield return StartVsComputer(HiveSetting_WhoGoesFirst.P2);
             IPlayer<HivePlayerData> computer = Active;
             Assert.False(computer.IsHuman);
+            // A game-over layer already shut down, as of a screen built again, no longer follows the game.
+            var shutDown = new GameOverScreenLayer(game.Game.GetScreenByIdentifier(ScreenIdentifier.PlayingMainGame));
+            shutDown.Shutdown();
             SetUpWinInOne(Data.Board, computer, Other(computer));
             Func<bool> overlayShows = GameOverOverlayShows();
             yield return overlayShows;
+            Assert.False(shutDown.IsVisible);
             Assert.Equal(ZeroSumGameOutcome.Result.Win,
                 ((ZeroSumGameOutcome)Data.GameOutcome).ResultsByArmy[computer.Data.PlayerArmyType]);
             yield return game.Press(Buttons.A);
             yield return BackAtTheMainMenu(PlayVsComputer);
+        }
+
+        [Fact]
+        public void AStorageRequestWhileTheGuideIsUpHearsOfNoDevice()
+        {
+            game.Run(AStorageRequestWhileTheGuideIsUpHearsOfNoDeviceScript());
+        }
+
+        IEnumerable AStorageRequestWhileTheGuideIsUpHearsOfNoDeviceScript()
+        {
+            StorageDevice device = GameBase.StorageDevice;
+            GameBase.StorageDevice = null;
+            GuideUtil.BeginShowMessageBox(PlayerIndex.One, "Up", "", new[] { "OK" }, 0, MessageBoxIcon.Alert, r => GuideUtil.EndShowMessageBox(r), null);
+            bool heard = false;
+            MotiveUtil.BeginShowStorageDeviceSelectorWithPossibleAlert(r => heard = r == null);
+            Guide.TestAnswer(0);
+            GameBase.StorageDevice = device;
+            Assert.True(heard);
+            yield return (Func<bool>)(() => !GuideUtil.IsVisible);
+            // With the Guide gone the selector opens: no device had been selected before.
+            GameBase.StorageDevice = null;
+            MotiveUtil.BeginShowStorageDeviceSelectorWithPossibleAlert(r => GameBase.StorageDevice = StorageDevice.EndShowSelector(r));
+            Assert.NotNull(GameBase.StorageDevice);
         }
 
         [Fact]
