@@ -68,13 +68,15 @@ namespace AlreVan.GameCommon
             
             // Create the coplanar vertex points!
             // ==============================
-            for (float circleRadians = 0; circleRadians <= MathHelper.TwoPi; /* increment inside */ )
+            // Counted by vertex, since summing the float step can give one vertex too many or
+            // too few.
+            for (float circleRadians = 0; iCurVert <= sphereResolution; /* increment inside */ )
             {
                 verts[iCurVert++] = new VertexPositionColor(new Vector3((float)Math.Cos(circleRadians),
                     (float)Math.Sin(circleRadians), 0), Color.White);
 
                 // increment to the next rotational value to build the overall circle shape.
-                circleRadians += vertexChangeInRotationRadians;
+                circleRadians = iCurVert * vertexChangeInRotationRadians;
             }
 
             vertBuffer = new VertexBuffer(GameBase.GraphicsDevice, vertDecl, verts.Length,

@@ -220,8 +220,8 @@ namespace AlreVan.GameCommon
         /// </summary>
         protected override void UpdateBoundingGeometry()
         {
-            // Starting from an empty sphere at the origin means the merge always includes the
-            // origin.
+            // The empty sphere at the origin stands only for a model with no meshes; the first
+            // mesh's sphere replaces it, so the origin is not merged in.
             BoundingSphere = new BoundingSphere(Vector3.Zero, 0);
 
             if (Model != null)
@@ -236,7 +236,7 @@ namespace AlreVan.GameCommon
                     
                     BoundingBox.CreateFromSphere(meshBounds);
 
-                    BoundingSphere = BoundingSphere.CreateMerged(BoundingSphere, meshBounds);
+                    BoundingSphere = (mesh == Model.Meshes[0]) ? meshBounds : BoundingSphere.CreateMerged(BoundingSphere, meshBounds);
                 }
             }
 

@@ -11,7 +11,7 @@ namespace AlreVan.GameCommon
     /// Why not just draw a texture with an ordinary screen layer? Because it also automatically
     /// hides/shows it when the game is paused/unpaused.
     /// </summary>
-    public class PauseOverlayScreenLayer : SimpleTextureScreenLayer
+    public class PauseOverlayScreenLayer : SimpleTextureScreenLayer, IScreenLayer
     {
         #region Constructors
 
@@ -59,6 +59,16 @@ namespace AlreVan.GameCommon
             // Visible exactly while paused; the constructor sets the starting value because this
             // only fires on changes.
             IsVisible = NewPauseState;
+        }
+
+        /// <summary>
+        /// Stops listening for pause changes. IScreenLayer is named again on this class, so the
+        /// screen's Shutdown call reaches this method rather than only the base one.
+        /// </summary>
+        public new void Shutdown()
+        {
+            base.Shutdown();
+            Screen.Game.Data.PauseStateChanged -= Data_PauseStateChanged;
         }
 
         #endregion

@@ -171,7 +171,8 @@ namespace AlreVan.GameCommon
 
 		public void ShutdownMusic()
 		{
-			if ( this.IsMusicPlaying )
+			// A paused cue is stopped too, or it would outlive the screen.
+			if ( this.IsMusicPlaying || (this.cue != null && this.cue.IsPaused) )
 			{
 				Sound.Stop(this.cue);
 			}

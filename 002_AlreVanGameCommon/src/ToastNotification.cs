@@ -74,6 +74,16 @@ namespace AlreVan.GameCommon
         }
 
         /// <summary>
+        /// The toast's texture goes with it.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _boxBackgroundTexture != null)
+                _boxBackgroundTexture.Dispose();
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// Rewraps Message into stringLines and recomputes Height; BorderSize is added to the
         /// padding, so padding 10 with border 5 gives 15 on each side and a line width of fullWidth
         /// minus 30.
