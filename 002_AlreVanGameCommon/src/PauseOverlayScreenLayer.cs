@@ -11,7 +11,7 @@ namespace AlreVan.GameCommon
     /// Why not just draw a texture with an ordinary screen layer? Because it also automatically
     /// hides/shows it when the game is paused/unpaused.
     /// </summary>
-    public class PauseOverlayScreenLayer : SimpleTextureScreenLayer, IScreenLayer
+    public class PauseOverlayScreenLayer : SimpleTextureScreenLayer
     {
         #region Constructors
 
@@ -62,10 +62,9 @@ namespace AlreVan.GameCommon
         }
 
         /// <summary>
-        /// Stops listening for pause changes. IScreenLayer is named again on this class, so the
-        /// screen's Shutdown call reaches this method rather than only the base one.
+        /// Stops listening for pause changes.
         /// </summary>
-        public new void Shutdown()
+        public override void Shutdown()
         {
             base.Shutdown();
             Screen.Game.Data.PauseStateChanged -= Data_PauseStateChanged;

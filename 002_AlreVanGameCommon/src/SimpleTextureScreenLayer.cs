@@ -129,7 +129,7 @@ namespace AlreVan.GameCommon
             return 1.0f;
         }
 
-        public void Shutdown()
+        public virtual void Shutdown()
         {
             // Safe to call twice; the next Draw recreates the batch.
             if (batch != null)

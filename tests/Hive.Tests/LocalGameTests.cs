@@ -394,6 +394,8 @@ namespace AlreVan.BoardGames.Hive.Tests
         {
             StorageDevice device = GameBase.StorageDevice;
             GameBase.StorageDevice = null;
+            // As at the start, before a save in an earlier test chose a device.
+            typeof(MotiveUtil).GetField("storageDeviceHasBeenSelected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             GuideUtil.BeginShowMessageBox(PlayerIndex.One, "Up", "", new[] { "OK" }, 0, MessageBoxIcon.Alert, r => GuideUtil.EndShowMessageBox(r), null);
             bool heard = false;
             MotiveUtil.BeginShowStorageDeviceSelectorWithPossibleAlert(r => heard = r == null);
