@@ -532,6 +532,22 @@ namespace AlreVan.GameCommon
 		private static Texture2D pixel = null;
 
 		/// <summary>
+		/// One white pixel, made once and shared by DrawBorder and DrawRectangle.
+		/// </summary>
+		private static Texture2D Pixel
+		{
+			get
+			{
+				if (pixel == null || pixel.IsDisposed)
+				{
+					pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
+					pixel.SetData(new[] { Color.White });
+				}
+				return pixel;
+			}
+		}
+
+		/// <summary>
 		/// This draws a bordered box, with the given rectangle size.<br></br>
 		/// Borders will be drawn within the rectangle's boundaries.
 		/// </summary>
@@ -541,13 +557,7 @@ namespace AlreVan.GameCommon
 		/// <param name="borderColor"></param>
 		public static void DrawBorder(RelativeSpriteBatch spriteBatch, Rectangle rectangleToDraw, int thicknessOfBorder, Color borderColor)
 		{
-			// The white pixel is made once and shared with DrawRectangle.
-			if (pixel == null || pixel.IsDisposed)
-			{
-				pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-				pixel.SetData(new[] { Color.White });
-			}
-
+			Texture2D pixel = Pixel;
 			spriteBatch.Draw(pixel, new Rectangle(rectangleToDraw.X, rectangleToDraw.Y, rectangleToDraw.Width, thicknessOfBorder), borderColor);
 			spriteBatch.Draw(pixel, new Rectangle(rectangleToDraw.X, rectangleToDraw.Y, thicknessOfBorder, rectangleToDraw.Height), borderColor);
 			// The right and bottom strips sit inside the rectangle; for X=10, Width=100 and
@@ -565,13 +575,7 @@ namespace AlreVan.GameCommon
 		/// <param name="rectangleColor"></param>
 		public static void DrawRectangle(RelativeSpriteBatch batch, Rectangle rectangleToDraw, Color rectangleColor)
 		{
-			if (pixel == null || pixel.IsDisposed)
-			{
-				pixel = new Texture2D(GameBase.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-				pixel.SetData(new[] { Color.White });
-			}
-
-			batch.Draw(pixel, rectangleToDraw, rectangleColor);
+			batch.Draw(Pixel, rectangleToDraw, rectangleColor);
 		}
 
 
