@@ -132,7 +132,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
             // which will let the rich presence indicate what mode they are in
             // and what they're doing.
             foreach (SignedInGamer gamer in Gamer.SignedInGamers) {
-                gamer.Presence.PresenceMode = (GamerPresenceMode)6;
+                gamer.Presence.PresenceMode = GamerPresenceMode.AtGameCompetitive2;
             }
         }
 
