@@ -72,8 +72,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
             int activePlayerIndex = 0;
             for (int i = 0; i < GameData.Players.Count; i++) {
                 IPlayer<TPlayerData> player = GameData.Players[i];
-                TPlayerData playerData = player.Data;
-                if (playerData.IsMyTurn) {
+                if (player.Data.IsMyTurn) {
                     break;
                 }
                 activePlayerIndex++;
@@ -108,8 +107,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
                 activePlayerIndex++;
             }
 
-            IPlayer<TPlayerData> activePlayer = players[activePlayerIndex];
-            return activePlayer;
+            return players[activePlayerIndex];
         }
 
         /// <summary>
