@@ -151,9 +151,9 @@ namespace AlreVan.BoardGames.BoardGameCommon
             if (Board is TBoardType && Space is TSpaceType)
             {
                 // The turn player is cast without a type check, so a wrong army type throws here.
-                var movesTemp = GetValidMoves((TBoardType)Board, (TSpaceType)Space, (TPlayerArmyType)playerWhoseTurnItIs, out restriction);
-                for (int i = 0; i < movesTemp.Count; i++)
-                    moves.Add(movesTemp[i]);
+                var typedMoves = GetValidMoves((TBoardType)Board, (TSpaceType)Space, (TPlayerArmyType)playerWhoseTurnItIs, out restriction);
+                for (int i = 0; i < typedMoves.Count; i++)
+                    moves.Add(typedMoves[i]);
             }
             return moves;
         }
