@@ -651,8 +651,8 @@ namespace AlreVan.BoardGames.Hive
             }
 
             // Saved as the defaults that the settings screens will show next time.
-            PersistentKeyValueStore.GetSingleton().Set("TournamentRulesOnDefault", gameSettings.TournamentRules);
-            PersistentKeyValueStore.GetSingleton().Set("PillbugEnabledDefault", gameSettings.PillbugEnabled);
+            PersistentKeyValueStore.GetSingleton().Set(HiveGameSettings.SETTING_TOURNAMENTRULES_KEY, gameSettings.TournamentRules);
+            PersistentKeyValueStore.GetSingleton().Set(HiveGameSettings.SETTING_PILLBUGENABLED_KEY, gameSettings.PillbugEnabled);
         }
         #endregion
 

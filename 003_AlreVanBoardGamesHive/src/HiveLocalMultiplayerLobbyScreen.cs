@@ -71,7 +71,7 @@ namespace AlreVan.BoardGames.Hive
             // The base finish runs after both players are added, and only then are the game type
             // and next screen set.
             base.OnFinished();
-            ((HiveController)this.Game.Controller).SetGameType("Local Multiplayer");
+            ((HiveController)this.Game.Controller).SetGameType(HiveController.GAMETYPE_LOCAL_MULTIPLAYER);
 
             this.Game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen;
         }

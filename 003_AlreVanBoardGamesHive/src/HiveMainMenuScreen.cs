@@ -135,7 +135,7 @@ namespace AlreVan.BoardGames.Hive
             }
             else
             {
-                Microsoft.Xna.Framework.GamerServices.SignedInGamer gamer = LogicalGamer.GetSignedInGamer(0);
+                Microsoft.Xna.Framework.GamerServices.SignedInGamer gamer = LogicalGamer.GetSignedInGamer(LogicalGamerIndex.One);
                 // Goes online only with a signed-in gamer on the first logical slot whose
                 // privileges allow online sessions.
                 if (gamer == null)
@@ -164,7 +164,7 @@ namespace AlreVan.BoardGames.Hive
                 GameCommon.IBackgroundLayer> scoreScreen = (GameCommon.Screens.HighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData,
                 GameCommon.IBackgroundLayer>)Game.GetScreenByIdentifier(GameCommon.ScreenIdentifier.HighScoreScreen);
             // Logical gamer 0 is the one allowed to back out of the high score screen with B.
-            scoreScreen.LogicalGamerIndexThatOpenedScreen = 0; // Who gets to back out of hte high score screen by pressig B
+            scoreScreen.LogicalGamerIndexThatOpenedScreen = LogicalGamerIndex.One; // Who gets to back out of hte high score screen by pressig B
             Game.Data.NextScreenIdentifier = GameCommon.ScreenIdentifier.HighScoreScreen;
         }
 

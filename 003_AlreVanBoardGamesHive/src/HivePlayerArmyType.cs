@@ -8,8 +8,8 @@ namespace AlreVan.BoardGames.Hive {
         public const string WHITE_STR = "White";
         public const string BLACK_STR = "Black";
 
-        public static HivePlayerArmyType White = new HivePlayerArmyType("White");
-        public static HivePlayerArmyType Black = new HivePlayerArmyType("Black");
+        public static HivePlayerArmyType White = new HivePlayerArmyType(WHITE_STR);
+        public static HivePlayerArmyType Black = new HivePlayerArmyType(BLACK_STR);
 
         private HivePlayerArmyType(string armyTypeName) : base (armyTypeName) {
         }

@@ -311,7 +311,7 @@ namespace AlreVan.BoardGames.Hive
                 }
                 // The count is made from the tray itself rather than from _tilesLeft. For example,
                 // 11 at the start and 8 left gives 3.
-                if (_numTilesAtStart - tilesLeft == 3)
+                if (_numTilesAtStart - tilesLeft == HiveController.MAX_ALLOWED_MOVES_BEFORE_PLACING_QUEEN)
                 {
                     nextPlacementMustBeQueen = true;
                 }

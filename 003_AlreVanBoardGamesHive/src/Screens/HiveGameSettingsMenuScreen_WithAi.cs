@@ -53,7 +53,7 @@ namespace AlreVan.BoardGames.Hive.Screens
 
             // The viewing area height is 75 pixels per option, so it grows with the inserted
             // difficulty option. For example, 5 options give 375.
-            SetOptionViewingArea(new Rectangle(185, MENU_VIEWING_AREA_Y, MENU_VIEWING_AREA_WIDTH, 75 * OptionsCount));
+            SetOptionViewingArea(new Rectangle(MENU_VIEWING_AREA_X, MENU_VIEWING_AREA_Y, MENU_VIEWING_AREA_WIDTH, HEIGHT_PER_OPTION * OptionsCount));
         }
 
         private void AiDifficultyOnValueChanged(HiveSetting_AiDifficulty value)

@@ -204,7 +204,7 @@ namespace AlreVan.BoardGames.Hive.Screens.Lobbies
 
 			base.OnFinished();
 
-			Game.Controller.SetGameType("Online Multiplayer");
+			Game.Controller.SetGameType(HiveController.GAMETYPE_ONLINE_MULTIPLAYER);
 
 			// When the local gamer is a guest, logical gamers One and Two swap controller indexes
 			// so input maps to the guest's pad.
