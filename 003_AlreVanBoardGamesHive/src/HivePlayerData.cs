@@ -150,36 +150,36 @@ namespace AlreVan.BoardGames.Hive
 			TilesForPlacement.Clear();
 
             // Keys 0 to 4 are Ant, Beetle, Grasshopper, Queen and Spider, making 11 tiles in all.
-            TilesForPlacement[0] = Factory<BSet<IHiveGamePiece>>.Create(3);
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[1] = Factory<BSet<IHiveGamePiece>>.Create(2);
-            TilesForPlacement[1].Add(Factory<Beetle>.Create(PlayerArmyType));
-            TilesForPlacement[1].Add(Factory<Beetle>.Create(PlayerArmyType));
-            TilesForPlacement[2] = Factory<BSet<IHiveGamePiece>>.Create(3);
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[3] = Factory<BSet<IHiveGamePiece>>.Create(1);
-            TilesForPlacement[3].Add(Factory<Queen>.Create(PlayerArmyType));
-            TilesForPlacement[4] = Factory<BSet<IHiveGamePiece>>.Create(2);
-            TilesForPlacement[4].Add(Factory<Spider>.Create(PlayerArmyType));
-            TilesForPlacement[4].Add(Factory<Spider>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant] = Factory<BSet<IHiveGamePiece>>.Create(3);
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Beetle] = Factory<BSet<IHiveGamePiece>>.Create(2);
+            TilesForPlacement[(int)HiveGamePieceType.Beetle].Add(Factory<Beetle>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Beetle].Add(Factory<Beetle>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper] = Factory<BSet<IHiveGamePiece>>.Create(3);
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Queen] = Factory<BSet<IHiveGamePiece>>.Create(1);
+            TilesForPlacement[(int)HiveGamePieceType.Queen].Add(Factory<Queen>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Spider] = Factory<BSet<IHiveGamePiece>>.Create(2);
+            TilesForPlacement[(int)HiveGamePieceType.Spider].Add(Factory<Spider>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Spider].Add(Factory<Spider>.Create(PlayerArmyType));
             if (gameSettings != null && gameSettings.PillbugEnabled)
             {
-				TilesForPlacement[5] = Factory<BSet<IHiveGamePiece>>.Create(1);
-				TilesForPlacement[5].Add(Factory<Pillbug>.Create(PlayerArmyType));
+				TilesForPlacement[(int)HiveGamePieceType.Pillbug] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Pillbug].Add(Factory<Pillbug>.Create(PlayerArmyType));
             }
 			if (gameSettings != null && gameSettings.MosquitoEnabled)
 			{
 				// This stack and the next one are created empty, so they add nothing to the tile
 				// count.
-				TilesForPlacement[6] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Mosquito] = Factory<BSet<IHiveGamePiece>>.Create(1);
 			}
 			if (gameSettings != null && gameSettings.LadybugEnabled)
 			{
-				TilesForPlacement[7] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Ladybug] = Factory<BSet<IHiveGamePiece>>.Create(1);
 			}
 	
 			// For example, with the pillbug enabled this comes to 11 + 1 = 12.
