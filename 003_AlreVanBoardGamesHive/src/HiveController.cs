@@ -674,7 +674,7 @@ namespace AlreVan.BoardGames.Hive
             }
 
             playerWhoseTurnItShouldBe.Controller.OnTurnStart();
-            playerWhoseTurnItShouldBe.Data.TurnMode = (TurnMode)HiveTurnMode.ChoosingPieceToPlace;
+            playerWhoseTurnItShouldBe.Data.TurnMode = HiveTurnMode.ChoosingPieceToPlace;
 
             _activeHivePlayer = playerWhoseTurnItShouldBe;
         }
@@ -776,7 +776,7 @@ namespace AlreVan.BoardGames.Hive
                 if (hivePlayer.IsLocal && hivePlayer.IsHuman)
                 {
                     ZeroSumScore.ZeroSumOutcome compiledOutcome;
-                    switch (((ZeroSumGameOutcome)GameData.GameOutcome).ResultsByArmy[(PlayerArmyType)hivePlayer.Data.PlayerArmyType])
+                    switch (((ZeroSumGameOutcome)GameData.GameOutcome).ResultsByArmy[hivePlayer.Data.PlayerArmyType])
                     {
                         case ZeroSumGameOutcome.Result.Win:
                             compiledOutcome = ZeroSumScore.ZeroSumOutcome.Won;
@@ -911,7 +911,7 @@ namespace AlreVan.BoardGames.Hive
                 outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
                 outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tie);
             }
-            return (GameOutcome)outcome;
+            return outcome;
         }
         #endregion
 
@@ -1137,7 +1137,7 @@ namespace AlreVan.BoardGames.Hive
             foreach (KeyValuePair<BoardCoord2D, HiveSpace> kvp in GameData.Board.SpacesDict)
             {
                 space = kvp.Value;
-                pieceAtTopOfStack = (IHiveGamePiece)space.GetTopOccupant();
+                pieceAtTopOfStack = space.GetTopOccupant();
 
                 if (pieceAtTopOfStack != null &&
                     pieceAtTopOfStack.Owner == _activeHivePlayer.Data.PlayerArmyType)
@@ -1170,7 +1170,7 @@ namespace AlreVan.BoardGames.Hive
             HiveSpace space = GameData.Board.GetSpace(GameData.Board.CursorCoords);
             if (space != null && space.NumOccupants > 0)
             {
-                IHiveGamePiece peice = (IHiveGamePiece)space.GetTopOccupant();
+                IHiveGamePiece peice = space.GetTopOccupant();
 
                 GameData.SelectedPiece = peice;
                 SpaceBeingMovedFrom = space;
@@ -1203,7 +1203,7 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void MovePiece(HivePlayerController playerController, BoardCoord2D destinationToMovePieceTo)
         {
-            HivePly_Movement movementPly = Factory<HivePly_Movement>.Create((BoardCoord2D)SpaceBeingMovedFrom.Coord, destinationToMovePieceTo);
+            HivePly_Movement movementPly = Factory<HivePly_Movement>.Create(SpaceBeingMovedFrom.Coord, destinationToMovePieceTo);
 
             GameData.Board.CursorEnabled = false;
             ClearAllHighlights();

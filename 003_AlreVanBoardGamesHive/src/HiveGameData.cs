@@ -303,7 +303,7 @@ namespace AlreVan.BoardGames.Hive
                             var spaceOfInterest = piecesAndSurroundingCoordsOfInterest[i];
                             // Only the top occupant of each neighbour is added, because covered
                             // pieces under a beetle would not be visible.
-                            var pieceOnSpace = (IHiveGamePiece)Board.GetSpace(spaceOfInterest).GetTopOccupant();
+                            var pieceOnSpace = Board.GetSpace(spaceOfInterest).GetTopOccupant();
                             if(pieceOnSpace != null)
                                 piecesOfInterest.Add(pieceOnSpace);
                         }

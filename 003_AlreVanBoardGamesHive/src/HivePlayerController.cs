@@ -171,7 +171,7 @@ namespace AlreVan.BoardGames.Hive
             else if (ply is HivePly_Placement)
             {
                 HivePly_Placement hivePly_Placement = (HivePly_Placement)ply;
-                IHiveGamePiece gamePiece = (IHiveGamePiece)board.GetSpace(hivePly_Placement.LocationToPlacePiece).GetTopOccupant();
+                IHiveGamePiece gamePiece = board.GetSpace(hivePly_Placement.LocationToPlacePiece).GetTopOccupant();
                 board.RemovePiece(hivePly_Placement.LocationToPlacePiece, gamePiece);                
 
                 // The placed piece goes back to the other player's tiles, which assumes the turn
@@ -184,8 +184,8 @@ namespace AlreVan.BoardGames.Hive
                 HivePly_Movement hivePly_Movement = (HivePly_Movement)ply;
                 // The moved piece now sits at the ply's destination, so that is where undo picks
                 // it up and moves it back to the source.
-                HiveSpace sourceSpace = (HiveSpace)board.GetSpace(hivePly_Movement.DestinationLocation);
-                IHiveGamePiece piece = (IHiveGamePiece)sourceSpace.GetTopOccupant();
+                HiveSpace sourceSpace = board.GetSpace(hivePly_Movement.DestinationLocation);
+                IHiveGamePiece piece = sourceSpace.GetTopOccupant();
                 
                 //Enact movement
                 board.MovePiece(hivePly_Movement.DestinationLocation, piece, hivePly_Movement.SourceLocation, OnPlyFinished); //switch the source and dest locations -- thereby undoing the move
@@ -304,15 +304,15 @@ namespace AlreVan.BoardGames.Hive
                 HivePly_Placement hivePly_Placement = (HivePly_Placement)ply;
                 // The first tile of the matching type is used; any tile in a stack is
                 // interchangeable for placement.
-                IHiveGamePiece gamePiece = (IHiveGamePiece)activePlayerData.TilesForPlacement[(int)hivePly_Placement.PieceTypeToPlace].First();
+                IHiveGamePiece gamePiece = activePlayerData.TilesForPlacement[(int)hivePly_Placement.PieceTypeToPlace].First();
                 gamePiece.Owner = activePlayerData.PlayerArmyType; //Set the owner to us
                 HiveController.PlacePieceForData(hivePly_Placement.LocationToPlacePiece, gamePiece, board, activePlayerData);
             }
             else if (ply is HivePly_Movement)
             {
                 HivePly_Movement hivePly_Movement = (HivePly_Movement)ply;
-                HiveSpace sourceSpace = (HiveSpace)board.GetSpace(hivePly_Movement.SourceLocation);
-                IHiveGamePiece gamePiece = (IHiveGamePiece)sourceSpace.GetTopOccupant();
+                HiveSpace sourceSpace = board.GetSpace(hivePly_Movement.SourceLocation);
+                IHiveGamePiece gamePiece = sourceSpace.GetTopOccupant();
                 // The callback is null when called from ModifyNode, so a search copy has no view
                 // to wait for.
                 board.MovePiece(hivePly_Movement.SourceLocation, gamePiece, hivePly_Movement.DestinationLocation, plyFinished, activePlayerData.PlayerArmyType); //Last parameter is ROE
@@ -328,7 +328,7 @@ namespace AlreVan.BoardGames.Hive
                 BList<IPly> allPossiblePlies)
         {
             //Convenience variables
-            HivePlayerData playerData = (HivePlayerData)node.GetActivePlayer();
+            HivePlayerData playerData = node.GetActivePlayer();
 
             //
             //Placements:
@@ -373,7 +373,7 @@ namespace AlreVan.BoardGames.Hive
 
                     // Only the top piece of a stack can move, and it must belong to the active
                     // player.
-                    hivePiece = (IHiveGamePiece)currentSpace.GetTopOccupant(); //Active player must own topmost piece
+                    hivePiece = currentSpace.GetTopOccupant(); //Active player must own topmost piece
                     //Piece is valid for moving?
                     if (hivePiece != null && hivePiece.Owner == playerData.PlayerArmyType)
                     {
@@ -449,8 +449,8 @@ namespace AlreVan.BoardGames.Hive
 
             // The node is copied first, so the ply and the player switch never touch the parent
             // node the search still holds.
-            HiveGameTreeNode newState = (HiveGameTreeNode)result.Copy();
-            HivePlayerData activePlayerData = (HivePlayerData)newState.GetActivePlayer();
+            HiveGameTreeNode newState = result.Copy();
+            HivePlayerData activePlayerData = newState.GetActivePlayer();
 
             //Convenience variables
             HiveBoard board = newState.Board; //Board reference is changed

@@ -133,7 +133,7 @@ namespace AlreVan.BoardGames.Hive
             base.OnFinished();
 
             // Continue to the game settings screen for a game against the computer
-            _game.Data.NextScreenIdentifier = (ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_WithAi;
+            _game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen_WithAi;
         }
 
         #endregion

@@ -65,7 +65,7 @@ namespace AlreVan.BoardGames.Hive.Plies
             var hiveController = (HiveController)gameController;
             // The sound is taken from the piece still at the source, so this must run before the
             // move is enacted.
-            var piece = (IHiveGamePiece)hiveController.GameData.Board.GetSpace(this.SourceLocation).GetTopOccupant();
+            var piece = hiveController.GameData.Board.GetSpace(this.SourceLocation).GetTopOccupant();
             piece.PlayMovementSound();
         }
 

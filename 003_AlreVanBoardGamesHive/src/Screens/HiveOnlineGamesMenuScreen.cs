@@ -25,7 +25,7 @@ namespace AlreVan.BoardGames.Hive.Screens
         /// </summary>
         protected override void CreateGame(bool quickCreateWithNoGui)
         {
-            HiveGameSettingsMenuScreen_Online screen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier((ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online);
+            HiveGameSettingsMenuScreen_Online screen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier(HiveScreenIdentifier.GameSettingsScreen_Online);
             // This is set before the branch, so both paths create a PlayerMatch session.
             screen.NetworkSessionType = Microsoft.Xna.Framework.Net.NetworkSessionType.PlayerMatch;
 
@@ -36,12 +36,12 @@ namespace AlreVan.BoardGames.Hive.Screens
                 if (Game.Controller.GameData.GameSettings == null)
                     Game.Controller.GameData.GameSettings = new HiveGameSettings();
                 Game.Controller.GameData.GameSettings.RestoreDefaults();
-                HiveGameSettingsMenuScreen_Online gameSettingsScreen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier((ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online);
+                HiveGameSettingsMenuScreen_Online gameSettingsScreen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier(HiveScreenIdentifier.GameSettingsScreen_Online);
                 gameSettingsScreen.OnFinished();
             }
             else
             {
-                Game.Data.NextScreenIdentifier = (ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online;
+                Game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen_Online;
             }
         }
 
