@@ -48,8 +48,8 @@ namespace AlreVan.BoardGames.Hive
                 // the top piece.
                 for (int i = 0; i < newSpot.Occupants.Count; i++)
                 {
-                    IHiveGamePiece HGP = (IHiveGamePiece) newSpot.Occupants[i];
-                    Dest.pieces.Add(HGP , s.Coord);
+                    IHiveGamePiece piece = (IHiveGamePiece) newSpot.Occupants[i];
+                    Dest.pieces.Add(piece , s.Coord);
                 }
             }
 
@@ -217,7 +217,7 @@ namespace AlreVan.BoardGames.Hive
         /// then refines it against the hexagon's slanted edges.
         /// </summary>
         public override BoardCoord2D ConvertCoordFromF(BoardCoord2DF Coord) {
-            BoardCoord2D gridXYDecimals;
+            BoardCoord2D gridCoords;
 
             float halfTileWidth = TILE_WIDTH / 2;
             // With TILE_WIDTH 2, halfTileWidth is 1 and diagAdj is about 0.667, so mappedDist is X
@@ -230,7 +230,7 @@ namespace AlreVan.BoardGames.Hive
             // the point belongs to an odd row: Y 0 to 2 gives row 1.
             if (Math.Abs(Math.Abs(mappedDist) - Math.Abs(gridX)) > diagAdj) { // Too far from the LEFT
                 gridY = (int)Math.Floor(Coord.Y / TILE_HEIGHT) * 2 + 1;
-                gridXYDecimals = BoardCoord2D.Get(gridX, gridY);
+                gridCoords = BoardCoord2D.Get(gridX, gridY);
             } else { // In-centre. determine closeness.
                 float offset = Coord.Y + (TILE_HEIGHT / 2);
                 // The half-tile shift centres even rows: Y from -1 to 1 gives row 0.
@@ -240,10 +240,10 @@ namespace AlreVan.BoardGames.Hive
                 float xDecimal = (mappedDist - gridX) * (halfTileWidth / diagAdj);
                 xDecimal *= 100;
                 float yDecimal = (offset - gridY) / TILE_HEIGHT * 100;
-                gridXYDecimals = BoardCoord2D.Get(gridX, gridY);
-                gridXYDecimals = RewriteCoordsIfOutsideOfHexagon(gridXYDecimals, xDecimal, yDecimal);
+                gridCoords = BoardCoord2D.Get(gridX, gridY);
+                gridCoords = RewriteCoordsIfOutsideOfHexagon(gridCoords, xDecimal, yDecimal);
             }
-            return gridXYDecimals;
+            return gridCoords;
         }
 
         /// <summary>

@@ -831,8 +831,8 @@ namespace AlreVan.BoardGames.Hive
 
             if (board.NumPieces >= MINIMUM_PIECE_COUNT_TO_CHECK_FOR_WIN)
             {
-                bool queenWhiteWon = false;
-                bool queenBlackWon = false;
+                bool whiteQueenSurrounded = false;
+                bool blackQueenSurrounded = false;
                 if (board.QueenHasBeenPlaced(HivePlayerArmyType.White) || board.QueenHasBeenPlaced(HivePlayerArmyType.Black))
                 {
                     BoardCoord2D blackQueenCoords = null;
@@ -844,11 +844,11 @@ namespace AlreVan.BoardGames.Hive
                         // is still found when a beetle sits on it.
                         for (int j = 0; j < space.Occupants.Count; j++)
                         {
-                            IHiveGamePiece pieceAtTopOfStack = (IHiveGamePiece)space.Occupants[j];
+                            IHiveGamePiece piece = (IHiveGamePiece)space.Occupants[j];
 
-                            if (pieceAtTopOfStack.PieceType == HiveGamePieceType.Queen)
+                            if (piece.PieceType == HiveGamePieceType.Queen)
                             {
-                                if (pieceAtTopOfStack.Owner == HivePlayerArmyType.White)
+                                if (piece.Owner == HivePlayerArmyType.White)
                                     whiteQueenCoords = space.Coord;
                                 else
                                     blackQueenCoords = space.Coord;
@@ -858,15 +858,15 @@ namespace AlreVan.BoardGames.Hive
 
                     // A player whose queen is surrounded loses. A queen that has not been placed
                     // can never be surrounded.
-                    queenWhiteWon = whiteQueenCoords != null && board.CoordsAreSurrounded(whiteQueenCoords);
-                    queenBlackWon = blackQueenCoords != null && board.CoordsAreSurrounded(blackQueenCoords);
+                    whiteQueenSurrounded = whiteQueenCoords != null && board.CoordsAreSurrounded(whiteQueenCoords);
+                    blackQueenSurrounded = blackQueenCoords != null && board.CoordsAreSurrounded(blackQueenCoords);
                 }
 
                 // If both queens are surrounded at once, the game is a tie. Otherwise the side
                 // whose queen is surrounded loses and the other side wins.
-                if (queenWhiteWon || queenBlackWon)
+                if (whiteQueenSurrounded || blackQueenSurrounded)
                 {
-                    if (queenWhiteWon && queenBlackWon != false)
+                    if (whiteQueenSurrounded && blackQueenSurrounded)
                     {
                         outcome = new ZeroSumGameOutcome();
                         outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
@@ -875,8 +875,8 @@ namespace AlreVan.BoardGames.Hive
                     else
                     {
                         outcome = new ZeroSumGameOutcome();
-                        outcome.RecordResult(HivePlayerArmyType.White, (queenWhiteWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
-                        outcome.RecordResult(HivePlayerArmyType.Black, (queenBlackWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
+                        outcome.RecordResult(HivePlayerArmyType.White, (whiteQueenSurrounded ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
+                        outcome.RecordResult(HivePlayerArmyType.Black, (blackQueenSurrounded ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
                     }
                 }
             }
@@ -1170,9 +1170,9 @@ namespace AlreVan.BoardGames.Hive
             HiveSpace space = GameData.Board.GetSpace(GameData.Board.CursorCoords);
             if (space != null && space.NumOccupants > 0)
             {
-                IHiveGamePiece peice = space.GetTopOccupant();
+                IHiveGamePiece piece = space.GetTopOccupant();
 
-                GameData.SelectedPiece = peice;
+                GameData.SelectedPiece = piece;
                 SpaceBeingMovedFrom = space;
                 HighlightValidMovements();
 

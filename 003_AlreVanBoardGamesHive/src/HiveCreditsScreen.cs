@@ -153,12 +153,12 @@ namespace AlreVan.BoardGames.Hive
 			relativeSpriteBatch.DrawString(font, promoText, new Vector2(175, yPos), Color.White);
 
 			// Draw book cover at the right edge of the title-safe area
-			int leftPadding = 35;
+			int rightPadding = 35;
 			Rectangle titleSafeArea = MotiveUtil.GetTitleSafeArea_WithWindowsScaling();
 			// Right-aligns the cover 35 units inside the title-safe edge. For example, with a safe
 			// area at X 64 and width 1152 and a 300-wide cover, X = 64 + 852 − 35 = 881, level
 			// with the text at yPos.
-			Rectangle bookDestinationRect = new Rectangle(titleSafeArea.X+(titleSafeArea.Width-bookCover.Width)-leftPadding, yPos, bookCover.Width, bookCover.Height);
+			Rectangle bookDestinationRect = new Rectangle(titleSafeArea.X+(titleSafeArea.Width-bookCover.Width)-rightPadding, yPos, bookCover.Width, bookCover.Height);
 			relativeSpriteBatch.Draw(bookCover, bookDestinationRect, Color.White);
 		}
 

@@ -175,8 +175,8 @@ namespace AlreVan.BoardGames.Hive
 					char symbol;
                     // Only the bottom piece of a stack chooses the letter. The pieces above it
                     // show up only as the height offset applied below.
-                    var ghp = space.GetBottomOccupant() as IHiveGamePiece;
-					switch(ghp.PieceType)
+                    var bottomPiece = space.GetBottomOccupant() as IHiveGamePiece;
+					switch(bottomPiece.PieceType)
 					{
 						case HiveGamePieceType.Ant:
 							symbol = 'A';

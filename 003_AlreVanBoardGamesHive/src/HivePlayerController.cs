@@ -184,8 +184,8 @@ namespace AlreVan.BoardGames.Hive
                 HivePly_Movement hivePly_Movement = (HivePly_Movement)ply;
                 // The moved piece now sits at the ply's destination, so that is where undo picks
                 // it up and moves it back to the source.
-                HiveSpace sourceSpace = board.GetSpace(hivePly_Movement.DestinationLocation);
-                IHiveGamePiece piece = sourceSpace.GetTopOccupant();
+                HiveSpace destinationSpace = board.GetSpace(hivePly_Movement.DestinationLocation);
+                IHiveGamePiece piece = destinationSpace.GetTopOccupant();
                 
                 //Enact movement
                 board.MovePiece(hivePly_Movement.DestinationLocation, piece, hivePly_Movement.SourceLocation, OnPlyFinished); //switch the source and dest locations -- thereby undoing the move
@@ -445,11 +445,11 @@ namespace AlreVan.BoardGames.Hive
         public GameTreeNode<HiveGameTreeNode, HivePlayerArmyType, HiveBoard, HivePlayerData> ModifyNode(
             GameTreeNode<HiveGameTreeNode, HivePlayerArmyType, HiveBoard, HivePlayerData> initialNode, IPly ply)
         {
-            HiveGameTreeNode result = (HiveGameTreeNode)initialNode;
+            HiveGameTreeNode initialHiveNode = (HiveGameTreeNode)initialNode;
 
             // The node is copied first, so the ply and the player switch never touch the parent
             // node the search still holds.
-            HiveGameTreeNode newState = result.Copy();
+            HiveGameTreeNode newState = initialHiveNode.Copy();
             HivePlayerData activePlayerData = newState.GetActivePlayer();
 
             //Convenience variables

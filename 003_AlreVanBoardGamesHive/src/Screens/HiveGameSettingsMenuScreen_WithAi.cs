@@ -39,7 +39,7 @@ namespace AlreVan.BoardGames.Hive.Screens
                 };
 
             // Display labels for each difficulty level; each one is matched to its enum value.
-            Dictionary<HiveSetting_AiDifficulty, string> difficultyValueUpdateable = new Dictionary
+            Dictionary<HiveSetting_AiDifficulty, string> difficultyLabels = new Dictionary
                 <HiveSetting_AiDifficulty, string>
             {
                 { HiveSetting_AiDifficulty.Easy, "Brood (easy)" },
@@ -49,7 +49,7 @@ namespace AlreVan.BoardGames.Hive.Screens
 
             this.InsertSetting
                 (difficultyOptionIndex, new GameSettingMenuOption_EnumStrings<HiveSetting_AiDifficulty>
-                    ("Difficulty", difficultyOnValueChanged, difficultyRefreshValueFromSettings, difficultyValueUpdateable));
+                    ("Difficulty", difficultyOnValueChanged, difficultyRefreshValueFromSettings, difficultyLabels));
 
             // The viewing area height is 75 pixels per option, so it grows with the inserted
             // difficulty option. For example, 5 options give 375.

@@ -141,18 +141,18 @@ namespace AlreVan.BoardGames.Hive.Screens.Lobbies
 			{
 				// Starts true and is cleared if any remaining slot still blocks backing out; only
 				// when none does is the lobby left.
-				bool foundAnotherSlotThatIsntAnnoying = true;
+				bool noOtherSlotPreventsBackingOut = true;
 				for (int i = 0; i < NumSlots(); i++)
 				{
 					LobbyPlayerSlot slot = GetSlot(i);
 					if ((slot.GetGamerTag() != args.GamerTagOfPlayerThatLeft) &&
 						 slot.IsPreventingBackingOutOfLobby())
 					{
-						foundAnotherSlotThatIsntAnnoying = false;
+						noOtherSlotPreventsBackingOut = false;
 					}
 				}
 
-				if (foundAnotherSlotThatIsntAnnoying)
+				if (noOtherSlotPreventsBackingOut)
 				{
 					Game.Data.NextScreenIdentifier = PreviousScreenIdentifier;
 				}
