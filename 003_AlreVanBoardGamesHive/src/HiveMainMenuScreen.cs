@@ -47,8 +47,7 @@ namespace AlreVan.BoardGames.Hive
 
         public override TextMenuScreenLayer CreateMenuLayer()
         {
-            TextMenuScreenLayer menuLayer = new TextMenuScreenLayer(this);
-            return menuLayer;
+            return new TextMenuScreenLayer(this);
         }
 
         /// <summary>

@@ -57,8 +57,7 @@ namespace AlreVan.BoardGames.Hive {
         }
 
         public override string ToString() {
-            string str = "HivePlayerArmyType{'" + ArmyTypeName + "'}";
-            return str;
+            return "HivePlayerArmyType{'" + ArmyTypeName + "'}";
         }
     }
 }

@@ -324,9 +324,8 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void RemoveTileFromAvailableTiles(IHiveGamePiece pieceBeingPlaced)
         {
-            Dictionary<int, BSet<IHiveGamePiece>> tilesForPlacement = TilesForPlacement;
             // Throws if the piece's type has no stack in the tray.
-            BSet<IHiveGamePiece> pieceTypeTiles = tilesForPlacement[(int)pieceBeingPlaced.PieceType];
+            BSet<IHiveGamePiece> pieceTypeTiles = TilesForPlacement[(int)pieceBeingPlaced.PieceType];
 
             // _tilesLeft and PieceRemoved change only when the piece was actually in the stack.
             if (pieceTypeTiles.Contains(pieceBeingPlaced))
@@ -356,8 +355,7 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void RestoreTileToAvailableTiles(IHiveGamePiece pieceBeingRestored)
         {
-            Dictionary<int, BSet<IHiveGamePiece>> tilesForPlacement = TilesForPlacement;
-            BSet<IHiveGamePiece> pieceTypeTiles = tilesForPlacement[(int)pieceBeingRestored.PieceType];
+            BSet<IHiveGamePiece> pieceTypeTiles = TilesForPlacement[(int)pieceBeingRestored.PieceType];
 
             // Unlike removal, nothing is checked here, so restoring a piece twice counts it twice.
             _tilesLeft++;

@@ -61,10 +61,9 @@ namespace AlreVan.BoardGames.Hive.Plies
         }
 
         public override string ToString() {
-            string str = MethodBase.GetCurrentMethod().DeclaringType
+            return MethodBase.GetCurrentMethod().DeclaringType
                 + "{PieceTypeToPlace: " + PieceTypeToPlace
                 + ", LocationToPlacePiece: " + LocationToPlacePiece + "}";
-            return str;
         }
 
         public override int GetHashCode() {
