@@ -21,7 +21,7 @@ namespace AlreVan.BoardGames.Hive
                     coordsInHiveResult.Add(startingCoords);
 
                     // A temporary space is created only to read AdjacentCoords, and it is disposed
-                    // at line 138.
+                    // at the end of this block.
                     HiveSpace startingCoordsSpace = Factory<HiveSpace>.Create(startingCoords);
 
                     for (int i = 0; i < startingCoordsSpace.AdjacentCoords.Count; i++)
@@ -57,7 +57,7 @@ namespace AlreVan.BoardGames.Hive
         private static void TraverseFrom(HiveBoard hiveBoard, BList<BoardCoord2D> coordsInHive, BoardCoord2D coordsToProcess, HexDirection cameFrom, BoardCoord2D coordsToIgnore)
         {
             // The capacity of 3 matches the three coordinates added by
-            // UntouchedCoordsFromDirection. The list is disposed at line 162.
+            // UntouchedCoordsFromDirection. The list is disposed at the end.
             BList<BoardCoord2D> untouchedSharedNeighbors = Factory<BList<BoardCoord2D>>.Create(3);
             UntouchedCoordsFromDirection(coordsToProcess, cameFrom, untouchedSharedNeighbors);
 

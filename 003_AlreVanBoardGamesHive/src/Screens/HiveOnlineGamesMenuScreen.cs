@@ -31,7 +31,7 @@ namespace AlreVan.BoardGames.Hive.Screens
 
             if (quickCreateWithNoGui)
             {
-                // The settings object is created only if it is missing. Line 35 then resets it, so
+                // The settings object is created only if it is missing. RestoreDefaults then resets it, so
                 // a quick game never keeps earlier choices.
                 if (Game.Controller.GameData.GameSettings == null)
                     Game.Controller.GameData.GameSettings = new HiveGameSettings();
