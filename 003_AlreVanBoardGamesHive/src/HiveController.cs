@@ -461,8 +461,8 @@ namespace AlreVan.BoardGames.Hive
             HiveOnlineMultiplayerLobbyScreen onlineMultiplayerLobbyScreen = new HiveOnlineMultiplayerLobbyScreen(game);
             screenMap.Add(ScreenIdentifier.OnlineMultiplayerLobby, onlineMultiplayerLobbyScreen);
 
-            HiveGameSettingsMenuScreen hg_settingsMenuScreen = new HiveGameSettingsMenuScreen(game);
-            screenMap.Add(HiveScreenIdentifier.GameSettingsScreen, hg_settingsMenuScreen);
+            HiveGameSettingsMenuScreen gameSettingsMenuScreen = new HiveGameSettingsMenuScreen(game);
+            screenMap.Add(HiveScreenIdentifier.GameSettingsScreen, gameSettingsMenuScreen);
 
             HiveGameSettingsMenuScreen_WithAi gameSettingsMenuScreen_WithAi = new HiveGameSettingsMenuScreen_WithAi(game);
             screenMap.Add(HiveScreenIdentifier.GameSettingsScreen_WithAi, gameSettingsMenuScreen_WithAi);
@@ -471,12 +471,12 @@ namespace AlreVan.BoardGames.Hive
             screenMap.Add(ScreenIdentifier.PlayingMainGame, hiveGameScreen);
             hiveGameScreen.EnabledChanged += new EventHandler<EventArgs>(actualGameScreen_EnabledChanged);
 
-            ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> hs_hiveHighscoreScreen = new ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, VALID_GAME_TYPES);
-            screenMap.Add(ScreenIdentifier.HighScoreScreen, hs_hiveHighscoreScreen);
+            ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> highScoreScreen = new ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, VALID_GAME_TYPES);
+            screenMap.Add(ScreenIdentifier.HighScoreScreen, highScoreScreen);
 
             HiveRulesDialog instructionsDialog = new HiveRulesDialog(game, null);
-            DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> hs_instructionsDialogScreen = new DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, instructionsDialog, ScreenIdentifier.MainMenu);
-            screenMap.Add(HiveScreenIdentifier.Instructions, hs_instructionsDialogScreen);
+            DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> instructionsDialogScreen = new DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, instructionsDialog, ScreenIdentifier.MainMenu);
+            screenMap.Add(HiveScreenIdentifier.Instructions, instructionsDialogScreen);
 
             HiveCreditsScreen creditsScreen = new HiveCreditsScreen(game);
             screenMap.Add(HiveScreenIdentifier.Credits, creditsScreen);
