@@ -41,17 +41,17 @@ namespace AlreVan.BoardGames.Hive.Plies
             }
             return false;
         }
-        public static bool operator == (HivePly<T> bc1, HivePly<T> bc2) {
-			if (System.Object.ReferenceEquals(bc1, bc2)) {
+        public static bool operator == (HivePly<T> plyOne, HivePly<T> plyTwo) {
+			if (System.Object.ReferenceEquals(plyOne, plyTwo)) {
 				return true;
 			}
-			if (((object)bc1 == null) != ((object)bc2 == null)) {
+			if (((object)plyOne == null) != ((object)plyTwo == null)) {
 				return false;
 			}
-			return ((object)bc1 == null && (object)bc2 == null) || (bc1.Equals (bc2));
+			return ((object)plyOne == null && (object)plyTwo == null) || (plyOne.Equals (plyTwo));
 		}
-		public static bool operator != (HivePly<T> bc1, HivePly<T> bc2) {
-            return !(bc1 == bc2);
+		public static bool operator != (HivePly<T> plyOne, HivePly<T> plyTwo) {
+            return !(plyOne == plyTwo);
 		}
         public abstract HivePlyType GetHivePlyType();
         #endregion
