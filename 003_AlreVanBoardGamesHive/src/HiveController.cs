@@ -461,8 +461,8 @@ namespace AlreVan.BoardGames.Hive
             HiveOnlineMultiplayerLobbyScreen onlineMultiplayerLobbyScreen = new HiveOnlineMultiplayerLobbyScreen(game);
             screenMap.Add(ScreenIdentifier.OnlineMultiplayerLobby, onlineMultiplayerLobbyScreen);
 
-            HiveGameSettingsMenuScreen hg_settingsMenuScreen = new HiveGameSettingsMenuScreen(game);
-            screenMap.Add(HiveScreenIdentifier.GameSettingsScreen, hg_settingsMenuScreen);
+            HiveGameSettingsMenuScreen gameSettingsMenuScreen = new HiveGameSettingsMenuScreen(game);
+            screenMap.Add(HiveScreenIdentifier.GameSettingsScreen, gameSettingsMenuScreen);
 
             HiveGameSettingsMenuScreen_WithAi gameSettingsMenuScreen_WithAi = new HiveGameSettingsMenuScreen_WithAi(game);
             screenMap.Add(HiveScreenIdentifier.GameSettingsScreen_WithAi, gameSettingsMenuScreen_WithAi);
@@ -471,12 +471,12 @@ namespace AlreVan.BoardGames.Hive
             screenMap.Add(ScreenIdentifier.PlayingMainGame, hiveGameScreen);
             hiveGameScreen.EnabledChanged += new EventHandler<EventArgs>(actualGameScreen_EnabledChanged);
 
-            ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> hs_hiveHighscoreScreen = new ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, VALID_GAME_TYPES);
-            screenMap.Add(ScreenIdentifier.HighScoreScreen, hs_hiveHighscoreScreen);
+            ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> highScoreScreen = new ZeroSumHighScoreScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, VALID_GAME_TYPES);
+            screenMap.Add(ScreenIdentifier.HighScoreScreen, highScoreScreen);
 
             HiveRulesDialog instructionsDialog = new HiveRulesDialog(game, null);
-            DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> hs_instructionsDialogScreen = new DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, instructionsDialog, ScreenIdentifier.MainMenu);
-            screenMap.Add(HiveScreenIdentifier.Instructions, hs_instructionsDialogScreen);
+            DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer> instructionsDialogScreen = new DialogWrapperScreen<HiveGameData, HiveGameSettings, HivePlayerData, IBackgroundLayer>(game, instructionsDialog, ScreenIdentifier.MainMenu);
+            screenMap.Add(HiveScreenIdentifier.Instructions, instructionsDialogScreen);
 
             HiveCreditsScreen creditsScreen = new HiveCreditsScreen(game);
             screenMap.Add(HiveScreenIdentifier.Credits, creditsScreen);
@@ -651,8 +651,8 @@ namespace AlreVan.BoardGames.Hive
             }
 
             // Saved as the defaults that the settings screens will show next time.
-            PersistentKeyValueStore.GetSingleton().Set("TournamentRulesOnDefault", gameSettings.TournamentRules);
-            PersistentKeyValueStore.GetSingleton().Set("PillbugEnabledDefault", gameSettings.PillbugEnabled);
+            PersistentKeyValueStore.GetSingleton().Set(HiveGameSettings.SETTING_TOURNAMENTRULES_KEY, gameSettings.TournamentRules);
+            PersistentKeyValueStore.GetSingleton().Set(HiveGameSettings.SETTING_PILLBUGENABLED_KEY, gameSettings.PillbugEnabled);
         }
         #endregion
 
@@ -674,7 +674,7 @@ namespace AlreVan.BoardGames.Hive
             }
 
             playerWhoseTurnItShouldBe.Controller.OnTurnStart();
-            playerWhoseTurnItShouldBe.Data.TurnMode = (TurnMode)HiveTurnMode.ChoosingPieceToPlace;
+            playerWhoseTurnItShouldBe.Data.TurnMode = HiveTurnMode.ChoosingPieceToPlace;
 
             _activeHivePlayer = playerWhoseTurnItShouldBe;
         }
@@ -776,7 +776,7 @@ namespace AlreVan.BoardGames.Hive
                 if (hivePlayer.IsLocal && hivePlayer.IsHuman)
                 {
                     ZeroSumScore.ZeroSumOutcome compiledOutcome;
-                    switch (((ZeroSumGameOutcome)GameData.GameOutcome).ResultsByArmy[(PlayerArmyType)hivePlayer.Data.PlayerArmyType])
+                    switch (((ZeroSumGameOutcome)GameData.GameOutcome).ResultsByArmy[hivePlayer.Data.PlayerArmyType])
                     {
                         case ZeroSumGameOutcome.Result.Win:
                             compiledOutcome = ZeroSumScore.ZeroSumOutcome.Won;
@@ -831,8 +831,8 @@ namespace AlreVan.BoardGames.Hive
 
             if (board.NumPieces >= MINIMUM_PIECE_COUNT_TO_CHECK_FOR_WIN)
             {
-                bool queenWhiteWon = false;
-                bool queenBlackWon = false;
+                bool whiteQueenSurrounded = false;
+                bool blackQueenSurrounded = false;
                 if (board.QueenHasBeenPlaced(HivePlayerArmyType.White) || board.QueenHasBeenPlaced(HivePlayerArmyType.Black))
                 {
                     BoardCoord2D blackQueenCoords = null;
@@ -844,11 +844,11 @@ namespace AlreVan.BoardGames.Hive
                         // is still found when a beetle sits on it.
                         for (int j = 0; j < space.Occupants.Count; j++)
                         {
-                            IHiveGamePiece pieceAtTopOfStack = (IHiveGamePiece)space.Occupants[j];
+                            IHiveGamePiece piece = (IHiveGamePiece)space.Occupants[j];
 
-                            if (pieceAtTopOfStack.PieceType == HiveGamePieceType.Queen)
+                            if (piece.PieceType == HiveGamePieceType.Queen)
                             {
-                                if (pieceAtTopOfStack.Owner == HivePlayerArmyType.White)
+                                if (piece.Owner == HivePlayerArmyType.White)
                                     whiteQueenCoords = space.Coord;
                                 else
                                     blackQueenCoords = space.Coord;
@@ -858,15 +858,15 @@ namespace AlreVan.BoardGames.Hive
 
                     // A player whose queen is surrounded loses. A queen that has not been placed
                     // can never be surrounded.
-                    queenWhiteWon = whiteQueenCoords != null && board.CoordsAreSurrounded(whiteQueenCoords);
-                    queenBlackWon = blackQueenCoords != null && board.CoordsAreSurrounded(blackQueenCoords);
+                    whiteQueenSurrounded = whiteQueenCoords != null && board.CoordsAreSurrounded(whiteQueenCoords);
+                    blackQueenSurrounded = blackQueenCoords != null && board.CoordsAreSurrounded(blackQueenCoords);
                 }
 
                 // If both queens are surrounded at once, the game is a tie. Otherwise the side
                 // whose queen is surrounded loses and the other side wins.
-                if (queenWhiteWon || queenBlackWon)
+                if (whiteQueenSurrounded || blackQueenSurrounded)
                 {
-                    if (queenWhiteWon && queenBlackWon != false)
+                    if (whiteQueenSurrounded && blackQueenSurrounded)
                     {
                         outcome = new ZeroSumGameOutcome();
                         outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
@@ -875,8 +875,8 @@ namespace AlreVan.BoardGames.Hive
                     else
                     {
                         outcome = new ZeroSumGameOutcome();
-                        outcome.RecordResult(HivePlayerArmyType.White, (queenWhiteWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
-                        outcome.RecordResult(HivePlayerArmyType.Black, (queenBlackWon ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
+                        outcome.RecordResult(HivePlayerArmyType.White, (whiteQueenSurrounded ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
+                        outcome.RecordResult(HivePlayerArmyType.Black, (blackQueenSurrounded ? ZeroSumGameOutcome.Result.Loss : ZeroSumGameOutcome.Result.Win));
                     }
                 }
             }
@@ -911,7 +911,7 @@ namespace AlreVan.BoardGames.Hive
                 outcome.RecordResult(HivePlayerArmyType.White, ZeroSumGameOutcome.Result.Tie);
                 outcome.RecordResult(HivePlayerArmyType.Black, ZeroSumGameOutcome.Result.Tie);
             }
-            return (GameOutcome)outcome;
+            return outcome;
         }
         #endregion
 
@@ -1137,7 +1137,7 @@ namespace AlreVan.BoardGames.Hive
             foreach (KeyValuePair<BoardCoord2D, HiveSpace> kvp in GameData.Board.SpacesDict)
             {
                 space = kvp.Value;
-                pieceAtTopOfStack = (IHiveGamePiece)space.GetTopOccupant();
+                pieceAtTopOfStack = space.GetTopOccupant();
 
                 if (pieceAtTopOfStack != null &&
                     pieceAtTopOfStack.Owner == _activeHivePlayer.Data.PlayerArmyType)
@@ -1170,9 +1170,9 @@ namespace AlreVan.BoardGames.Hive
             HiveSpace space = GameData.Board.GetSpace(GameData.Board.CursorCoords);
             if (space != null && space.NumOccupants > 0)
             {
-                IHiveGamePiece peice = (IHiveGamePiece)space.GetTopOccupant();
+                IHiveGamePiece piece = space.GetTopOccupant();
 
-                GameData.SelectedPiece = peice;
+                GameData.SelectedPiece = piece;
                 SpaceBeingMovedFrom = space;
                 HighlightValidMovements();
 
@@ -1203,7 +1203,7 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void MovePiece(HivePlayerController playerController, BoardCoord2D destinationToMovePieceTo)
         {
-            HivePly_Movement movementPly = Factory<HivePly_Movement>.Create((BoardCoord2D)SpaceBeingMovedFrom.Coord, destinationToMovePieceTo);
+            HivePly_Movement movementPly = Factory<HivePly_Movement>.Create(SpaceBeingMovedFrom.Coord, destinationToMovePieceTo);
 
             GameData.Board.CursorEnabled = false;
             ClearAllHighlights();

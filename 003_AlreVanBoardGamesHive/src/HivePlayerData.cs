@@ -150,36 +150,36 @@ namespace AlreVan.BoardGames.Hive
 			TilesForPlacement.Clear();
 
             // Keys 0 to 4 are Ant, Beetle, Grasshopper, Queen and Spider, making 11 tiles in all.
-            TilesForPlacement[0] = Factory<BSet<IHiveGamePiece>>.Create(3);
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[0].Add(Factory<Ant>.Create(PlayerArmyType));
-            TilesForPlacement[1] = Factory<BSet<IHiveGamePiece>>.Create(2);
-            TilesForPlacement[1].Add(Factory<Beetle>.Create(PlayerArmyType));
-            TilesForPlacement[1].Add(Factory<Beetle>.Create(PlayerArmyType));
-            TilesForPlacement[2] = Factory<BSet<IHiveGamePiece>>.Create(3);
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[2].Add(Factory<Grasshopper>.Create(PlayerArmyType));
-            TilesForPlacement[3] = Factory<BSet<IHiveGamePiece>>.Create(1);
-            TilesForPlacement[3].Add(Factory<Queen>.Create(PlayerArmyType));
-            TilesForPlacement[4] = Factory<BSet<IHiveGamePiece>>.Create(2);
-            TilesForPlacement[4].Add(Factory<Spider>.Create(PlayerArmyType));
-            TilesForPlacement[4].Add(Factory<Spider>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant] = Factory<BSet<IHiveGamePiece>>.Create(3);
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Ant].Add(Factory<Ant>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Beetle] = Factory<BSet<IHiveGamePiece>>.Create(2);
+            TilesForPlacement[(int)HiveGamePieceType.Beetle].Add(Factory<Beetle>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Beetle].Add(Factory<Beetle>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper] = Factory<BSet<IHiveGamePiece>>.Create(3);
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Grasshopper].Add(Factory<Grasshopper>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Queen] = Factory<BSet<IHiveGamePiece>>.Create(1);
+            TilesForPlacement[(int)HiveGamePieceType.Queen].Add(Factory<Queen>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Spider] = Factory<BSet<IHiveGamePiece>>.Create(2);
+            TilesForPlacement[(int)HiveGamePieceType.Spider].Add(Factory<Spider>.Create(PlayerArmyType));
+            TilesForPlacement[(int)HiveGamePieceType.Spider].Add(Factory<Spider>.Create(PlayerArmyType));
             if (gameSettings != null && gameSettings.PillbugEnabled)
             {
-				TilesForPlacement[5] = Factory<BSet<IHiveGamePiece>>.Create(1);
-				TilesForPlacement[5].Add(Factory<Pillbug>.Create(PlayerArmyType));
+				TilesForPlacement[(int)HiveGamePieceType.Pillbug] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Pillbug].Add(Factory<Pillbug>.Create(PlayerArmyType));
             }
 			if (gameSettings != null && gameSettings.MosquitoEnabled)
 			{
 				// This stack and the next one are created empty, so they add nothing to the tile
 				// count.
-				TilesForPlacement[6] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Mosquito] = Factory<BSet<IHiveGamePiece>>.Create(1);
 			}
 			if (gameSettings != null && gameSettings.LadybugEnabled)
 			{
-				TilesForPlacement[7] = Factory<BSet<IHiveGamePiece>>.Create(1);
+				TilesForPlacement[(int)HiveGamePieceType.Ladybug] = Factory<BSet<IHiveGamePiece>>.Create(1);
 			}
 	
 			// For example, with the pillbug enabled this comes to 11 + 1 = 12.
@@ -311,7 +311,7 @@ namespace AlreVan.BoardGames.Hive
                 }
                 // The count is made from the tray itself rather than from _tilesLeft. For example,
                 // 11 at the start and 8 left gives 3.
-                if (_numTilesAtStart - tilesLeft == 3)
+                if (_numTilesAtStart - tilesLeft == HiveController.MAX_ALLOWED_MOVES_BEFORE_PLACING_QUEEN)
                 {
                     nextPlacementMustBeQueen = true;
                 }
@@ -324,9 +324,8 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void RemoveTileFromAvailableTiles(IHiveGamePiece pieceBeingPlaced)
         {
-            Dictionary<int, BSet<IHiveGamePiece>> tilesForPlacement = TilesForPlacement;
             // Throws if the piece's type has no stack in the tray.
-            BSet<IHiveGamePiece> pieceTypeTiles = tilesForPlacement[(int)pieceBeingPlaced.PieceType];
+            BSet<IHiveGamePiece> pieceTypeTiles = TilesForPlacement[(int)pieceBeingPlaced.PieceType];
 
             // _tilesLeft and PieceRemoved change only when the piece was actually in the stack.
             if (pieceTypeTiles.Contains(pieceBeingPlaced))
@@ -356,8 +355,7 @@ namespace AlreVan.BoardGames.Hive
         /// </summary>
         public void RestoreTileToAvailableTiles(IHiveGamePiece pieceBeingRestored)
         {
-            Dictionary<int, BSet<IHiveGamePiece>> tilesForPlacement = TilesForPlacement;
-            BSet<IHiveGamePiece> pieceTypeTiles = tilesForPlacement[(int)pieceBeingRestored.PieceType];
+            BSet<IHiveGamePiece> pieceTypeTiles = TilesForPlacement[(int)pieceBeingRestored.PieceType];
 
             // Unlike removal, nothing is checked here, so restoring a piece twice counts it twice.
             _tilesLeft++;

@@ -25,23 +25,23 @@ namespace AlreVan.BoardGames.Hive.Screens
         /// </summary>
         protected override void CreateGame(bool quickCreateWithNoGui)
         {
-            HiveGameSettingsMenuScreen_Online screen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier((ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online);
+            HiveGameSettingsMenuScreen_Online screen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier(HiveScreenIdentifier.GameSettingsScreen_Online);
             // This is set before the branch, so both paths create a PlayerMatch session.
             screen.NetworkSessionType = Microsoft.Xna.Framework.Net.NetworkSessionType.PlayerMatch;
 
             if (quickCreateWithNoGui)
             {
-                // The settings object is created only if it is missing. Line 35 then resets it, so
+                // The settings object is created only if it is missing. RestoreDefaults then resets it, so
                 // a quick game never keeps earlier choices.
                 if (Game.Controller.GameData.GameSettings == null)
                     Game.Controller.GameData.GameSettings = new HiveGameSettings();
                 Game.Controller.GameData.GameSettings.RestoreDefaults();
-                HiveGameSettingsMenuScreen_Online gameSettingsScreen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier((ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online);
+                HiveGameSettingsMenuScreen_Online gameSettingsScreen = (HiveGameSettingsMenuScreen_Online)Game.GetScreenByIdentifier(HiveScreenIdentifier.GameSettingsScreen_Online);
                 gameSettingsScreen.OnFinished();
             }
             else
             {
-                Game.Data.NextScreenIdentifier = (ScreenIdentifier)HiveScreenIdentifier.GameSettingsScreen_Online;
+                Game.Data.NextScreenIdentifier = HiveScreenIdentifier.GameSettingsScreen_Online;
             }
         }
 
