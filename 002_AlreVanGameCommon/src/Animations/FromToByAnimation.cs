@@ -69,34 +69,34 @@ namespace AlreVan.GameCommon.Animations
         {
             if (Animation is TAnim)
             {
-                TAnim from = Animation as TAnim;
+                TAnim other = Animation as TAnim;
                 // The pooled instance fetched here is never used or released.
                 TAnim item = Factory<TAnim>.Create();
 
                 // A By on this animation is added to the other's By, or else to its To.
                 if (By.HasValue == true)
                 {
-                    if (from.By.HasValue == true)
-                        By = Traits.Add(from.By.Value, this.By.Value);
-                    else if (from.To.HasValue == true)
-                        To = Traits.Add(from.To.Value, this.By.Value);
+                    if (other.By.HasValue == true)
+                        By = Traits.Add(other.By.Value, this.By.Value);
+                    else if (other.To.HasValue == true)
+                        To = Traits.Add(other.To.Value, this.By.Value);
                 }
-                if (from.From.HasValue == true)
-                    From = from.From;
+                if (other.From.HasValue == true)
+                    From = other.From;
                 // Durations add together. Two speeds are averaged, for example 4 and 6 give 5.
                 // When one side has a duration and the other a speed, nothing is changed.
-                if (from.Duration.HasValue == true)
+                if (other.Duration.HasValue == true)
                 {
                     if (this.Duration.HasValue == true)
-                        Duration = this.Duration.Value + from.Duration.Value;
+                        Duration = this.Duration.Value + other.Duration.Value;
                     else if (this.Speed.HasValue == true)
                         return;
                 }
-                else if (from.Speed.HasValue == true)
+                else if (other.Speed.HasValue == true)
                 {
                     if (this.Speed.HasValue == true)
                     {
-                        this.Speed = (this.Speed.Value + from.Speed.Value) / 2.0f;
+                        this.Speed = (this.Speed.Value + other.Speed.Value) / 2.0f;
                     }
                     else if (this.Duration.HasValue == true)
                     {
@@ -126,8 +126,7 @@ namespace AlreVan.GameCommon.Animations
         /// </summary>
         private void GetDurationDetails(ref T Source, ref T Target, out TimeSpan Duration)
         {
-            T b;
-            float num;
+            float distance;
 
             if (From.HasValue == true)
                 Source = From.Value;
@@ -135,20 +134,17 @@ namespace AlreVan.GameCommon.Animations
             if (To.HasValue == true)
                 Target = To.Value;
             else if (By.HasValue == true)
-            {
-                b = By.Value;
-                Target = Traits.Add(Source, b);
-            }
+                Target = Traits.Add(Source, By.Value);
             else if (From.HasValue == false)
                 Target = Source;
 
             Duration = TimeSpan.MaxValue;
             if (Speed.HasValue == true)
             {
-                num = Traits.DistanceBetween(Source, Target);
+                distance = Traits.DistanceBetween(Source, Target);
                 // Duration is distance divided by speed. Example: distance 100, speed 50 gives 2s.
                 // A speed of zero gives an infinite value, which FromSeconds rejects.
-                Duration = TimeSpan.FromSeconds((num / Speed.Value));
+                Duration = TimeSpan.FromSeconds((distance / Speed.Value));
             }
             else if (this.Duration.HasValue == true)
                 Duration = this.Duration.Value;
@@ -169,9 +165,7 @@ namespace AlreVan.GameCommon.Animations
                 {
                     if (Speed.HasValue == true)
                     {
-                        float num2;
-                        num2 = Speed.Value * (float)CurrentTime.TotalSeconds;
-                        return Traits.Add(DefaultSource, num2);
+                        return Traits.Add(DefaultSource, Speed.Value * (float)CurrentTime.TotalSeconds);
                     }
                 }
                 CurrentTime -= StartDelay;
@@ -179,30 +173,30 @@ namespace AlreVan.GameCommon.Animations
                 if (CurrentTime < TimeSpan.Zero)
                     return DefaultSource;
 
-                float num;
+                float progress;
                 // A zero duration jumps straight to the end, which avoids dividing by zero.
                 if (duration == TimeSpan.Zero)
-                    num = 1f;
+                    progress = 1f;
                 else if (duration == TimeSpan.MaxValue)
-                    num = 0f;
+                    progress = 0f;
                 else
                 {
                     double ticks = CurrentTime.Ticks;
-                    double num4 = duration.Ticks;
-                    num = (float)(ticks / num4);
+                    double durationTicks = duration.Ticks;
+                    progress = (float)(ticks / durationTicks);
                 }
                 // Clamped before easing so the easing curve only ever sees 0..1.
-                num = MathExtensions.Clamp(num, 0f, 1f);
+                progress = MathExtensions.Clamp(progress, 0f, 1f);
                 if (this.EasingFunction != null)
-                    num = this.EasingFunction.Ease(num);
+                    progress = this.EasingFunction.Ease(progress);
 
                 // Exact 0 and 1 return the endpoints unchanged, skipping interpolation.
-                if (num == 0f)
+                if (progress == 0f)
                     value = DefaultSource;
-                else if (num == 1f)
+                else if (progress == 1f)
                     value = DefaultTarget;
                 else
-                    value = Traits.Interpolate(DefaultSource, DefaultTarget, num);
+                    value = Traits.Interpolate(DefaultSource, DefaultTarget, progress);
             }
 
             return value;
