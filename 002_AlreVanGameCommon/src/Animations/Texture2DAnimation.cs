@@ -81,18 +81,16 @@ namespace AlreVan.GameCommon.Animations
         /// <inheritdoc/>
         protected override Texture2D GetValueCore(TimeSpan CurrentTime, Texture2D DefaultSource, Texture2D DefaultTarget)
         {
-            int milliseconds = 0;
-            LoopType loopType = LoopType;
-            // Despite the name this is a frame index at 60 frames per second, e.g. 250 ms rounds
-            // to frame 15.
-            milliseconds = (int)Math.Round(CurrentTime.TotalMilliseconds/(TimeSpan.FromSeconds(1.0/60)).TotalMilliseconds);
+            int frame = 0;
+            // The frame index at 60 frames per second, e.g. 250 ms rounds to frame 15.
+            frame = (int)Math.Round(CurrentTime.TotalMilliseconds/(TimeSpan.FromSeconds(1.0/60)).TotalMilliseconds);
 
             // Wraps around to loop the frames; an empty folder makes this divide by zero.
-            milliseconds %= files.Count;
+            frame %= files.Count;
 
             // The texture is fetched through content loading each time a frame is requested, by
             // file name without extension.
-            return MotiveUtil.LoadContent<Texture2D>(baseDirectory + "/" + Path.GetFileNameWithoutExtension(files[milliseconds].Name));
+            return MotiveUtil.LoadContent<Texture2D>(baseDirectory + "/" + Path.GetFileNameWithoutExtension(files[frame].Name));
         }
 
         public override IAnimationValueTraits<Texture2D> Traits

@@ -26,8 +26,7 @@ namespace AlreVan.GameCommon.Animations
 
         public ITimelineInstance CreateInstance()
         {
-            ITimelineInstance timeInstance = TimelineInstance.Create(this);
-            return timeInstance;
+            return TimelineInstance.Create(this);
         }
         public void Add(ITimeline Animation)
         {
