@@ -12,12 +12,11 @@ namespace MD5
         public readonly byte[] NewData;
         public MD5ChangingEventArgs(byte[] data)
         {
-            byte[] tempVar = new byte[data.Length];
+            NewData = new byte[data.Length];
             for (int i= 0; i < data.Length; i++)
             {
-                tempVar[i] = data[i];
+                NewData[i] = data[i];
             }
-            NewData = tempVar;
         
         }
         /// <summary>
@@ -26,12 +25,11 @@ namespace MD5
         /// </summary>
         public MD5ChangingEventArgs(string data)
         {
-            byte[] tempVar = new byte[data.Length];
+            NewData = new byte[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                tempVar[i] = (byte)data[i];
+                NewData[i] = (byte)data[i];
             }
-            NewData = tempVar;
         }
     }
 
@@ -44,12 +42,11 @@ namespace MD5
         public readonly string FingerPrint;
         public MD5ChangedEventArgs(byte[] data, string HashedValue)
         {
-            byte[] tempVar = new byte[data.Length];
+            NewData = new byte[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                tempVar[i] = data[i];
+                NewData[i] = data[i];
             }
-            NewData = tempVar;
             FingerPrint = HashedValue;
 
         }
@@ -58,12 +55,11 @@ namespace MD5
         /// </summary>
         public MD5ChangedEventArgs(string data, string HashedValue)
         {
-            byte[] tempVar = new byte[data.Length];
+            NewData = new byte[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                tempVar[i] = (byte)data[i];
+                NewData[i] = (byte)data[i];
             }
-            NewData = tempVar;
             FingerPrint = HashedValue;
         }
 
