@@ -98,7 +98,7 @@ namespace KonamiCodeXna
             Keys[] currentKeys = keyboardState.GetPressedKeys();
 
             // True when at least one key is down now that was not down in the previous frame.
-            bool don = false;
+            bool newKeyPressed = false;
 
             // In the past this function was returning key modifiers pressed event when none of the keys had been pressed.
             // This was causing some issues.  Checking the array for "0" is a workaround.  ¯\_(ツ)_/¯
@@ -109,26 +109,26 @@ namespace KonamiCodeXna
                 Keys[] previousKeys = previousKeyState.GetPressedKeys();
 
                 // Loop through all the current keys being pressed to see if one of them is new
-                for (int i = 0; i < currentKeys.Length && !don; i++)
+                for (int i = 0; i < currentKeys.Length && !newKeyPressed; i++)
                 {
                     Keys key = currentKeys[i];
-                    bool checkbox = false;
+                    bool wasDown = false;
 
                     // Loop through all previous keys to see if it's different from the current key
-                    for (int j = 0; j < previousKeys.Length && !checkbox; j++)
+                    for (int j = 0; j < previousKeys.Length && !wasDown; j++)
                     {
-                        checkbox = key == previousKeys[j];
+                        wasDown = key == previousKeys[j];
                     }
 
                     // Didn't find the matching current key in the previous keys
-                    if (!checkbox)
+                    if (!wasDown)
                     {
-                        don = true;
+                        newKeyPressed = true;
                     }
                 }
             }
 
-            return don;
+            return newKeyPressed;
         }
 
         private bool WasKeyPressed(Keys keyToCheck, KeyboardState keyboardState)
@@ -138,23 +138,22 @@ namespace KonamiCodeXna
 
         private bool IsAnyButtonPressed(PlayerIndex playerIndex, GamePadState currentGamePadState)
         {
-            bool button = false;
+            bool anyPressed = false;
 
             // Do this only once to save some cycles in future iterations
             if (buttonsToCheck == null)
             {
                 // Dictionary used as a set, so repeated buttons in the sequence are checked once.
                 Dictionary<int, bool> buttonsToCheckSet = new Dictionary<int, bool>();
-                foreach (Buttons button2 in correctButtonSequence)
+                foreach (Buttons button in correctButtonSequence)
                 {
-                    buttonsToCheckSet[(int) button2] = false;
+                    buttonsToCheckSet[(int) button] = false;
                 }
 
                 List<Buttons> buttons = new List<Buttons>();
                 foreach (int i in buttonsToCheckSet.Keys)
                 {
-                    Buttons button2 = (Buttons) i;
-                    buttons.Add(button2);
+                    buttons.Add((Buttons) i);
                 }
 
                 buttonsToCheck = buttons;
@@ -163,15 +162,15 @@ namespace KonamiCodeXna
             for (int i = 0; i < buttonsToCheck.Count; i++)
             {
                 Buttons buttonToCheck = buttonsToCheck[i];
-                button = button || WasButtonPressed(buttonToCheck, playerIndex, currentGamePadState);
+                anyPressed = anyPressed || WasButtonPressed(buttonToCheck, playerIndex, currentGamePadState);
 
-                if (button)
+                if (anyPressed)
                 {
                     break;
                 }
             }
 
-            return button;
+            return anyPressed;
         }
 
         private bool WasButtonPressed(Buttons button, PlayerIndex playerIndex, GamePadState currentGamePadState)
