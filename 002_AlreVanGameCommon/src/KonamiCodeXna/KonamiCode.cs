@@ -102,7 +102,7 @@ namespace KonamiCodeXna
 
             // In the past this function was returning key modifiers pressed event when none of the keys had been pressed.
             // This was causing some issues.  Checking the array for "0" is a workaround.  ¯\_(ツ)_/¯
-            bool empty = (currentKeys.Length == 0 || (currentKeys.Length == 1 && currentKeys[0] == (Keys)0));
+            bool empty = (currentKeys.Length == 0 || (currentKeys.Length == 1 && currentKeys[0] == Keys.None));
 
             if (!empty)
             {
