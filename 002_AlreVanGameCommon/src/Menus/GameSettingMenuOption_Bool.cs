@@ -25,9 +25,7 @@ namespace AlreVan.GameCommon.Menus
 
          string text = _myLabel + ": " + (_currentValue ? " Yes" : " No");
          Vector2 textDimens = font.MeasureString(text);
-         // Despite the name, this is the top offset that centres the text vertically in the
-         // bounds.
-         int textBottomPadding = (boundaries.Height - (int)textDimens.Y) / 2;
+         int textTopPadding = (boundaries.Height - (int)textDimens.Y) / 2;
 
          Color textColor = Color.White;
          if (this.IsEnabled == false)
@@ -38,7 +36,7 @@ namespace AlreVan.GameCommon.Menus
          }
 
          float textLeftX = ((boundaries.Width - textDimens.X) / 2);
-         relativeSpriteBatch.DrawString(font, text, new Vector2(boundaries.X + textLeftX, boundaries.Y + textBottomPadding), textColor);
+         relativeSpriteBatch.DrawString(font, text, new Vector2(boundaries.X + textLeftX, boundaries.Y + textTopPadding), textColor);
       }
 
       public override void Update(GameTime gameTime, PlayerIndex playerWithControl)

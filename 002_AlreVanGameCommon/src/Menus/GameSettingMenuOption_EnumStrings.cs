@@ -64,16 +64,16 @@ namespace AlreVan.GameCommon.Menus
 
 
                     Vector2 sizeOfLabel = font.MeasureString(_myLabel);
-                    int fourPixelsPadding = ((boundaries.Height - (int)sizeOfLabel.Y) / 2);
-                    Vector2 position = new Vector2(boundaries.X, (boundaries.Y + fourPixelsPadding));
+                    int topPadding = ((boundaries.Height - (int)sizeOfLabel.Y) / 2);
+                    Vector2 position = new Vector2(boundaries.X, (boundaries.Y + topPadding));
                     relativeSpriteBatch.DrawString(font, _myLabel, position, c);
 
                     // Unlike the unlabelled branch, this lookup is unchecked, so a value missing
                     // from the mapping throws.
                     string stringToUse = _enumToTextMapping[_currentEnumValue];
                     Vector2 size = font.MeasureString(stringToUse);
-                    fourPixelsPadding = ((boundaries.Height - (int)size.Y) / 2);
-                    position = new Vector2((boundaries.X + boundaries.Width   - size.X), (boundaries.Y + fourPixelsPadding));
+                    topPadding = ((boundaries.Height - (int)size.Y) / 2);
+                    position = new Vector2((boundaries.X + boundaries.Width   - size.X), (boundaries.Y + topPadding));
 
                     relativeSpriteBatch.DrawString(font, stringToUse, position, c);                                        
                 }
