@@ -47,7 +47,7 @@ namespace AlreVan.GameCommon.Menus
         {
             // This region draws the "P1" heading
             string p1Text = "P1";
-            Vector2 p1TextSize = font.MeasureString(p1Text);
+            Vector2 textSize = font.MeasureString(p1Text);
 
             // Default to showing the headings as if every MenuOption was just
             // 75 pixels high.
@@ -61,19 +61,19 @@ namespace AlreVan.GameCommon.Menus
 
             // P1 is centred in the column from 0.5 to 0.75 of the width. For example, with width
             // 800 at X 0, its centre is at 400 + 100 = 500.
-            int i = (int)Math.Round((double)optionViewingArea.X +
+            int x = (int)Math.Round((double)optionViewingArea.X +
                                     0.5 * optionViewingArea.Width);
-            i += (int)Math.Round(0.25 * optionViewingArea.Width / 2 - p1TextSize.X / 2);
+            x += (int)Math.Round(0.25 * optionViewingArea.Width / 2 - textSize.X / 2);
             // The heading is placed in a row one option-height above the area and centred
             // vertically in that row. Here height / 2 is integer division.
-            int j = optionViewingArea.Y - height;
-            j += (int)Math.Round((double)(height / 2 - (p1TextSize.Y / 2.0f)));
+            int y = optionViewingArea.Y - height;
+            y += (int)Math.Round((double)(height / 2 - (textSize.Y / 2.0f)));
 
-            spriteBatch.DrawString(font, p1Text, new Vector2(i, j), textColor);
+            spriteBatch.DrawString(font, p1Text, new Vector2(x, y), textColor);
 
             // This region draws the "P2" heading
             string p2Text = "P2";
-            p1TextSize = font.MeasureString(p2Text);
+            textSize = font.MeasureString(p2Text);
 
             height = 75;
             if (optionHeights != null && optionHeights.Count > 0)
@@ -83,13 +83,13 @@ namespace AlreVan.GameCommon.Menus
             
             // P2 is centred in the column from 0.75 to 1.0 of the width. For example, with width
             // 800, its centre is at 700.
-            i = (int)Math.Round((double)optionViewingArea.X + 
+            x = (int)Math.Round((double)optionViewingArea.X + 
                                         0.75 * optionViewingArea.Width);
-            i += (int)Math.Round(0.25 * optionViewingArea.Width / 2 - p1TextSize.X / 2);
-            j = optionViewingArea.Y - height;
-            j += (int)Math.Round((double)(height / 2 - (p1TextSize.Y / 2.0f)));
+            x += (int)Math.Round(0.25 * optionViewingArea.Width / 2 - textSize.X / 2);
+            y = optionViewingArea.Y - height;
+            y += (int)Math.Round((double)(height / 2 - (textSize.Y / 2.0f)));
 
-            spriteBatch.DrawString(font, p2Text, new Vector2(i, j), textColor);
+            spriteBatch.DrawString(font, p2Text, new Vector2(x, y), textColor);
         }
     }
 }
