@@ -70,7 +70,7 @@ namespace AlreVan.GameCommon.Menus
 
             // Layers are added before GamesListHasFocus is set, because that setter calls
             // SetLegend and ResyncHighlights, which use these layers.
-            legendScreenLayer = new LegendScreenLayer((IScreen)this, true);
+            legendScreenLayer = new LegendScreenLayer(this, true);
             AddLayer(legendScreenLayer);
 
 
@@ -586,7 +586,7 @@ namespace AlreVan.GameCommon.Menus
             // Example: a safe area 1000 wide gives menuWidth 490 and horizontalPadding round(20/3)
             // = 7. Both menus then fit with three equal gaps.
             int menuWidth = (int)Math.Round(safeArea.Width * (MENU_WIDTH_PERCENT / 100.0));
-            int horizontalPadding = (int)Math.Round((double)(safeArea.Width - 2 * menuWidth) / (double)(3));
+            int horizontalPadding = (int)Math.Round((double)(safeArea.Width - 2 * menuWidth) / 3);
 
             // The height runs from the header down to just above the legend. This relies on the
             // legend layer's bounds being set by the time this runs.

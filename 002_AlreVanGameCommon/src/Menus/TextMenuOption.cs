@@ -48,13 +48,13 @@ namespace AlreVan.GameCommon.Menus
             Vector2 stringSize = font.MeasureString(myText);
             // Centers the text vertically with integer math; a string taller than the box gives a
             // negative padding and draws above the box.
-            int VerticalPadding = ((int)boundaries.Height - (int)stringSize.Y) / 2;
+            int VerticalPadding = (boundaries.Height - (int)stringSize.Y) / 2;
 
             // Disabled entries draw white at alpha 100 out of 255.
             Color FontColor = IsEnabled ? Color.White : Color.FromNonPremultiplied(255, 255, 255, 100);
 
             // Horizontal centering keeps fractional pixels, unlike the vertical padding.
-            float HorizontalPadding = ((boundaries.Width - (float)stringSize.X) / (float)2);
+            float HorizontalPadding = ((boundaries.Width - stringSize.X) / 2);
 
 
             relativeSpriteBatch.DrawString(font, myText, new Vector2(boundaries.X + HorizontalPadding, boundaries.Y + VerticalPadding), FontColor);
