@@ -64,7 +64,7 @@ namespace AlreVan.GameCommon.Menus
 
             // Games List Screen Layer
             gamesListLayer = new TextMenuScreenLayer(this);
-            gamesListLayer.BorderColor = new Color(0, 255, 0); // Lime
+            gamesListLayer.BorderColor = Color.Lime;
 
             AddLayer(gamesListLayer);
 
