@@ -218,8 +218,7 @@ namespace AlreVan.GameCommon.Lobbies
             // Placed one name line plus a gap below the name. The derived Draw relies on the same
             // offset.
             statusPos.Y += ( nameSize.Y + V_PADDING_BETWEEN_TEXT_LINES );
-            String statusText = "Ready";
-            spriteBatch.DrawString(_smallFont, statusText, statusPos, TextColor);
+            spriteBatch.DrawString(_smallFont, "Ready", statusPos, TextColor);
          }
       }
    }

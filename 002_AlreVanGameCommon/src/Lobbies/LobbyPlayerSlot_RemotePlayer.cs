@@ -185,12 +185,10 @@ namespace AlreVan.GameCommon.Lobbies
 			BasePosition.Y += nameSize.Y + V_PADDING_BETWEEN_TEXT_LINES;
 
 
-			Vector2 drawPos = BasePosition;
 			// Nothing is drawn for a ready player.
 			if (!IsReady)
 			{
-				string txt = "not ready yet";
-				spriteBatch.DrawString(_smallFont, txt, drawPos, TextColor);
+				spriteBatch.DrawString(_smallFont, "not ready yet", BasePosition, TextColor);
 			}
 		}
 	}

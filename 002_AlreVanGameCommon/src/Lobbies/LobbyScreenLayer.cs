@@ -48,8 +48,7 @@ namespace AlreVan.GameCommon.Lobbies
 
 			for (int i = 0; i < numSlots; i++)
 			{
-				Rectangle rect = this.slotRectangles[i];
-				_lobbyScreen.GetSlot(i).Draw(base.batch, rect, gameTime);
+				_lobbyScreen.GetSlot(i).Draw(base.batch, this.slotRectangles[i], gameTime);
 			}
 		}
 
