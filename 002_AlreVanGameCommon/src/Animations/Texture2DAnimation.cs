@@ -81,9 +81,8 @@ namespace AlreVan.GameCommon.Animations
         /// <inheritdoc/>
         protected override Texture2D GetValueCore(TimeSpan CurrentTime, Texture2D DefaultSource, Texture2D DefaultTarget)
         {
-            int frame = 0;
             // The frame index at 60 frames per second, e.g. 250 ms rounds to frame 15.
-            frame = (int)Math.Round(CurrentTime.TotalMilliseconds/(TimeSpan.FromSeconds(1.0/60)).TotalMilliseconds);
+            int frame = (int)Math.Round(CurrentTime.TotalMilliseconds/(TimeSpan.FromSeconds(1.0/60)).TotalMilliseconds);
 
             // Wraps around to loop the frames; an empty folder makes this divide by zero.
             frame %= files.Count;
