@@ -264,7 +264,7 @@ namespace AlreVan.GameCommon
 
                 // The legend box is as wide as the longer of the two texts, so both rows fit: 7 +
                 // 40 + 7 + text + 7.
-                int text_width = (int)Math.Max(
+                int text_width = Math.Max(
                     (int)gameScreenFont.MeasureString(to_return_string).X,
                     (int)gameScreenFont.MeasureString(to_view_statistics_string).X);
 

@@ -24,7 +24,7 @@ namespace AlreVan.GameCommon
 
 		public virtual IScreenLayer GetPauseOverlayScreenLayer()
 		{
-			return new PauseOverlayScreenLayer((IScreen)this);
+			return new PauseOverlayScreenLayer(this);
 		}
 
 		public override void Initialize()

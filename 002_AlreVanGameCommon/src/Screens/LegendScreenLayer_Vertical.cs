@@ -160,8 +160,8 @@ namespace AlreVan.GameCommon.Screens
 					button,
 					buttonToDrawPos,
 					Color.White);
-				xPos += (int)button.Width;
-				xPos += (int)H_PADDING_BETWEEN_PIC_AND_TEXT;
+				xPos += button.Width;
+				xPos += H_PADDING_BETWEEN_PIC_AND_TEXT;
 
 				// draw the string (give it some padding so that it's easier to read)
 				Vector2 strMeasured = LegendFont.MeasureString(button_String_Combo.Value);
