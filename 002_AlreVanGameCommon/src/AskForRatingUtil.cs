@@ -364,8 +364,7 @@ namespace AlreVan.GameCommon
                     gamerTag = gamerTag.Replace(c, '_');
                 }
                 string version = GameBase.Settings.VERSION.Replace('.', '_');
-                string tmpFileName = GameBase.Settings.GAME_NAME + "_" + version + "_" + PROMPTED_FILE_SUFFIX + "_" + gamerTag + ".xml";
-                fileName = tmpFileName;
+                fileName = GameBase.Settings.GAME_NAME + "_" + version + "_" + PROMPTED_FILE_SUFFIX + "_" + gamerTag + ".xml";
                 foreach (char c in Path.GetInvalidPathChars())
                 {
                     fileName = fileName.Replace(c, '_');

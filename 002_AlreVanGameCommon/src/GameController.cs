@@ -219,8 +219,7 @@ namespace AlreVan.GameCommon {
 			// Now update players
 			for (int i = 0; i < GameData.Players.Count; i++) {
 				IPlayer<TPlayerData> player = GameData.Players[i];
-				var data = player.Data;
-				if (data.LogicalGamerIndex != null) {
+				if (player.Data.LogicalGamerIndex != null) {
 					// Several players can share one pad, so the lookup maps each logical gamer to
 					// a physical pad index.
 					PlayerIndex playerIndex = LogicalGamer.GetPlayerIndex((LogicalGamerIndex)player.Data.LogicalGamerIndex);
@@ -319,8 +318,7 @@ namespace AlreVan.GameCommon {
 		public void HandleControllerDisconnection() {
 			for (int i = 0; i < GameData.Players.Count; i++) {
 				IPlayer<TPlayerData> player = GameData.Players[i];
-				var data = player.Data;
-				if (data.LogicalGamerIndex != null) {
+				if (player.Data.LogicalGamerIndex != null) {
 					// A player without a logical gamer index is never checked, so a non-pad player
 					// cannot trigger this.
 					if (GamePad.GetState(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)player.Data.LogicalGamerIndex)).IsConnected == false) {

@@ -137,8 +137,7 @@ namespace AlreVan.GameCommon {
 			// For a value-type settings default (non-null) is used; for a reference type a new
 			// instance is made.
 			if (default(TGameSettings) != null) {
-				TGameSettings x = default(TGameSettings);
-				GameSettings = x;
+				GameSettings = default(TGameSettings);
 			}
 			else {
 				GameSettings = new TGameSettings();

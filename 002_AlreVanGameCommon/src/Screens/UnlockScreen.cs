@@ -151,8 +151,7 @@ namespace AlreVan.GameCommon.Screens
                 {
                     // Leaving is done by setting the next screen identifier rather than by
                     // switching screens here.
-                    TGameData gameData = (TGameData)Game.Data;
-                    gameData.NextScreenIdentifier = ScreenIdentifier.MainMenu;
+                    Game.Data.NextScreenIdentifier = ScreenIdentifier.MainMenu;
                 }
             }
         }
