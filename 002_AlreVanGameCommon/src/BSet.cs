@@ -242,14 +242,13 @@ namespace AlreVan.GameCommon
             // quick check: null objects aren't equal
             if ((object)obj == null)
                 return false;
-            BSet<T> b = (BSet<T>)obj;
-            if (this.Homogenous != b.Homogenous)
+            if (this.Homogenous != obj.Homogenous)
                 return false;
-            if (this.Count != b.Count)
+            if (this.Count != obj.Count)
                 return false;
             // After the count check, sets of the same size are equal when one holds every item
             // of the other.
-            return this <= b;
+            return this <= obj;
         }
         /// <inheritdoc />
         public T this[Int32 i]
