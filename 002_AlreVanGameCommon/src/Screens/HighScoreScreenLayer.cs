@@ -27,7 +27,7 @@ namespace AlreVan.GameCommon.Screens
 
         protected Vector2 topLeft = new Vector2(80, 250);
         protected List<Text> _highScoreText = new List<Text>();
-        protected const int MAX_SONGS_THAT_FIT_ON_PAGE = 16;
+        protected const int MAX_SCORES_THAT_FIT_ON_PAGE = 16;
 
         /// <summary>
         /// Set this to -1 to see all games' highscores.
@@ -58,7 +58,7 @@ namespace AlreVan.GameCommon.Screens
         {
             _highScoreText.Clear();
 
-            // Queries at most 20 results; only the first MAX_SONGS_THAT_FIT_ON_PAGE of them are
+            // Queries at most 20 results; only the first MAX_SCORES_THAT_FIT_ON_PAGE of them are
             // shown.
             Highscore[] highscores = Storage.Instance.QueryHighscores(
                 null,
@@ -92,7 +92,7 @@ namespace AlreVan.GameCommon.Screens
             }
 
             // draw the highscore table for this song.
-            for (int i = 0; i < highscores.Length && i < MAX_SONGS_THAT_FIT_ON_PAGE; i++)
+            for (int i = 0; i < highscores.Length && i < MAX_SCORES_THAT_FIT_ON_PAGE; i++)
             {
                 Highscore highscore = highscores[i];
 
