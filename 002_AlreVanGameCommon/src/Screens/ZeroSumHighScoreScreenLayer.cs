@@ -68,7 +68,7 @@ namespace AlreVan.GameCommon.Screens
             }
 
             // draw the highscore table for this song.
-            for (int i = 0; i < highscores.Length && i < 16; i++)
+            for (int i = 0; i < highscores.Length && i < MAX_SCORES_THAT_FIT_ON_PAGE; i++)
             {
                 ZeroSumScore highscore;
                 // Entries from storage may be plain Highscore objects; these are converted rather
