@@ -55,7 +55,7 @@ namespace AlreVan.GameCommon.Screens
             int width = BoundingRectangle.Width - (Padding * 2);
             // Each box is a 128-pixel image plus padding above and below: 128 + 15*2 = 158. Boxes
             // step down by 158 + 25 = 183.
-            int height = 128 + Padding * 2;
+            int height = UnlockableExtra.TEXTURE_HEIGHT + Padding * 2;
             foreach (UnlockableExtra UE in _allExtras)
             {
                 UE.Boundary = new Rectangle(x, y, width, height);
@@ -78,13 +78,13 @@ namespace AlreVan.GameCommon.Screens
 
                 // The description starts to the right of the image. With padding 15, the offset is
                 // 15 + 128 + 15 = 158 from the box edge.
-                x = UE.Boundary.X + Padding + 128 + Padding;
+                x = UE.Boundary.X + Padding + UnlockableExtra.TEXTURE_WIDTH + Padding;
                 y = UE.Boundary.Y + Padding + titleOffset + Padding;
 
                 // With the defaults, the description is (box width - 173) wide and 158 - 55 - 15 =
                 // 88 high. It sits 55 pixels below the box top, under the title.
                 UE.DescriptionScreenLayer.BoundingRectangle = new Rectangle(x, y,
-                                                                            UE.Boundary.Width - (Padding + 128 + Padding) - Padding,
+                                                                            UE.Boundary.Width - (Padding + UnlockableExtra.TEXTURE_WIDTH + Padding) - Padding,
                                                                             UE.Boundary.Height - (Padding + titleOffset + Padding) - Padding);
                 UE.DescriptionScreenLayer.BorderColor = Color.Black;
 
@@ -150,12 +150,12 @@ namespace AlreVan.GameCommon.Screens
                     ((SpriteBatch)spriteBatch).Draw(UE.ImageTexture,
                                      new Rectangle(UE.Boundary.X + Padding,
                                                    UE.Boundary.Y + Padding,
-                                                   128, 128),
+                                                   UnlockableExtra.TEXTURE_WIDTH, UnlockableExtra.TEXTURE_HEIGHT),
                                      Color.White);
                 }
 
                 // Draw the title of this extra
-                int i = UE.Boundary.X + Padding + 128 + Padding;
+                int i = UE.Boundary.X + Padding + UnlockableExtra.TEXTURE_WIDTH + Padding;
                 spriteBatch.DrawString(Font_titles,
                                        UE.GameName + " - " + UE.ExtraName,
                                        new Vector2(i, UE.Boundary.Y + Padding),
