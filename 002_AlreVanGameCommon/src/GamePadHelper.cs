@@ -103,30 +103,30 @@ namespace AlreVan.GameCommon
 
         public Boolean IsDown(Buttons button)
         {
-            Boolean nonThumstickButton = _keyMapping.ContainsKey((int)button);
+            Boolean hasMappedKey = _keyMapping.ContainsKey((int)button);
             // While the guide is visible, every button reads as up and no key edges are reported.
             // Otherwise the button is down when the pad or its mapped key holds it down.
-            return !GuideUtil.IsVisible && (state.IsButtonDown(button) || (nonThumstickButton && keyState.IsKeyDown(this._keyMapping[(int)button])));
+            return !GuideUtil.IsVisible && (state.IsButtonDown(button) || (hasMappedKey && keyState.IsKeyDown(this._keyMapping[(int)button])));
         }
 
         public Boolean IsUp(Buttons button)
         {
-            Boolean nonThumstickButton = _keyMapping.ContainsKey((int)button);
+            Boolean hasMappedKey = _keyMapping.ContainsKey((int)button);
             // Up only when both the pad and the mapped key read up, so a button held only on the
             // keyboard reads down.
-            return GuideUtil.IsVisible || (state.IsButtonUp(button) && (!nonThumstickButton || keyState.IsKeyUp(this._keyMapping[(int)button])));
+            return GuideUtil.IsVisible || (state.IsButtonUp(button) && (!hasMappedKey || keyState.IsKeyUp(this._keyMapping[(int)button])));
         }
 
         public Boolean WasPressed(Buttons button)
         {
-            Boolean nonThumstickButton = _keyMapping.ContainsKey((int)button);
-            return !GuideUtil.IsVisible && ((previousState.IsButtonUp(button) && state.IsButtonDown(button)) || (nonThumstickButton && (previousKeyState.IsKeyUp(this._keyMapping[(int)button]) && keyState.IsKeyDown(this._keyMapping[(int)button]))));
+            Boolean hasMappedKey = _keyMapping.ContainsKey((int)button);
+            return !GuideUtil.IsVisible && ((previousState.IsButtonUp(button) && state.IsButtonDown(button)) || (hasMappedKey && (previousKeyState.IsKeyUp(this._keyMapping[(int)button]) && keyState.IsKeyDown(this._keyMapping[(int)button]))));
         }
 
         public Boolean WasReleased(Buttons button)
         {
-            Boolean nonThumstickButton = _keyMapping.ContainsKey((int)button);
-            return !GuideUtil.IsVisible && ((previousState.IsButtonDown(button) && state.IsButtonUp(button)) || (nonThumstickButton && (previousKeyState.IsKeyDown(this._keyMapping[(int)button]) && keyState.IsKeyUp(this._keyMapping[(int)button]))));
+            Boolean hasMappedKey = _keyMapping.ContainsKey((int)button);
+            return !GuideUtil.IsVisible && ((previousState.IsButtonDown(button) && state.IsButtonUp(button)) || (hasMappedKey && (previousKeyState.IsKeyDown(this._keyMapping[(int)button]) && keyState.IsKeyUp(this._keyMapping[(int)button]))));
         }
 
         public Boolean WasKeyPressed(Keys keyToTest)
