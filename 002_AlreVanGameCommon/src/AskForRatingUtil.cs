@@ -296,8 +296,8 @@ namespace AlreVan.GameCommon
                         {
                             // The fallback name has no version or gamertag, so every player whose
                             // name fails shares this one file.
-                            string fileName2 = GameBase.Settings.GAME_NAME + "_promptedE_not_signed_in.xml";
-                            using (FileStream fs = (FileStream)container.CreateFile(fileName2))
+                            string fallbackFileName = GameBase.Settings.GAME_NAME + "_promptedE_not_signed_in.xml";
+                            using (FileStream fs = (FileStream)container.CreateFile(fallbackFileName))
                             {
                                 // Convert the object to XML data and put it in the stream
                                 numberOfPromptsAlready++;

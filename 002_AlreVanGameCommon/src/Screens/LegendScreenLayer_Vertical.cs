@@ -68,12 +68,12 @@ namespace AlreVan.GameCommon.Screens
 			if (legendEntries.Count <= entrySizes.Count)
 				return; // we have enough entry sizes in our memory right now, return!
 
-			KeyValuePair<int, string>[] arr = legendEntries.ToArray();
+			KeyValuePair<int, string>[] arrayOfLegendEntries = legendEntries.ToArray();
 			// Only the newly added entries are measured, starting from the first index that has no
 			// size yet.
 			for (int i = entrySizes.Count; i < legendEntries.Count; ++i)
 			{
-				KeyValuePair<int, string> entry = arr[i];
+				KeyValuePair<int, string> entry = arrayOfLegendEntries[i];
 
 				int button = entry.Key;
 				string str = entry.Value;
@@ -146,7 +146,7 @@ namespace AlreVan.GameCommon.Screens
 			for (int i = 0; i < legendEntries.Count; ++i)
 			{
 				KeyValuePair<int, string> button_String_Combo = legendEntries[i];
-				Vector2 buttonSize = entrySizes[i];
+				Vector2 entrySize = entrySizes[i];
 
 				xPos = legendBoundary.X;
 
@@ -155,7 +155,7 @@ namespace AlreVan.GameCommon.Screens
 				Vector2 buttonToDrawPos = new Vector2(xPos, yPos);
 				// The button is centered vertically within its row height and rounded down to a
 				// whole pixel.
-				buttonToDrawPos.Y = (int)(buttonToDrawPos.Y + (int)Math.Floor((buttonSize.Y - (button.Height)) / 2d));
+				buttonToDrawPos.Y = (int)(buttonToDrawPos.Y + (int)Math.Floor((entrySize.Y - (button.Height)) / 2d));
 				spriteBatch.Draw(
 					button,
 					buttonToDrawPos,
@@ -166,7 +166,7 @@ namespace AlreVan.GameCommon.Screens
 				// draw the string (give it some padding so that it's easier to read)
 				Vector2 strMeasured = LegendFont.MeasureString(button_String_Combo.Value);
 				Vector2 stringToDrawPos = new Vector2(xPos, yPos);
-				stringToDrawPos.Y = (int)(stringToDrawPos.Y + (int)Math.Floor((buttonSize.Y - strMeasured.Y) / 2d));
+				stringToDrawPos.Y = (int)(stringToDrawPos.Y + (int)Math.Floor((entrySize.Y - strMeasured.Y) / 2d));
 				// The shadow is drawn first, one pixel down and right, so the main text is drawn
 				// over it. It is skipped when the shadow color equals the font color.
 				if (DropShadowColor != FontColor)
@@ -178,7 +178,7 @@ namespace AlreVan.GameCommon.Screens
 					FontColor);                                         //  color
 
 				// move to the next y position
-				yPos += (int)buttonSize.Y + VerticalPaddingBetweenEntries;
+				yPos += (int)entrySize.Y + VerticalPaddingBetweenEntries;
 			}
 		}
 	}

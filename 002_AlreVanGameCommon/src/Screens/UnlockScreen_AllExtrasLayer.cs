@@ -155,10 +155,10 @@ namespace AlreVan.GameCommon.Screens
                 }
 
                 // Draw the title of this extra
-                int i = UE.Boundary.X + Padding + UnlockableExtra.TEXTURE_WIDTH + Padding;
+                int titleX = UE.Boundary.X + Padding + UnlockableExtra.TEXTURE_WIDTH + Padding;
                 spriteBatch.DrawString(Font_titles,
                                        UE.GameName + " - " + UE.ExtraName,
-                                       new Vector2(i, UE.Boundary.Y + Padding),
+                                       new Vector2(titleX, UE.Boundary.Y + Padding),
                                        TextColor);
             }
 
