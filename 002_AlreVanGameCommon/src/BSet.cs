@@ -11,8 +11,7 @@ namespace AlreVan.GameCommon
     public class BSet<T> : IFactoryCreatable<BSet<T>>, IDisposable
     {
         /// <summary>
-        /// Reset to true by Clear and never set false in the shown code, so Homogenous always
-        /// reports true.
+        /// Reset to true by Clear and never set false, so Homogenous always reports true.
         /// </summary>
         private Boolean sametype;
 
