@@ -11,8 +11,7 @@ namespace AlreVan.GameCommon
     public class BSet<T> : IFactoryCreatable<BSet<T>>, IDisposable
     {
         /// <summary>
-        /// Reset to true by Clear and never set false in the shown code, so Homogenous always
-        /// reports true.
+        /// Reset to true by Clear and never set false, so Homogenous always reports true.
         /// </summary>
         private Boolean sametype;
 
@@ -242,14 +241,13 @@ namespace AlreVan.GameCommon
             // quick check: null objects aren't equal
             if ((object)obj == null)
                 return false;
-            BSet<T> b = (BSet<T>)obj;
-            if (this.Homogenous != b.Homogenous)
+            if (this.Homogenous != obj.Homogenous)
                 return false;
-            if (this.Count != b.Count)
+            if (this.Count != obj.Count)
                 return false;
             // After the count check, sets of the same size are equal when one holds every item
             // of the other.
-            return this <= b;
+            return this <= obj;
         }
         /// <inheritdoc />
         public T this[Int32 i]
