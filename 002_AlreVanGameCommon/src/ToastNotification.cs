@@ -100,23 +100,23 @@ namespace AlreVan.GameCommon
             // Width of the string that we are allowed to use to draw
             int stringMaxWidth = fullWidth - (2 * padding);
 
-            String messageWithoutPeriods = Message.Trim();
+            String remainingMessage = Message.Trim();
 
             // A message starting with a newline gets a leading space so the loop below turns it
             // into a blank first line instead of dropping it.
-            if ( messageWithoutPeriods.Length > 0 && messageWithoutPeriods[0] == '\n')
+            if ( remainingMessage.Length > 0 && remainingMessage[0] == '\n')
             {
-                messageWithoutPeriods = " " + messageWithoutPeriods;
+                remainingMessage = " " + remainingMessage;
             }
 
             // Each pass consumes at least one character, so the loop always ends.
-            while (messageWithoutPeriods.Length > 0)
+            while (remainingMessage.Length > 0)
             {
-                String line = messageWithoutPeriods;
+                String line = remainingMessage;
                 if (line.Length > 0 && line[0] == '\n')
                 {
                     line = line.Substring(1);
-                    messageWithoutPeriods = messageWithoutPeriods.Substring(1);
+                    remainingMessage = remainingMessage.Substring(1);
                 }
 
                 int newLineLocation = line.IndexOf("\n");
@@ -152,7 +152,7 @@ namespace AlreVan.GameCommon
                 {
                     /* if there was no space we will need to chop
                      * a piece off the word for the string to fit in the width */
-                    line = messageWithoutPeriods;
+                    line = remainingMessage;
                     while (spriteFont.MeasureString(line).X > stringMaxWidth && line.Length > 0)
                     {
                         // Remove latest letter
@@ -165,21 +165,21 @@ namespace AlreVan.GameCommon
                         // hemmed hawwed, if we can't get any bigger than 0,
                         // we're gonna have to just make it 1
                         // which may overstep the box's boundaries
-                        line = messageWithoutPeriods.Substring(0, 1);
+                        line = remainingMessage.Substring(0, 1);
                     }
                 }
                 stringLines.Add(line);
 
                 Height += (int)spriteFont.MeasureString(line).Y;
-                if (messageWithoutPeriods.Length > line.Length)
+                if (remainingMessage.Length > line.Length)
                 {
                     // Spaces left at the start of the next line after a word break are dropped;
                     // newlines are kept so the next pass sees them.
-                    messageWithoutPeriods = messageWithoutPeriods.Substring(line.Length).TrimStart(new char[] { ' ' });
+                    remainingMessage = remainingMessage.Substring(line.Length).TrimStart(new char[] { ' ' });
                 }
                 else
                 {
-                    messageWithoutPeriods = "";
+                    remainingMessage = "";
                 }
             }
 
