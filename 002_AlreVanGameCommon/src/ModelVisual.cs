@@ -183,11 +183,11 @@ namespace AlreVan.GameCommon
                 {
                     foreach (Effect effect in mesh.Effects)
                     {
-                        Matrix laTransform = transforms[mesh.ParentBone.Index];
+                        Matrix boneTransform = transforms[mesh.ParentBone.Index];
                         Matrix thisTransform = this.Transform;
                         // The bone transform goes first, then the visual's transform, so the mesh
                         // is placed within the model before the model is placed in the world.
-                        Matrix.Multiply(ref laTransform, ref thisTransform, out worldMatrix);
+                        Matrix.Multiply(ref boneTransform, ref thisTransform, out worldMatrix);
                         
                         MotiveUtil.GetEffectParameter(effect, "World").SetValue(worldMatrix);
 

@@ -150,7 +150,7 @@ namespace AlreVan.GameCommon
 
 
 		private static bool storageDeviceHasBeenSelected = false;
-		private static AsyncCallback motiveUtilAsyncCallback = null;
+		private static AsyncCallback pendingSelectorCallback = null;
 		/// <summary>
 		/// The callback is invoked with null when a connected device already exists, or when the
 		/// Guide is up so no selector can open; it must accept a null result.
@@ -170,7 +170,7 @@ namespace AlreVan.GameCommon
 			{
 				// The callback is held in a static field until the warning box closes, so only one
 				// pending request is kept at a time.
-				motiveUtilAsyncCallback = callback;
+				pendingSelectorCallback = callback;
 				string message = "The Storage Device you were using appears to be gone. If you have removed a Memory Unit and wish to save to that unit, please put it back in before pressing \"OK\".";
 				
 				// If the Guide is already up, only a notification is queued and the caller hears
@@ -229,13 +229,13 @@ namespace AlreVan.GameCommon
 				// callback hears of no device.
 				if (!GuideUtil.IsVisible)
 					StorageDevice.BeginShowSelector(
-						new AsyncCallback(motiveUtilAsyncCallback),
+						new AsyncCallback(pendingSelectorCallback),
 						null);
 				else
-					motiveUtilAsyncCallback(null);
+					pendingSelectorCallback(null);
 
 				// clean up variables
-				motiveUtilAsyncCallback = null;
+				pendingSelectorCallback = null;
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace AlreVan.GameCommon
 
 
 		private static List<Model> _processedModels = new List<Model>();
-		private static Effect _blEffect = null;
+		private static Effect _modelEffect = null;
 
 
 		/// <summary>
@@ -391,26 +391,26 @@ namespace AlreVan.GameCommon
 				return;
 
 			// cache our shader so that we don't have to reload it every time!
-			if (_blEffect == null)
+			if (_modelEffect == null)
 			{
 				// The shader is loaded through LoadContent; if it fails to load, the Parameters
 				// calls below throw.
-				_blEffect = MotiveUtil.LoadContent<Effect>("Shaders/AlreVan");
+				_modelEffect = MotiveUtil.LoadContent<Effect>("Shaders/AlreVan");
 
-				_blEffect.Parameters["DirectionalLight0Diffuse"].SetValue(light0Diffuse);
-				_blEffect.Parameters["DirectionalLight0Direction"].SetValue(light0Direction);
-				_blEffect.Parameters["DirectionalLight0Specular"].SetValue(light0Specular);
+				_modelEffect.Parameters["DirectionalLight0Diffuse"].SetValue(light0Diffuse);
+				_modelEffect.Parameters["DirectionalLight0Direction"].SetValue(light0Direction);
+				_modelEffect.Parameters["DirectionalLight0Specular"].SetValue(light0Specular);
 
-				_blEffect.Parameters["DirectionalLight1Diffuse"].SetValue(light1Diffuse);
-				_blEffect.Parameters["DirectionalLight1Direction"].SetValue(light1Direction);
+				_modelEffect.Parameters["DirectionalLight1Diffuse"].SetValue(light1Diffuse);
+				_modelEffect.Parameters["DirectionalLight1Direction"].SetValue(light1Direction);
 				// Light 1 gets light2Specular here; the two values are currently equal.
-				_blEffect.Parameters["DirectionalLight1Specular"].SetValue(light2Specular);
+				_modelEffect.Parameters["DirectionalLight1Specular"].SetValue(light2Specular);
 
-				_blEffect.Parameters["DirectionalLight2Diffuse"].SetValue(light2Diffuse);
-				_blEffect.Parameters["DirectionalLight2Direction"].SetValue(light2Direction);
-				_blEffect.Parameters["DirectionalLight2Specular"].SetValue(light2Specular);
+				_modelEffect.Parameters["DirectionalLight2Diffuse"].SetValue(light2Diffuse);
+				_modelEffect.Parameters["DirectionalLight2Direction"].SetValue(light2Direction);
+				_modelEffect.Parameters["DirectionalLight2Specular"].SetValue(light2Specular);
 
-				_blEffect.Parameters["AmbientLight"].SetValue(ambientColor);
+				_modelEffect.Parameters["AmbientLight"].SetValue(ambientColor);
 			}
 
 			for (int i = 0; i < Model.Meshes.Count; ++i)
@@ -419,7 +419,7 @@ namespace AlreVan.GameCommon
 				{
 					// Each mesh part gets its own clone, so per-part values such as Texture and
 					// Color do not leak into other parts.
-					Effect meshEffect = _blEffect.Clone();
+					Effect meshEffect = _modelEffect.Clone();
 					// The texture is read from the effect the model was loaded with, before that
 					// effect is replaced below.
 					EffectParameter param = Model.Meshes[i].MeshParts[j].Effect.Parameters["Texture"];

@@ -48,10 +48,10 @@ namespace AlreVan.GameCommon
                 try
                 {
                     GetValidArmyTypes(validNames);
-                    string str = "Tried to create a PlayerArmyType named \"" + armyTypeName + "\"";
-                    str += " but that is not a valid name.  Valid names are: ";
-                    str += validNames;
-                    throw new ArgumentException(str);
+                    string message = "Tried to create a PlayerArmyType named \"" + armyTypeName + "\"";
+                    message += " but that is not a valid name.  Valid names are: ";
+                    message += validNames;
+                    throw new ArgumentException(message);
                 }
                 finally
                 {
@@ -74,7 +74,7 @@ namespace AlreVan.GameCommon
 
         public string OtherTypeString()
         {
-            string str;
+            string otherTypeName;
             BSet<string> armyTypes = Factory<BSet<string>>.Create();
             GetAllOtherArmyTypes(armyTypes);
             // The assert fires unless exactly one other type exists.
@@ -82,9 +82,9 @@ namespace AlreVan.GameCommon
             {
                 FakeNunit.Assert.Fail("Do not call " + MethodInfo.GetCurrentMethod().Name + " unless this is a two-player game!");
             }
-            str = armyTypes[0];
+            otherTypeName = armyTypes[0];
             armyTypes.Dispose();
-            return str;
+            return otherTypeName;
         }
 
         private BSet<string> validArmyTypeCache;

@@ -42,20 +42,20 @@ namespace AlreVan.GameCommon
                 {
                     // Event arguments are built only when there are subscribers, and they carry
                     // the old and new modes.
-                    TurnModeChangedEventArgs EventArgs = null;
+                    TurnModeChangedEventArgs changedArgs = null;
 
                     if (TurnModeChanged != null)
                     {
-                        EventArgs = new TurnModeChangedEventArgs(_turnMode, value);
+                        changedArgs = new TurnModeChangedEventArgs(_turnMode, value);
                     }
 
                     // The new mode is stored before TurnModeChanged is raised, so handlers reading
                     // TurnMode see the new value.
                     _turnMode = value;
 
-                    if (EventArgs != null)
+                    if (changedArgs != null)
                     {
-                        TurnModeChanged(this, EventArgs);
+                        TurnModeChanged(this, changedArgs);
                     }
 
                 }
