@@ -84,7 +84,7 @@ namespace AlreVan.GameCommon
             // A NaN dot product, for example from normalizing a zero vector, yields an angle of 0.
             if (!float.IsNaN(dot))
             {
-                angle = (float)Math.Acos((double)dot);
+                angle = (float)Math.Acos(dot);
 
                 // dot may fall slightly outside [-1, 1] due to floating-point error
                 if (float.IsNaN(angle))

@@ -611,8 +611,8 @@ namespace AlreVan.GameCommon
 		{
 			Vector2 originalFontSize = font.MeasureString(strToDraw);
 
-			float widthMultiplier = (float)boundaries.Width / originalFontSize.X;
-			float heightMultiplier = (float)boundaries.Height / originalFontSize.Y;
+			float widthMultiplier = boundaries.Width / originalFontSize.X;
+			float heightMultiplier = boundaries.Height / originalFontSize.Y;
 
 			// The smaller ratio keeps the aspect ratio. A 200x40 string in a 100x100 box scales by
 			// 0.5, giving 100x20.

@@ -61,7 +61,7 @@ namespace AlreVan.GameCommon
         {
             // For a reference type the default is null, so a new instance is created. A value-type
             // default is used as it is.
-            data = default(TPlayerData) != null ? (TPlayerData)default(TPlayerData) : new TPlayerData();
+            data = default(TPlayerData) != null ? default(TPlayerData) : new TPlayerData();
 
             this.data.PlayerArmyType = ArmyType;
         }

@@ -26,7 +26,7 @@ namespace AlreVan.GameCommon
         {
             // Uniform scale limited by the tighter axis; for example a 1920x1200 viewport gives
             // min(1.667, 1.5) = 1.5.
-            scale = (float)Math.Min(this.GraphicsDevice.Viewport.Height / (float)fullHeight, this.GraphicsDevice.Viewport.Width / (float)fullWidth);
+            scale = Math.Min(this.GraphicsDevice.Viewport.Height / (float)fullHeight, this.GraphicsDevice.Viewport.Width / (float)fullWidth);
             // This centres the letterbox, so in that example the offset is (0, (1200-1080)/2 =
             // 60).
             offset = new Vector2((this.GraphicsDevice.Viewport.Width - fullWidth * scale) / 2f, (this.GraphicsDevice.Viewport.Height - fullHeight * scale) / 2f);

@@ -142,7 +142,7 @@ namespace AlreVan.GameCommon
 					SimpleTextureBackgroundLayer backgroundLayer = new SimpleTextureBackgroundLayer();
 					backgroundLayer.Screen = this;
 					backgroundLayer.SetImagePath(backgroundImage);
-					this.backgroundLayer = (IBackgroundLayer)backgroundLayer;
+					this.backgroundLayer = backgroundLayer;
 					this.AddLayer(this.backgroundLayer);
 				} else
 				{

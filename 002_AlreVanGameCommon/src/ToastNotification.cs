@@ -239,7 +239,7 @@ namespace AlreVan.GameCommon
             if (TotalDurationInMilliseconds > 1000
                 && RemainingMilliseconds <= 1000)
             {
-                opacity = ((float)RemainingMilliseconds) / 1000f;
+                opacity = RemainingMilliseconds / 1000f;
             }
 
             return opacity;
