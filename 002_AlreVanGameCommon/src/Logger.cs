@@ -156,8 +156,7 @@ namespace AlreVan.GameCommon
             {
                 if (consoleMode)
                 {
-                    DateTime NOW = DateTime.Now;
-                    Console.WriteLine(NOW.ToString("yyyyMMdd_HH:mm:ss.fff") + " " + message);
+                    Console.WriteLine(DateTime.Now.ToString("yyyyMMdd_HH:mm:ss.fff") + " " + message);
                 }
                 else
                 {

@@ -230,9 +230,7 @@ namespace AlreVan.GameCommon
 
                 foreach (var mesh in Model.Meshes)
                 {
-                    var sphere = mesh.BoundingSphere;
-
-                    BoundingSphere meshBounds = sphere.Transform(transforms[mesh.ParentBone.Index]);
+                    BoundingSphere meshBounds = mesh.BoundingSphere.Transform(transforms[mesh.ParentBone.Index]);
                     
                     BoundingBox.CreateFromSphere(meshBounds);
 

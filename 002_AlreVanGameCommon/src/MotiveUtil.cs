@@ -650,9 +650,7 @@ namespace AlreVan.GameCommon
 		/// <returns></returns>
 		public static Rectangle GetTitleSafeArea_WithWindowsScaling()
 		{
-			Rectangle retVal = GameBase.GraphicsDevice.Viewport.TitleSafeArea;
-
-			return retVal;
+			return GameBase.GraphicsDevice.Viewport.TitleSafeArea;
 		}
 		#endregion
 

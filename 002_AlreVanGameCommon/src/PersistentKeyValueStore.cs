@@ -202,8 +202,7 @@ namespace AlreVan.GameCommon
             // Reads through the singleton rather than this instance. The value must be an integer
             // string, and non-zero means true.
             String strValue = GetSingleton().Get(keyName);
-            bool result = (strValue == null) ? defaultValue : (int.Parse(strValue) != 0);
-            return result;
+            return (strValue == null) ? defaultValue : (int.Parse(strValue) != 0);
         }
 
         /// <summary>

@@ -20,10 +20,9 @@ namespace AlreVan.GameCommon
 		}
 		protected void SplashIsDone()
 		{
-			TGameData data = this.Game.Data;
 			// Only records the next screen in the game data; the actual screen change happens
 			// elsewhere.
-			data.NextScreenIdentifier = this._nextScreenIdentifier;
+			this.Game.Data.NextScreenIdentifier = this._nextScreenIdentifier;
 		}
 	}
 }

@@ -39,8 +39,7 @@ namespace AlreVan.GameCommon
       public TurnMode(string turnModeName)
       {
          // Runs the virtual GetValidTurnModes before any subclass constructor body has run.
-         bool validName = IsValidTurnMode(turnModeName);
-         if (validName)
+         if (IsValidTurnMode(turnModeName))
          {
             this.turnModeName = turnModeName;
          }
