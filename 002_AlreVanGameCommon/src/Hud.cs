@@ -69,7 +69,7 @@ namespace AlreVan.GameCommon
             // a null reference.
             IGraphicsDeviceService graphics = Game.Services.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService;
             batch = new RelativeSpriteBatch(graphics.GraphicsDevice);
-            // backgroundImage is never assigned in this class, so as shown no texture is loaded.
+            // backgroundImage is never assigned in this class, so no texture is loaded.
             if (!String.IsNullOrEmpty(backgroundImage))
             {
                 backgroundTexture = MotiveUtil.LoadContent<Texture2D>(backgroundImage);

@@ -42,7 +42,7 @@ namespace AlreVan.GameCommon
         /// </summary>
         public static void open()
         {
-            // isRunningAsDevelopment is initialized to false and never assigned here, so as shown
+            // isRunningAsDevelopment is initialized to false and never assigned here, so
             // open() does nothing unless that field is set elsewhere.
             if (isRunningAsDevelopment)
             {

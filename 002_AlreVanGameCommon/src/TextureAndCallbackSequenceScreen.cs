@@ -24,7 +24,7 @@ namespace AlreVan.GameCommon
 
         public OnDraw ActiveDrawDelegate { get; set; }
         /// <summary>
-        /// Only ever set to false in the shown code, both here and after each step.
+        /// Only ever set to false, both here and after each step.
         /// </summary>
         public bool FirstOnEnterCalled { get; set; }
 
