@@ -42,7 +42,7 @@ namespace AlreVan.GameCommon
         /// </summary>
         public static void open()
         {
-            // isRunningAsDevelopment is initialized to false and never assigned here, so as shown
+            // isRunningAsDevelopment is initialized to false and never assigned here, so
             // open() does nothing unless that field is set elsewhere.
             if (isRunningAsDevelopment)
             {
@@ -156,8 +156,7 @@ namespace AlreVan.GameCommon
             {
                 if (consoleMode)
                 {
-                    DateTime NOW = DateTime.Now;
-                    Console.WriteLine(NOW.ToString("yyyyMMdd_HH:mm:ss.fff") + " " + message);
+                    Console.WriteLine(DateTime.Now.ToString("yyyyMMdd_HH:mm:ss.fff") + " " + message);
                 }
                 else
                 {
