@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AlreVan.BoardGames.BoardGameCommon.AI;
 using AlreVan.GameCommon;
+using AlreVan.BoardGames.Hive.GamePieces;
 
 namespace AlreVan.BoardGames.Hive.AI
 {
@@ -20,11 +21,11 @@ namespace AlreVan.BoardGames.Hive.AI
 
 			OpeningWeightByPieceType = new Dictionary<int, double>
 			{
-				{0, 0},
-				{1, .2},
-				{2, .6},
-				{3, 0},
-				{4, .2},
+				{(int)HiveGamePieceType.Ant, 0},
+				{(int)HiveGamePieceType.Beetle, .2},
+				{(int)HiveGamePieceType.Grasshopper, .6},
+				{(int)HiveGamePieceType.Queen, 0},
+				{(int)HiveGamePieceType.Spider, .2},
 			};
 
 			if (BoardGamePlayerController.GameController.GameData.GameSettings.PillbugEnabled)
@@ -33,12 +34,12 @@ namespace AlreVan.BoardGames.Hive.AI
 				// instead of five.
 				OpeningWeightByPieceType = new Dictionary<int, double>
 				{
-					{0, 0},
-					{1, .2},
-					{2, .35},
-					{3, 0},
-					{4, .1},
-					{5, .35},
+					{(int)HiveGamePieceType.Ant, 0},
+					{(int)HiveGamePieceType.Beetle, .2},
+					{(int)HiveGamePieceType.Grasshopper, .35},
+					{(int)HiveGamePieceType.Queen, 0},
+					{(int)HiveGamePieceType.Spider, .1},
+					{(int)HiveGamePieceType.Pillbug, .35},
 				};
 			}
 		}

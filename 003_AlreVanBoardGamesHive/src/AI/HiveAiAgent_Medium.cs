@@ -17,6 +17,7 @@ using AlreVan.BoardGames.BoardGameCommon.AI;
 
 using AlreVan.BoardGames.Hive.Plies;
 using AlreVan.BoardGames.Hive.Controllers;
+using AlreVan.BoardGames.Hive.GamePieces;
 
 #endregion
 
@@ -56,15 +57,15 @@ namespace AlreVan.BoardGames.Hive.AI
             // We want the branching factor of the game tree to never exceed this number
             BranchingFactorUpperBound = 50;
 
-            // Opening weights are keyed by piece type and sum to 1.0. Type 3 gets 0, so it is
+            // Opening weights are keyed by piece type and sum to 1.0. The queen gets 0, so it is
             // never favoured in the opening.
             OpeningWeightByPieceType = new Dictionary<int, double>()
             {
-                { 0, 0.25 },
-                { 1, 0.25 },
-                { 2, 0.25 },
-                { 3, 0 },
-                { 4, 0.25 },
+                { (int)HiveGamePieceType.Ant, 0.25 },
+                { (int)HiveGamePieceType.Beetle, 0.25 },
+                { (int)HiveGamePieceType.Grasshopper, 0.25 },
+                { (int)HiveGamePieceType.Queen, 0 },
+                { (int)HiveGamePieceType.Spider, 0.25 },
             };
 
             // The settings are read at construction, so this agent must be created after the game
@@ -72,15 +73,15 @@ namespace AlreVan.BoardGames.Hive.AI
             if (BoardGamePlayerController.GameController.GameData.GameSettings.PillbugEnabled)
             {
                 // This replaces the map instead of adding to it, so five types share 1.0 as 0.2
-                // each and type 3 stays at 0.
+                // each and the queen stays at 0.
                 OpeningWeightByPieceType = new Dictionary<int, double>()
                 {
-                    { 0, 0.2 },
-                    { 1, 0.2 },
-                    { 2, 0.2 },
-                    { 3, 0 },
-                    { 4, 0.2 },
-                    { 5, 0.2 },
+                    { (int)HiveGamePieceType.Ant, 0.2 },
+                    { (int)HiveGamePieceType.Beetle, 0.2 },
+                    { (int)HiveGamePieceType.Grasshopper, 0.2 },
+                    { (int)HiveGamePieceType.Queen, 0 },
+                    { (int)HiveGamePieceType.Spider, 0.2 },
+                    { (int)HiveGamePieceType.Pillbug, 0.2 },
                 };
             }
         }
