@@ -171,7 +171,7 @@ namespace AlreVan.BoardGames.Hive.AI
                 {
                     // Only the top piece of each stack is considered, so pieces buried under
                     // others add nothing to mobility.
-                    IHiveGamePiece gamePiece = (IHiveGamePiece)space.GetTopOccupant();
+                    IHiveGamePiece gamePiece = space.GetTopOccupant();
 
                     if (gamePiece.HasAtLeastOneMove(node.Board, space, activePlayer))
                     {

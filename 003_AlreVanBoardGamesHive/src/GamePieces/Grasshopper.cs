@@ -198,7 +198,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
 		{
 			// The Grasshopper has no freedom to move if it's trapped under another piece
 			bool freeToMove = (IsCovered(originalSpace) == false) &&
-				board.QueenHasBeenPlaced((HivePlayerArmyType)originalSpace.GetTopOccupant().Owner);
+				board.QueenHasBeenPlaced(originalSpace.GetTopOccupant().Owner);
 			return freeToMove;
 		}
 

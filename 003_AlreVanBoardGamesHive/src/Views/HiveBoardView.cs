@@ -454,7 +454,7 @@ namespace AlreVan.BoardGames.Hive.Views
                             {
                                 helperTimeline = new Timeline();
                             }
-                            IHiveGamePiece temp = (IHiveGamePiece)GameData.Board.GetSpace(path[i]).GetTopOccupant();
+                            IHiveGamePiece temp = GameData.Board.GetSpace(path[i]).GetTopOccupant();
                             insectAnims[_pieceMap[temp].Insect] = new Timeline();
                         }
                     }
