@@ -10,7 +10,6 @@ using AlreVan.GameCommon.Animations;
 using AlreVan.GameCommon.FakeNunit;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using QBERT=AlreVan.BoardGames.Hive.GamePieces;
 
 
 namespace AlreVan.BoardGames.Hive.Views
@@ -412,7 +411,7 @@ namespace AlreVan.BoardGames.Hive.Views
                         uuuTL.Add(uuu_fallenQueenRotAnim);
                     }
                 }
-                else if (e.Piece is QBERT.Grasshopper || IsFakeGrasshopper(e.Piece, path))
+                else if (e.Piece is Grasshopper || IsFakeGrasshopper(e.Piece, path))
                 {
                     Vector3 endPosition = BoardCoordToPosition(e.NewCoords);
                     Vector3 startPosition = BoardCoordToPosition(e.OldCoords);
