@@ -195,13 +195,13 @@ namespace AlreVan.BoardGames.Hive.Views
                     if (_possibleMovesVisuals.Count <= i)
                     {
                         //Create new visual
-                        ModelVisual kipplebopple = new ModelVisual();
-                        kipplebopple.Model = MotiveUtil.LoadContent<Model>("Models\\Tile\\tile");
-                        kipplebopple.TexturesEnabled = false;
-                        kipplebopple.Color = COLOR_HIGHLIGHT;
-                        kipplebopple.IsHighlighted = true;
-                        AddVisual(kipplebopple);
-                        _possibleMovesVisuals.Add(kipplebopple);
+                        ModelVisual highlightVisual = new ModelVisual();
+                        highlightVisual.Model = MotiveUtil.LoadContent<Model>("Models\\Tile\\tile");
+                        highlightVisual.TexturesEnabled = false;
+                        highlightVisual.Color = COLOR_HIGHLIGHT;
+                        highlightVisual.IsHighlighted = true;
+                        AddVisual(highlightVisual);
+                        _possibleMovesVisuals.Add(highlightVisual);
                     }
                     //Set position
                     _possibleMovesVisuals[i].Position = BoardCoordToPosition(coord);
@@ -276,139 +276,139 @@ namespace AlreVan.BoardGames.Hive.Views
                     // Assumes that path[0] is a space whose top occupant is a mapped Pillbug;
                     // anything else makes _pieceMap[pb] throw.
                     Pillbug pb = GameData.Board.GetSpace(path[0]).GetTopOccupant() as Pillbug;
-                    PieceParts uuu = _pieceMap[pb];
-                    Timeline uuuTL = new Timeline();
-                    insectAnims.Add(uuu.Insect, uuuTL);
+                    PieceParts pillbugParts = _pieceMap[pb];
+                    Timeline pillbugTimeline = new Timeline();
+                    insectAnims.Add(pillbugParts.Insect, pillbugTimeline);
                     PieceParts ooo = _pieceMap[e.Piece];
 
-                    Vector3FromToByAnimation uuuppAnim = Factory<Vector3FromToByAnimation>.Create();
-                    uuuppAnim.By = new Vector3(0.0f, 0.3f, 0.0f);
-                    uuuppAnim.TargetProperty = "Position";
-                    uuuppAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    tileTimeline.Add(uuuppAnim);
+                    Vector3FromToByAnimation tileLiftAnim = Factory<Vector3FromToByAnimation>.Create();
+                    tileLiftAnim.By = new Vector3(0.0f, 0.3f, 0.0f);
+                    tileLiftAnim.TargetProperty = "Position";
+                    tileLiftAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    tileTimeline.Add(tileLiftAnim);
 
-                    Vector3FromToByAnimation uuuipAnim = Factory<Vector3FromToByAnimation>.Create();
-                    uuuipAnim.By = new Vector3(0.0f, 0.3f, 0.0f);
-                    uuuipAnim.TargetProperty = "Position";
-                    uuuipAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    mainTimeline.Add(uuuipAnim);
+                    Vector3FromToByAnimation insectLiftAnim = Factory<Vector3FromToByAnimation>.Create();
+                    insectLiftAnim.By = new Vector3(0.0f, 0.3f, 0.0f);
+                    insectLiftAnim.TargetProperty = "Position";
+                    insectLiftAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    mainTimeline.Add(insectLiftAnim);
 
-                    // uuuTile is the pillbug's space, uuuPos is the piece's start and uuuEndPos is
-                    // where it lands.
-                    Vector3 uuuTile = BoardCoordToPosition(path[0]);
-                    Vector3 uuuPos = BoardCoordToPosition(e.OldCoords);
-                    Vector3 uuuEndPos = BoardCoordToPosition(e.NewCoords);
+                    // pillbugPosition is the pillbug's space, startPosition is the piece's start and
+                    // endPosition is where it lands.
+                    Vector3 pillbugPosition = BoardCoordToPosition(path[0]);
+                    Vector3 startPosition = BoardCoordToPosition(e.OldCoords);
+                    Vector3 endPosition = BoardCoordToPosition(e.NewCoords);
 
                     //The pillbug turns towards the piece it moves
-                    QuaternionFromToByAnimation uuuipRotAnim = Factory<QuaternionFromToByAnimation>.Create();
-                    uuuipRotAnim.To = GetRotationTo(uuuTile, uuuPos);
-                    uuuipRotAnim.TargetProperty = "Rotation";
-                    uuuipRotAnim.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    uuuipRotAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuuTL.Add(uuuipRotAnim);
+                    QuaternionFromToByAnimation pillbugTurnAnim = Factory<QuaternionFromToByAnimation>.Create();
+                    pillbugTurnAnim.To = GetRotationTo(pillbugPosition, startPosition);
+                    pillbugTurnAnim.TargetProperty = "Rotation";
+                    pillbugTurnAnim.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    pillbugTurnAnim.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    pillbugTimeline.Add(pillbugTurnAnim);
 
                     //Part 1: The pillbug bobs while picking the piece up
-                    Vector3FromToByAnimation uuu_1 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_1.By = new Vector3(0.0f, 0.2f, 0.0f);
-                    uuu_1.TargetProperty = "Position";
-                    uuu_1.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
-                    uuu_1.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_1.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
-                    uuuTL.Add(uuu_1);
-                    Vector3FromToByAnimation uuu_2 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_2.By = new Vector3(0.0f, -0.2f, 0.0f);
-                    uuu_2.TargetProperty = "Position";
-                    uuu_2.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    uuu_2.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
-                    uuuTL.Add(uuu_2);
+                    Vector3FromToByAnimation pickUpBobUp = Factory<Vector3FromToByAnimation>.Create();
+                    pickUpBobUp.By = new Vector3(0.0f, 0.2f, 0.0f);
+                    pickUpBobUp.TargetProperty = "Position";
+                    pickUpBobUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    pickUpBobUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    pickUpBobUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
+                    pillbugTimeline.Add(pickUpBobUp);
+                    Vector3FromToByAnimation pickUpBobDown = Factory<Vector3FromToByAnimation>.Create();
+                    pickUpBobDown.By = new Vector3(0.0f, -0.2f, 0.0f);
+                    pickUpBobDown.TargetProperty = "Position";
+                    pickUpBobDown.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    pickUpBobDown.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
+                    pillbugTimeline.Add(pickUpBobDown);
 
                     //Part 2: Lift the piece onto the pillbug
-                    Vector3FromToByAnimation uuu_3 = Factory<Vector3FromToByAnimation>.Create();
+                    Vector3FromToByAnimation liftTileUp = Factory<Vector3FromToByAnimation>.Create();
                     // The first arc peaks 2.2 above the midpoint between the piece and the
                     // pillbug; the second lands the piece 0.8 above the pillbug's own space.
-                    uuu_3.To = uuuPos + (uuuTile - uuuPos) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
-                    uuu_3.TargetProperty = "Position";
-                    uuu_3.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_3.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_3.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
-                    tileTimeline.Add(uuu_3);
-                    Vector3FromToByAnimation uuu_4 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_4.To = uuuPos + (uuuTile - uuuPos) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
-                    uuu_4.TargetProperty = "Position";
-                    uuu_4.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_4.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_4.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
-                    mainTimeline.Add(uuu_4);
-                    Vector3FromToByAnimation uuu_5 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_5.To = uuuTile + new Vector3(0.0f, 0.8f, 0.0f);
-                    uuu_5.TargetProperty = "Position";
-                    uuu_5.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_5.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    tileTimeline.Add(uuu_5);
-                    Vector3FromToByAnimation uuu_6 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_6.To = uuuTile + new Vector3(0.0f, 0.8f, 0.0f);
-                    uuu_6.TargetProperty = "Position";
-                    uuu_6.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_6.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    mainTimeline.Add(uuu_6);
+                    liftTileUp.To = startPosition + (pillbugPosition - startPosition) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
+                    liftTileUp.TargetProperty = "Position";
+                    liftTileUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftTileUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftTileUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    tileTimeline.Add(liftTileUp);
+                    Vector3FromToByAnimation liftInsectUp = Factory<Vector3FromToByAnimation>.Create();
+                    liftInsectUp.To = startPosition + (pillbugPosition - startPosition) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
+                    liftInsectUp.TargetProperty = "Position";
+                    liftInsectUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftInsectUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftInsectUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    mainTimeline.Add(liftInsectUp);
+                    Vector3FromToByAnimation liftTileOnto = Factory<Vector3FromToByAnimation>.Create();
+                    liftTileOnto.To = pillbugPosition + new Vector3(0.0f, 0.8f, 0.0f);
+                    liftTileOnto.TargetProperty = "Position";
+                    liftTileOnto.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftTileOnto.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    tileTimeline.Add(liftTileOnto);
+                    Vector3FromToByAnimation liftInsectOnto = Factory<Vector3FromToByAnimation>.Create();
+                    liftInsectOnto.To = pillbugPosition + new Vector3(0.0f, 0.8f, 0.0f);
+                    liftInsectOnto.TargetProperty = "Position";
+                    liftInsectOnto.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    liftInsectOnto.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    mainTimeline.Add(liftInsectOnto);
 
                     //Part 3: The pillbug bobs while putting the piece down
-                    Vector3FromToByAnimation uuu_7 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_7.By = new Vector3(0.0f, 0.2f, 0.0f);
-                    uuu_7.TargetProperty = "Position";
-                    uuu_7.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    Vector3FromToByAnimation putDownBobUp = Factory<Vector3FromToByAnimation>.Create();
+                    putDownBobUp.By = new Vector3(0.0f, 0.2f, 0.0f);
+                    putDownBobUp.TargetProperty = "Position";
+                    putDownBobUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
                     // The pillbug's second bob is delayed by 2.5 move units so that, after its
                     // first bob and turn, it lines up with the piece being set down.
-                    uuu_7.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 2.5d);
-                    uuu_7.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
-                    uuuTL.Add(uuu_7);
-                    Vector3FromToByAnimation uuu_8 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_8.By = new Vector3(0.0f, -0.2f, 0.0f);
-                    uuu_8.TargetProperty = "Position";
-                    uuu_8.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    uuu_8.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
-                    uuuTL.Add(uuu_8);
+                    putDownBobUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 2.5d);
+                    putDownBobUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
+                    pillbugTimeline.Add(putDownBobUp);
+                    Vector3FromToByAnimation putDownBobDown = Factory<Vector3FromToByAnimation>.Create();
+                    putDownBobDown.By = new Vector3(0.0f, -0.2f, 0.0f);
+                    putDownBobDown.TargetProperty = "Position";
+                    putDownBobDown.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    putDownBobDown.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds * 0.3f);
+                    pillbugTimeline.Add(putDownBobDown);
 
                     //Part 4: Land the piece on its destination
-                    Vector3FromToByAnimation uuu_9 = Factory<Vector3FromToByAnimation>.Create();
+                    Vector3FromToByAnimation landTileUp = Factory<Vector3FromToByAnimation>.Create();
                     // The final arc peaks 2.2 above the midpoint between the pillbug and the
                     // destination, then lands the piece at ground height on the destination.
-                    uuu_9.To = uuuTile + (uuuEndPos - uuuTile) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
-                    uuu_9.TargetProperty = "Position";
-                    uuu_9.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_9.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_9.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
-                    tileTimeline.Add(uuu_9);
-                    Vector3FromToByAnimation uuu_10 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_10.To = uuuTile + (uuuEndPos - uuuTile) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
-                    uuu_10.TargetProperty = "Position";
-                    uuu_10.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_10.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_10.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
-                    mainTimeline.Add(uuu_10);
-                    Vector3FromToByAnimation uuu_11 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_11.To = uuuEndPos;
-                    uuu_11.TargetProperty = "Position";
-                    uuu_11.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_11.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    tileTimeline.Add(uuu_11);
-                    Vector3FromToByAnimation uuu_12 = Factory<Vector3FromToByAnimation>.Create();
-                    uuu_12.To = uuuEndPos;
-                    uuu_12.TargetProperty = "Position";
-                    uuu_12.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                    uuu_12.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    mainTimeline.Add(uuu_12);
+                    landTileUp.To = pillbugPosition + (endPosition - pillbugPosition) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
+                    landTileUp.TargetProperty = "Position";
+                    landTileUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landTileUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landTileUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    tileTimeline.Add(landTileUp);
+                    Vector3FromToByAnimation landInsectUp = Factory<Vector3FromToByAnimation>.Create();
+                    landInsectUp.To = pillbugPosition + (endPosition - pillbugPosition) * 0.5f + new Vector3(0.0f, 2.2f, 0.0f);
+                    landInsectUp.TargetProperty = "Position";
+                    landInsectUp.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landInsectUp.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landInsectUp.EasingFunction = new CubicEase() { Mode = EasingMode.EaseIn };
+                    mainTimeline.Add(landInsectUp);
+                    Vector3FromToByAnimation landTileDown = Factory<Vector3FromToByAnimation>.Create();
+                    landTileDown.To = endPosition;
+                    landTileDown.TargetProperty = "Position";
+                    landTileDown.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landTileDown.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    tileTimeline.Add(landTileDown);
+                    Vector3FromToByAnimation landInsectDown = Factory<Vector3FromToByAnimation>.Create();
+                    landInsectDown.To = endPosition;
+                    landInsectDown.TargetProperty = "Position";
+                    landInsectDown.Duration = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                    landInsectDown.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    mainTimeline.Add(landInsectDown);
 
                     //The pillbug looks back at the opposing queen
                     Queen fallenQueen = GetOpposingQueen(pb);
                     if (fallenQueen != null)
                     {
-                        QuaternionFromToByAnimation uuu_fallenQueenRotAnim = Factory<QuaternionFromToByAnimation>.Create();
-                        uuu_fallenQueenRotAnim.TargetProperty = "Rotation";
-                        uuu_fallenQueenRotAnim.To = GetRotationTo(uuuTile, _pieceMap[fallenQueen].Insect.Position);
-                        uuu_fallenQueenRotAnim.Speed = 200.0f;
-                        uuu_fallenQueenRotAnim.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
-                        uuuTL.Add(uuu_fallenQueenRotAnim);
+                        QuaternionFromToByAnimation fallenQueenRotAnim = Factory<QuaternionFromToByAnimation>.Create();
+                        fallenQueenRotAnim.TargetProperty = "Rotation";
+                        fallenQueenRotAnim.To = GetRotationTo(pillbugPosition, _pieceMap[fallenQueen].Insect.Position);
+                        fallenQueenRotAnim.Speed = 200.0f;
+                        fallenQueenRotAnim.StartDelay = TimeSpan.FromSeconds(PieceParts.spaceMoveSeconds);
+                        pillbugTimeline.Add(fallenQueenRotAnim);
                     }
                 }
                 else if (e.Piece is Grasshopper || IsFakeGrasshopper(e.Piece, path))
@@ -421,12 +421,12 @@ namespace AlreVan.BoardGames.Hive.Views
                     // start; only the insect flies the arc.
                     pp.Tile.Position = endPosition;
                     //Do rotation along a path
-                    QuaternionFromToByAnimation uuuipRotAnim = Factory<QuaternionFromToByAnimation>.Create();
-                    uuuipRotAnim.To = GetRotationTo(startPosition, endPosition);
-                    uuuipRotAnim.TargetProperty = "Rotation";
-                    uuuipRotAnim.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
-                    uuuipRotAnim.Speed = 200.0f;
-                    mainTimeline.Add(uuuipRotAnim);
+                    QuaternionFromToByAnimation rotAnim = Factory<QuaternionFromToByAnimation>.Create();
+                    rotAnim.To = GetRotationTo(startPosition, endPosition);
+                    rotAnim.TargetProperty = "Rotation";
+                    rotAnim.EasingFunction = new CubicEase() { Mode = EasingMode.EaseOut };
+                    rotAnim.Speed = 200.0f;
+                    mainTimeline.Add(rotAnim);
                     Vector3FromToByAnimation jumpUp = Factory<Vector3FromToByAnimation>.Create();
                     // The jump peaks 2.2 above the midpoint. Each half takes half a move unit, so
                     // the whole jump lasts one unit.
@@ -453,12 +453,12 @@ namespace AlreVan.BoardGames.Hive.Views
                             {
                                 helperTimeline = new Timeline();
                             }
-                            IHiveGamePiece temp = GameData.Board.GetSpace(path[i]).GetTopOccupant();
-                            insectAnims[_pieceMap[temp].Insect] = new Timeline();
+                            IHiveGamePiece topPiece = GameData.Board.GetSpace(path[i]).GetTopOccupant();
+                            insectAnims[_pieceMap[topPiece].Insect] = new Timeline();
                         }
                     }
-                    BoardCoord2D lastPos = e.OldCoords;
-                    BoardCoord2D last = lastPos;
+                    BoardCoord2D startingSpace = e.OldCoords;
+                    BoardCoord2D last = startingSpace;
                     foreach (BoardCoord2D current in path)
                     {
                         HiveSpace oldSpace = GameData.Board.GetSpace(last);
@@ -467,7 +467,7 @@ namespace AlreVan.BoardGames.Hive.Views
                         int lastStackSize = oldSpace == null ? 0 : oldSpace.Occupants.Count;
                         // The moving piece is still counted in its starting space on the first
                         // step, so one is subtracted to get the height it actually starts from.
-                        if (lastPos == last) { lastStackSize -= 1; }
+                        if (startingSpace == last) { lastStackSize -= 1; }
                         // Both ends use the overall old and new coords, not this step's coords, so
                         // a climbing move animates as a single arc from start to finish.
                         Vector3 endPosition = PieceParts.GetTilePosition(e.NewCoords, currentStackSize);
@@ -477,8 +477,8 @@ namespace AlreVan.BoardGames.Hive.Views
                         // left at the start to stand in for the spot being vacated.
                         if (lastStackSize == 0 && currentStackSize == 0)
                         {
-                            pp.AppendSpaceAnimations(GameData.Board, lastPos, last, current, mainTimeline);
-                            pp.AppendSpaceAnimations(GameData.Board, lastPos, last, current, tileTimeline);
+                            pp.AppendSpaceAnimations(GameData.Board, startingSpace, last, current, mainTimeline);
+                            pp.AppendSpaceAnimations(GameData.Board, startingSpace, last, current, tileTimeline);
                         }
                         else
                         {
@@ -568,11 +568,11 @@ namespace AlreVan.BoardGames.Hive.Views
                         {
                             if (fallenQueen != null)
                             {
-                                QuaternionFromToByAnimation uuu_fallenQueenRotAnim = Factory<QuaternionFromToByAnimation>.Create();
-                                uuu_fallenQueenRotAnim.TargetProperty = "Rotation";
-                                uuu_fallenQueenRotAnim.To = GetRotationTo(endPos, _pieceMap[fallenQueen].Insect.Position);
-                                uuu_fallenQueenRotAnim.Speed = 200.0f;
-                                mainTimeline.Add(uuu_fallenQueenRotAnim);
+                                QuaternionFromToByAnimation fallenQueenRotAnim = Factory<QuaternionFromToByAnimation>.Create();
+                                fallenQueenRotAnim.TargetProperty = "Rotation";
+                                fallenQueenRotAnim.To = GetRotationTo(endPos, _pieceMap[fallenQueen].Insect.Position);
+                                fallenQueenRotAnim.Speed = 200.0f;
+                                mainTimeline.Add(fallenQueenRotAnim);
                             }
                             //Do animation
                             foreach (var pair in insectAnims)
@@ -1103,9 +1103,9 @@ namespace AlreVan.BoardGames.Hive.Views
         /// </summary>
         internal static Vector3 BoardCoordFToPosition(IBoardCoordF Coord)
         {
-            BoardCoord2DF Redux = (BoardCoord2DF)Coord;
-            float x = Redux.X * (tileEdgeLength * 3.0f);
-            float z = Redux.Y * (tileHeight / 2.0f);
+            BoardCoord2DF coordF = (BoardCoord2DF)Coord;
+            float x = coordF.X * (tileEdgeLength * 3.0f);
+            float z = coordF.Y * (tileHeight / 2.0f);
             return new Vector3(x, 0.0f, z);
         }
 
