@@ -46,7 +46,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                         if (obeysOneHiveRule.Value)
                         {
                             // This makes it so that this piece doesn't increase the number of pieces in the occupants of the new spot
-                            HiveSpace temp = this.Space;
+                            HiveSpace backupSpace = this.Space;
                             // Detaching the piece keeps it from counting as a neighbour or
                             // occupant while destinations are scored. It must be restored before
                             // returning, and nothing in between may throw, or the piece stays
@@ -89,7 +89,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                                         destinationSpace.Dispose();
                                 }
                             }
-                            this.Space = temp;
+                            this.Space = backupSpace;
                         }
                         else
                         {
@@ -135,7 +135,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                     if (obeysOneHiveRule.Value)
                     {
                         // This makes it so that this piece doesn't increase the number of pieces in the occupants of the new spot
-                        HiveSpace temp = this.Space;
+                        HiveSpace backupSpace = this.Space;
                         this.Space = null;
 
                         for (int i = 0; i < mySpace.AdjacentCoords.Count; ++i)
@@ -165,7 +165,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                                 }
                             }
                         }
-                        this.Space = temp;
+                        this.Space = backupSpace;
                     }
                 }
 

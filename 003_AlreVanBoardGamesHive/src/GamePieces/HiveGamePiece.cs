@@ -33,28 +33,28 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 		// is an articulation point in the hive.
 		public bool ObeysOneHiveRule(HiveBoard board, HiveSpace originalSpace) {
 			bool obeysRule = true;
-			bool hiveSpaceAwayIsEmpty;
+			bool previousIsEmpty;
 			if (originalSpace.Occupants.Count == 1) {
-				int numContigHrsOrNotHrs = 0;
+				int numEmptyOccupiedChanges = 0;
 
 				// The scan starts from the state of the space above, so that counting transitions
 				// around the ring handles the wrap-around. For example, the pattern occupied,
 				// empty, occupied, empty gives at least 3 transitions, which means the neighbours
 				// form two or more runs.
-				hiveSpaceAwayIsEmpty = !board.SpaceExists(originalSpace.Above()) || board.GetSpace(originalSpace.Above()).IsEmpty();
+				previousIsEmpty = !board.SpaceExists(originalSpace.Above()) || board.GetSpace(originalSpace.Above()).IsEmpty();
 				BList<HiveSpace> spacesInAllDirections = Factory<BList<HiveSpace>>.Create(HexSpace.NumDirections);
 				originalSpace.GetContiguousAdjacentSpaces(board, spacesInAllDirections);
-				BList<BoardCoord2D> contigHrs = Factory<BList<BoardCoord2D>>.Create(HexSpace.NumDirections);
+				BList<BoardCoord2D> occupiedNeighbors = Factory<BList<BoardCoord2D>>.Create(HexSpace.NumDirections);
 
 				foreach (HiveSpace space in spacesInAllDirections) {
-					bool hrsOrNotHrsEmpty = space == null || space.IsEmpty();
-					if (hrsOrNotHrsEmpty != hiveSpaceAwayIsEmpty) {
-						numContigHrsOrNotHrs++;
-						hiveSpaceAwayIsEmpty = hrsOrNotHrsEmpty;
+					bool neighborIsEmpty = space == null || space.IsEmpty();
+					if (neighborIsEmpty != previousIsEmpty) {
+						numEmptyOccupiedChanges++;
+						previousIsEmpty = neighborIsEmpty;
 					}
 
-					if (!hrsOrNotHrsEmpty) {
-						contigHrs.Add(space.Coord);
+					if (!neighborIsEmpty) {
+						occupiedNeighbors.Add(space.Coord);
 					}
 				}
 				spacesInAllDirections.Dispose();
@@ -62,17 +62,17 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 
 				// Fewer than 3 transitions means all occupied neighbours form one arc, which stays
 				// joined without this piece, so the graph search is skipped.
-				if (numContigHrsOrNotHrs >= 3) {
-					BoardCoord2D onlyUniqueCoord = contigHrs.First();
+				if (numEmptyOccupiedChanges >= 3) {
+					BoardCoord2D startCoord = occupiedNeighbors.First();
 
 
 					BList<BoardCoord2D> allCoordsConnectedToStart = Factory<BList<BoardCoord2D>>.Create(board.SpacesCount);
 					// The search starts from one neighbour, excludes this piece's own space, and
 					// requires every occupied neighbour to be reached.
-					HiveBoardTraverser.GetAllCoordsConnected(board, onlyUniqueCoord, originalSpace.Coord, allCoordsConnectedToStart);
+					HiveBoardTraverser.GetAllCoordsConnected(board, startCoord, originalSpace.Coord, allCoordsConnectedToStart);
 
-					foreach (BoardCoord2D contigHr in contigHrs) {
-						if (!allCoordsConnectedToStart.Contains(contigHr)) {
+					foreach (BoardCoord2D occupiedNeighbor in occupiedNeighbors) {
+						if (!allCoordsConnectedToStart.Contains(occupiedNeighbor)) {
 							obeysRule = false;
 							break;
 						}
@@ -80,7 +80,7 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 
 					allCoordsConnectedToStart.Dispose();
 				}
-				contigHrs.Dispose();
+				occupiedNeighbors.Dispose();
 			}
 			return obeysRule;
 		}
@@ -366,6 +366,6 @@ namespace AlreVan.BoardGames.Hive.GamePieces {
 		// explicit interface
 		HiveSpace IHiveGamePiece.Space { get { return Space; } }
 		HivePlayerArmyType IHiveGamePiece.Owner { get { return Owner; } set { Owner = value; } }
-		void IHiveGamePiece.SetOwner(HivePlayerArmyType e) { SetOwner(e); }
+		void IHiveGamePiece.SetOwner(HivePlayerArmyType owner) { SetOwner(owner); }
 	}
 }

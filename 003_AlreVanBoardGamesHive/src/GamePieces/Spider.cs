@@ -166,8 +166,8 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                 {
                     if (aPath.Count > 0)
                     {
-                        BoardCoord2D duh = aPath[aPath.Count - 1];
-                        if (duh == destCoords)
+                        BoardCoord2D pathEnd = aPath[aPath.Count - 1];
+                        if (pathEnd == destCoords)
                         {
                             path.Clear();
                             aPath.CopyTo(path);
@@ -230,10 +230,10 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                             // none means the spider would leave the hive, two means the gap is too
                             // tight to slide through.
                             int contiguousMustExist = 0;
-                            foreach (BoardCoord2D coord2 in bridgeCoords)
+                            foreach (BoardCoord2D bridgeCoord in bridgeCoords)
                             {
-                                HiveSpace bridgeSpace = board.GetSpace(coord2);
-                                if (bridgeSpace != null && !bridgeSpace.IsEmpty() && coord2 != coordsToIgnore)
+                                HiveSpace bridgeSpace = board.GetSpace(bridgeCoord);
+                                if (bridgeSpace != null && !bridgeSpace.IsEmpty() && bridgeCoord != coordsToIgnore)
                                 {
                                     ++contiguousMustExist;
                                 }
