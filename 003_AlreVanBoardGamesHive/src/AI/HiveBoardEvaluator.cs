@@ -300,17 +300,17 @@ namespace AlreVan.BoardGames.Hive.AI
             string logString = "";
             // This uses the total piece count on the board. Twice this value is the reference
             // distance that distFromGoal is measured from.
-            int numMoveableBots = node.Board.NumPieces;
+            int numPieces = node.Board.NumPieces;
 
-            HivePlayerData zonePlayerData = Player.Data;
+            HivePlayerData myPlayerData = Player.Data;
             IReadOnlyList<HivePlayerData> playerDatas = node.PlayerDatas;
             HivePlayerData enemyPlayerData;
-            if (playerDatas[0].PlayerArmyType == zonePlayerData.PlayerArmyType)
+            if (playerDatas[0].PlayerArmyType == myPlayerData.PlayerArmyType)
                 enemyPlayerData = playerDatas[1];
             else
                 enemyPlayerData = playerDatas[0];
 
-            Queen myQueen = node.Board.GetQueenIfPlaced(zonePlayerData.PlayerArmyType),
+            Queen myQueen = node.Board.GetQueenIfPlaced(myPlayerData.PlayerArmyType),
                   opQueen = node.Board.GetQueenIfPlaced(enemyPlayerData.PlayerArmyType);
 
             BoardCoord2D myQueenCoord = (myQueen != null ? myQueen.Space.Coord : null),
@@ -377,7 +377,7 @@ namespace AlreVan.BoardGames.Hive.AI
 
                             // Closer pieces score higher. For example, with 10 pieces and a
                             // distance of 3, distFromGoal is 20 - 3 = 17.
-                            int distFromGoal = (distToOpQueen < 0 ? 0 : (numMoveableBots * 2) - distToOpQueen);
+                            int distFromGoal = (distToOpQueen < 0 ? 0 : (numPieces * 2) - distToOpQueen);
 
                             double endChaseScore = distFromGoal * pieceTypeToMovementScoreMapTowards[(int)gamePieceType];
                             score += endChaseScore;

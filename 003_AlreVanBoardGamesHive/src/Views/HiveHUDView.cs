@@ -25,7 +25,7 @@ namespace AlreVan.BoardGames.Hive.Views {
 			// alive for as long as it lives.
 			GameData.PlayersChanged += GameData_PlayersChanged;
 			GameData.GameOverStateChangedCallback += GameData_GameOverStateChangedCallback;
-			GameData.PlyAnimationFinished += GameData_PlayAnimationFinished;
+			GameData.PlyAnimationFinished += GameData_PlyAnimationFinished;
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace AlreVan.BoardGames.Hive.Views {
 
 		/// Event Handlers
 		/// <summary>
-		public void GameData_PlayAnimationFinished(object sender, EventArgs e) {
+		public void GameData_PlyAnimationFinished(object sender, EventArgs e) {
 			// see if the board has multiple level
 			bool boardHasMultipleLevels = false;
 			// The scan stops at the first space holding more than one piece. An empty board leaves

@@ -957,11 +957,11 @@ namespace AlreVan.BoardGames.Hive.Views
                 return TextureBounds(row, column);
             }
 
-            private static Rectangle PieceTypeToTextureBounds(HiveGamePieceType armyType)
+            private static Rectangle PieceTypeToTextureBounds(HiveGamePieceType pieceType)
             {
                 // Row 0 holds piece faces, and the column is the enum's numeric value. Reordering
                 // HiveGamePieceType changes which face is drawn.
-                return TextureBounds(0, (int)armyType);
+                return TextureBounds(0, (int)pieceType);
             }
 		}
 	}
