@@ -279,7 +279,6 @@ namespace AlreVan.BoardGames.Hive.Views
                     PieceParts pillbugParts = _pieceMap[pb];
                     Timeline pillbugTimeline = new Timeline();
                     insectAnims.Add(pillbugParts.Insect, pillbugTimeline);
-                    PieceParts ooo = _pieceMap[e.Piece];
 
                     Vector3FromToByAnimation tileLiftAnim = Factory<Vector3FromToByAnimation>.Create();
                     tileLiftAnim.By = new Vector3(0.0f, 0.3f, 0.0f);
@@ -1181,8 +1180,7 @@ namespace AlreVan.BoardGames.Hive.Views
         /// </summary>
         private void UpdateBoundingSphere()
         {
-            List<IHiveGamePiece> ShowOnly = null;
-            UpdateBoundingSphere(ShowOnly);
+            UpdateBoundingSphere(null);
         }
 
         /// <summary>
