@@ -848,7 +848,7 @@ namespace AlreVan.BoardGames.Hive.Views
                         //Insect position
                         pp.Insect.Position = PieceParts.GetInsectPosition(args.Coords, i);
                         pp.Tile.Position = PieceParts.GetTilePosition(args.Coords, i);
-                        cursorVisual.Opacity = 1.0f;
+                        cursorVisual.Opacity = CURSOR_VISUAL_OPACITY;
                         ghostTileVisual.Opacity = GHOST_TILE_OPACITY;
                         ghostInsectVisual.Opacity = GHOST_INSECT_OPACITY;
                         UpdateBoundingSphere();
@@ -879,7 +879,7 @@ namespace AlreVan.BoardGames.Hive.Views
                         AnimationController controller = GameBase.AnimationManager.StartAnimation(tilePosAnim, pp.Tile);
                         controller.Completed += (lambdaSender, lambdaArgs) =>
                         {
-                            cursorVisual.Opacity = 1.0f;
+                            cursorVisual.Opacity = CURSOR_VISUAL_OPACITY;
                             ghostTileVisual.Opacity = GHOST_TILE_OPACITY;
                             ghostInsectVisual.Opacity = GHOST_INSECT_OPACITY;
                             UpdateBoundingSphere();

@@ -137,7 +137,7 @@ namespace AlreVan.BoardGames.Hive.Views
             }
             // Scales one stack so that all stacks fit in 648 px of the 228 px tile height. For
             // example, 5 bugs give 648 / 1140 ≈ 0.568, and 8 bugs give 648 / 1824 ≈ 0.355.
-            _spaceScaleToFit = 648f / (_numBugs * 228);
+            _spaceScaleToFit = 648f / (_numBugs * Tile.SPRITE_HEIGHT);
             // This is the vertical share of the panel given to each stack's row. 5 bugs give 0.18,
             // the same as the field's initial value, and 8 bugs give 0.1125.
             _tileSpacing = 0.9f / _numBugs;
