@@ -356,7 +356,7 @@ namespace AlreVan.BoardGames.Hive.AI
                             score += numMoveDirs * pieceMoveScore;
                             // This counts ground-level movable pieces next to our own queen. The
                             // count only includes spaces visited before the queen's space, because
-                            // the check at line 335 reads the running total.
+                            // the check on the queen's own space below reads the running total.
                             if (gamePiece.Level == 0 && myQueenCoord != null && HexSpace.AreAdjacent(spaceCoord, myQueenCoord))
                                 numAdjacentToMyQueen++;
                         }
