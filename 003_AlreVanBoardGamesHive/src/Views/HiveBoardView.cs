@@ -985,7 +985,6 @@ namespace AlreVan.BoardGames.Hive.Views
         /// </summary>
         private void PointAtQueen(Queen Queen, bool Animated)
         {
-            Vector3 QueenPos = _pieceMap[Queen].Insect.Position;
             foreach (var pair in _pieceMap)
             {
                 if (pair.Key.Owner != Queen.Owner)
