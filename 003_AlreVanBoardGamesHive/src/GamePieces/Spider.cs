@@ -229,17 +229,17 @@ namespace AlreVan.BoardGames.Hive.GamePieces
                             // Of the two spaces flanking the step, exactly one must be occupied:
                             // none means the spider would leave the hive, two means the gap is too
                             // tight to slide through.
-                            int contiguousMustExist = 0;
+                            int numOccupiedBridges = 0;
                             foreach (BoardCoord2D bridgeCoord in bridgeCoords)
                             {
                                 HiveSpace bridgeSpace = board.GetSpace(bridgeCoord);
                                 if (bridgeSpace != null && !bridgeSpace.IsEmpty() && bridgeCoord != coordsToIgnore)
                                 {
-                                    ++contiguousMustExist;
+                                    ++numOccupiedBridges;
                                 }
                             }
                             bridgeCoords.Dispose();
-                            if (contiguousMustExist == 1)
+                            if (numOccupiedBridges == 1)
                             {
                                 // Each branch gets its own copy of the path so sibling branches
                                 // don't see each other's steps.
