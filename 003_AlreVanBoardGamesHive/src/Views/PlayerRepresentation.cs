@@ -137,7 +137,7 @@ namespace AlreVan.BoardGames.Hive.Views
             }
             // Scales one stack so that all stacks fit in 648 px of the 228 px tile height. For
             // example, 5 bugs give 648 / 1140 ≈ 0.568, and 8 bugs give 648 / 1824 ≈ 0.355.
-            _spaceScaleToFit = 648f / (_numBugs * 228);
+            _spaceScaleToFit = 648f / (_numBugs * Tile.SPRITE_HEIGHT);
             // This is the vertical share of the panel given to each stack's row. 5 bugs give 0.18,
             // the same as the field's initial value, and 8 bugs give 0.1125.
             _tileSpacing = 0.9f / _numBugs;
@@ -957,11 +957,11 @@ namespace AlreVan.BoardGames.Hive.Views
                 return TextureBounds(row, column);
             }
 
-            private static Rectangle PieceTypeToTextureBounds(HiveGamePieceType armyType)
+            private static Rectangle PieceTypeToTextureBounds(HiveGamePieceType pieceType)
             {
                 // Row 0 holds piece faces, and the column is the enum's numeric value. Reordering
                 // HiveGamePieceType changes which face is drawn.
-                return TextureBounds(0, (int)armyType);
+                return TextureBounds(0, (int)pieceType);
             }
 		}
 	}
