@@ -21,10 +21,7 @@ namespace AlreVan.BoardGames.Hive.Views
     public class HiveBoardView : View<HiveGameData>, IHasBoundingSphere
     {
 
-        //////////////////////////////////////////////////////////////////////////TASK 1 GRAPHICS
-        //////////////////////////////////////////////////////////////////////////TASK 1 GRAPHICS
-        //////////////////////////////////////////////////////////////////////////TASK 1 GRAPHICS
-        #region Task 1 Graphics
+        #region Graphics
         ////////Constructor and Helpers////////
         #region Constructor and Helpers
         public HiveBoardView(HiveGameData GameData)
