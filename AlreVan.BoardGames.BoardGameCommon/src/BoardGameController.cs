@@ -273,8 +273,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
                         }
                     }
                 }
-                catch (InvalidOperationException ioe) {
-                    ioe.Equals(ioe);
+                catch (InvalidOperationException) {
                     MotiveUtil.MessageBox_MemoryUnitYanked();
                 }
             }
@@ -358,8 +357,7 @@ namespace AlreVan.BoardGames.BoardGameCommon
                         }
                     }
                 }
-                catch (InvalidOperationException ioe) {
-                    ioe.Equals(ioe);
+                catch (InvalidOperationException) {
                     MotiveUtil.MessageBox_MemoryUnitYanked();
                 }
             }
