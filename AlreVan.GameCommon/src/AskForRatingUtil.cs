@@ -158,18 +158,16 @@ namespace AlreVan.GameCommon
                             }
                         }
                     }
-                    catch (FileNotFoundException fnfe)
+                    catch (FileNotFoundException)
                     {
-                        fnfe.ToString().Equals("");
                         // The file doesn't exist, so we are safe to assume they haven't been prompted yet. 
                         numberOfPromptsAlready = 0;
                     }
                 }
-                catch (System.InvalidOperationException ex)
+                catch (System.InvalidOperationException)
                 {
                     // Retries after a short sleep through the callback; this recursion ends only
                     // once the container opens without InvalidOperationException.
-                    ex.Equals(ex);
                     // Wait a quarter of a second and then retry this...
                     Thread.Sleep(250);
                     promptPlayerIfAllowed_callback(null);
@@ -312,9 +310,8 @@ namespace AlreVan.GameCommon
                         }
                     }
                 }
-                catch (System.InvalidOperationException ex)
+                catch (System.InvalidOperationException)
                 {
-                    ex.Equals(ex);
                     // The memory device was removed while attempting to open the file
                     // NOTE: This does NOT mean that the memory unit was pulled out while our game was in the middle
                     // of saving to the file it already had open. That would cause some really weird behavior 
