@@ -67,7 +67,7 @@ namespace AlreVan.BoardGames.Hive
                     {
                         Game.Controller.NetworkSession.Dispose();
                     }
-                    Game.InitalizeHighscores2Networking();
+                    Game.InitializeHighscores2Networking();
                 }
             }
         }

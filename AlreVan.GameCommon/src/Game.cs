@@ -275,7 +275,7 @@ namespace AlreVan.GameCommon
 
                 GameBase.HighscoresStorage.StartLoading();
 
-                this.InitalizeHighscores2Networking();
+                this.InitializeHighscores2Networking();
             }
             //Activate the initial screen and turn off all others
             CurrentScreenIdentifier = Controller.GetInitialScreenIdentifier();
@@ -304,7 +304,7 @@ namespace AlreVan.GameCommon
         /// This method exists because Highscore2.XnaNetworking may be initialized in-game
         /// or during startup.  It needs to be able to be re-established at any time.  
         /// </summary>
-        public void InitalizeHighscores2Networking()
+        public void InitializeHighscores2Networking()
         {
             // Can be called repeatedly. Any earlier XnaNetwork is removed from the game before a
             // new one is attached and its events are wired to the high score screen.

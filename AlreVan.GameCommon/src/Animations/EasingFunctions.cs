@@ -50,13 +50,13 @@ namespace AlreVan.GameCommon.Animations
         {
             float t = MathExtensions.Clamp(normalizedTime, 0f, 1f);
             // A negative Bounces is treated as zero.
-            double numBoucnes = Math.Max(0.0, Bounces);
+            double numBounces = Math.Max(0.0, Bounces);
 
             // Fixes the expected value to (1,1).
             float b = Bounciness;
             // A ratio of 1 or less would divide by zero in (1-b), so it is raised just above 1.
             if (b <= 1.0f) b = 1.01f;
-            float scale_factor = (float)Math.Pow(b, numBoucnes);
+            float scale_factor = (float)Math.Pow(b, numBounces);
 
             // Total Duration, calculated by adding the total duration of each bounce.
             float TD = ((1 - scale_factor) / (1 - b)) + scale_factor * 0.5f;
@@ -80,7 +80,7 @@ namespace AlreVan.GameCommon.Animations
             float N = (nt - th) / (t2 - th);
 
             // Number of bounces in total at the current time.
-            float bn = (float)Math.Pow(1 / b, (numBoucnes - flr));
+            float bn = (float)Math.Pow(1 / b, (numBounces - flr));
 
             return (bn * (1 - N * N));
         }

@@ -139,9 +139,9 @@ namespace AlreVan.GameCommon.Menus
         /// <summary>
         /// Sets which logical gamer controls this menu.
         /// </summary>
-        public void SetLogicalGamerInControl(LogicalGamerIndex logicalGameIndex)
+        public void SetLogicalGamerInControl(LogicalGamerIndex logicalGamerIndex)
         {
-            _logicalGamerInControl = logicalGameIndex;
+            _logicalGamerInControl = logicalGamerIndex;
         }
 
         /// <summary>

@@ -95,9 +95,9 @@ namespace AlreVan.GameCommon.Menus
         /// <summary>
         /// Until this is called, player one's gamepad is read.
         /// </summary>
-        public void SetLogicalGamerInControl(LogicalGamerIndex logicalGameIndex)
+        public void SetLogicalGamerInControl(LogicalGamerIndex logicalGamerIndex)
         {
-            _logicalGamerInControl = logicalGameIndex;
+            _logicalGamerInControl = logicalGamerIndex;
         }
 
         /// <summary>
