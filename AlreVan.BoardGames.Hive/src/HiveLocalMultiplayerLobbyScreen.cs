@@ -14,10 +14,10 @@ namespace AlreVan.BoardGames.Hive
         /// <summary>
         /// Play can start only once both local slots are occupied.
         /// </summary>
-        private static int MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY = 2;
+        private static int MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY = 2;
 
         public HiveLocalMultiplayerLobbyScreen(Game<HiveGameData, HiveGameSettings, HivePlayerData> game)
-            : base(game, BG_IMAGE, BG_MUSIC, MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY)
+            : base(game, BG_IMAGE, BG_MUSIC, MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY)
         { }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace AlreVan.BoardGames.Hive
         /// Both slots must be occupied before play can start, so the computer slot has to count as
         /// occupied.
         /// </summary>
-        private static int MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY = 2;
+        private static int MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY = 2;
 
         private static string DEFAULT_AI_NAME = "Computer";
 
@@ -52,7 +52,7 @@ namespace AlreVan.BoardGames.Hive
         #region Constructor
 
         public HiveSinglePlayerLobbyScreen(Game<HiveGameData, HiveGameSettings, HivePlayerData> game)
-            : base(game, BG_IMAGE, BG_MUSIC, MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY)
+            : base(game, BG_IMAGE, BG_MUSIC, MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY)
         {
         }
 

@@ -15,10 +15,10 @@ namespace AlreVan.BoardGames.Hive.Screens {
 		/// <summary>
 		/// Both slots are filled automatically on show, so this minimum is always met.
 		/// </summary>
-		private static int MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY = 2;
+		private static int MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY = 2;
 		
 		public HiveHotseatLobbyScreen(Game<HiveGameData, HiveGameSettings, HivePlayerData> game)
-			: base(game, BG_IMAGE, BG_MUSIC, MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY) { 
+			: base(game, BG_IMAGE, BG_MUSIC, MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY) { 
 			
 			// The infrastructure we have for showing the HOT-SEAT message and rotating the device
 			// is made for other scenarios. The "legend legend" doesn't make sense for

@@ -12,7 +12,7 @@ namespace AlreVan.BoardGames.Hive.Screens.Lobbies
 		private static string BG_IMAGE = "Textures/hive_lobby_bg";
 		private static string BG_MUSIC = HiveSound.hive_musicMenuLoop.ToString();
 
-		private static int MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY = 2;
+		private static int MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY = 2;
 
 		private static string DEFAULT_REMOTE_NAME = "Guest";
 		private static string DEFAULT_REMOTE_PICTURE_STRING = "Textures/xboxControllerStart_64";
@@ -21,7 +21,7 @@ namespace AlreVan.BoardGames.Hive.Screens.Lobbies
 		private bool _isStartingGame = false;
 
 		public HiveOnlineMultiplayerLobbyScreen(Game<HiveGameData, HiveGameSettings, HivePlayerData> game)
-			: base(game, BG_IMAGE, BG_MUSIC, MIN_OCCPIED_SLOTS_NEEDED_TO_PLAY)
+			: base(game, BG_IMAGE, BG_MUSIC, MIN_OCCUPIED_SLOTS_NEEDED_TO_PLAY)
 		{
 			PreviousScreenIdentifier = ScreenIdentifier.OnlineMultiplayerMainMenu;
 		}
